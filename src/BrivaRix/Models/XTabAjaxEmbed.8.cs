@@ -1,0 +1,868 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using ElvoZa.Security;
+using SyvonixVistaCmn.Core;
+using SyvonixVistaCmn.DataAccessLayer;
+using SyvonixVistaCmn.DataAccessLayer.Clauses;
+using SyvonixVistaCmn.DataAccessLayer.Schemas;
+using SyvonixVistaCmn.Exchange;
+using SyvonixVistaCmn.Layout;
+using SyvonixVistaCmn.Log;
+using SyvonixVistaCmn.Log.ActionLog;
+using SyvonixVistaCmn.Security.Cryptography;
+using SyvonixVistaCmn.Survey;
+using SyvonixVistaCmn.Survey.Analysis;
+using SyvonixVistaCmn.Survey.Scripting;
+using SyvonixVistaCmn.Survey.UserData;
+using SyvonixVistaCmn.Survey.UserData.Filter;
+using SyvonixVistaCmn.User;
+
+namespace BrivaRix.Models
+{
+    /// <summary>
+    /// Ajax interface of askiavista embed
+    /// </summary>
+    public partial class XTabAjaxEmbed : IExceptionnable
+    {
+        private Hashtable GetDataFromAzureCookie()
+        {
+            var cookie = _request.GetCookie(CookieAzure);
+            if (cookie == null)
+            {
+                SetException("error.invalidSSOKey");
+                return null;
+            }
+
+            if (!RemoveableCookies.Contains(CookieAzure))
+            {
+                RemoveableCookies.Add(CookieAzure);
+            }
+
+            var encryptedData = Server.UrlDecode(cookie.Value);
+            if (string.IsNullOrWhiteSpace(encryptedData))
+            {
+                SetException("error.invalidSSOKey");
+                return null;
+            }
+
+            var appSettings = AppSettings.GetInstance();
+            var ssoPassphrase = appSettings[AppSettings.eKey.SyvonixPortalSharedKey];
+            var data = Cryptography.DecryptDictionary(encryptedData, ssoPassphrase);
+            if (data == null)
+            {
+                SetException("error.invalidSSOKey");
+                return null;
+            }
+
+            if (!data.ContainsKey("identity") || !data.ContainsKey("expiredAt"))
+            {
+                SetException("error.invalidSSOKey");
+                return null;
+            }
+
+            var query = QueryFactory.GetQuery();
+            var sqlWhere = "SELECT [" + Table.Users.AuthenticityToken + "] FROM [" + Table.Users.TableName +
+                           "] WHERE [" + Table.Users.Email + "]='" + Query.FormatString(UserFactory.EncryptUserInfo(data["identity"])) + "'";
+            var reader = query.GetReader(sqlWhere);
+            if (reader == null)
+            {
+                SetException("error.invalidSSOKey");
+                return null;
+            }
+
+            string authenticityToken = null;
+            if (reader.Read())
+            {
+                authenticityToken = reader[Table.Users.AuthenticityToken].ToString();
+            }
+            
+            reader.Close();
+            if (string.IsNullOrWhiteSpace(authenticityToken))
+            {
+                SetException("error.invalidSSOKey");
+                return null;
+            }
+
+            return new Hashtable
+            {
+                { "expiredAt", Convert.ToDouble(data["expiredAt"]) },
+                { ParamAuthenticityToken, authenticityToken }
+            };
+        }
+
+        private Hashtable GetDataFromSSOKey()
+        {
+            if (!_request.Contains(ParamSSOKey))
+            {
+                SetException("error.invalidSSOKey");
+                return null;
+            }
+
+            var ssoKey = Server.UrlDecode(_request[ParamSSOKey].ToString());
+            if (ssoKey == string.Empty)
+            {
+                return null;
+            }
+
+            var crypto = new CryptographyEngine(CryptographyEngine.AlgorithmType.Tripledes);
+            var appSettings = AppSettings.GetInstance();
+            var ssoPassphrase = appSettings[AppSettings.eKey.SyvonixPortalSharedKey];
+            var data = crypto.Decrypt(ssoKey, ssoPassphrase);
+            
+            if (string.IsNullOrEmpty(data))
+            {
+                SetException("error.invalidSSOKey");
+                return null;
+            }
+
+            var query = JSON.JsonDecode(data);
+            if (query == null)
+            {
+                SetException("error.invalidSSOKey");
+                return null;
+            }
+            if (!IsHash(query))
+            {
+                SetException("error.invalidSSOKey");
+                return null;
+            }
+            var hash = (Hashtable)query;
+            if (!hash.ContainsKey(ParamAuthenticityToken)
+                || !hash.ContainsKey("expiredAt"))
+            {
+                SetException("error.invalidSSOKey");
+                return null;
+            }
+            return hash;
+        }
+
+        private bool InitWithActiveDirectoryAccount()
+        {
+            var appSettings = AppSettings.GetInstance();
+            if (!Converter.ToBoolean(appSettings[AppSettings.eKey.IntegratedAuthentication]))
+            {
+                return false;
+            }
+            var confirmSessionDisconnection = false;
+            if (_context.ClientApplicationName.ToLowerInvariant() == "askiavista")
+            {
+                if (_request.Contains(ParamConfirmSessionDisconnection))
+                {
+                    confirmSessionDisconnection = JSONItemConvertToBool(_request[ParamConfirmSessionDisconnection]);
+                    if (!confirmSessionDisconnection)
+                    {
+                        _authenticityToken = "requireLogin";
+                        _explicitAuthenticityToken = string.Empty;
+                        SetSuccessOutput(string.Empty, false);
+                        return false;
+                    }
+                }
+            }
+            
+            var samAccountName = ActiveDirectoryWrapper.GetCurrentSAMAccountName(_request.UserPrincipal);
+            if (string.IsNullOrWhiteSpace(samAccountName))
+            {
+                return false;
+            }
+            var user = UserFactory.FindBySAMAccountName(_context, samAccountName);
+            if (user == null)
+            {
+                return false;
+            }
+            if (!ValidateUser(user))
+            {
+                return false;
+            }
+            _authenticityToken = EncryptAuthenticityToken(user);
+            if (_authenticityToken == string.Empty)
+            {
+                SetException("error.invalidAuthenticityToken");
+                return false;
+            }
+            _explicitAuthenticityToken = EncryptExplicitAuthenticityToken(user);
+            if (_context.ClientApplicationName.ToLowerInvariant() == "askiavista")
+            {
+                if (user.IsConcurrentSessionsDisabled())
+                {
+                    if (!confirmSessionDisconnection && user.LastSessionId != string.Empty)
+                    {
+                        var lastSessionActivity = DateTime.FromOADate(user.LastSessionActivity);
+                        var sessionAgainAt = lastSessionActivity.AddMinutes(10);
+                        if (DateTime.Now < sessionAgainAt)
+                        {
+                            _authenticityToken = ParamConfirmSessionDisconnection;
+                            _context.Authentication = (_explicitAuthenticityToken != string.Empty) ? AuthenticationType.AuthenticityToken : AuthenticationType.ImplicitToken;
+                            SetSuccessOutput(string.Empty, false);
+                            return false;
+                        }
+                    }
+                    user.SaveLastSessionId(_context.SessionId);
+                }
+            }
+            _context.SetCurrentUser(user);
+            user.UpdateLastConnection();
+            SetSuccessOutput(string.Empty, false);
+            return true;
+        }
+
+        private bool InitWithPortfolioLink()
+        {
+            if (!_request.Contains(ParamLinkId))
+            {
+                return false;
+            }
+            var linkId = _request[ParamLinkId].ToString();
+            if (linkId == string.Empty)
+            {
+                return false;
+            }
+
+            var portfolioLink = PortfolioFactory.GetPortfolioLink(_context, linkId);
+            if (portfolioLink == null || portfolioLink.Id == 0 || portfolioLink.IsDeleted)
+            {
+                return false;
+            }
+
+            var portfolio = PortfolioFactory.GetPortfolio(_context, portfolioLink.PortfolioId);
+            if (portfolio == null || portfolio.Id == 0 || portfolio.IsDeleted)
+            {
+                return false;
+            }
+
+            if (portfolio.SurveyId != portfolioLink.SurveyId)
+            {
+                return false;
+            }
+
+            _portfolio = portfolio;
+            _context.SetPortfolioLink(portfolioLink);
+
+            var user = UserFactory.GetUser(_context, portfolio.CreatedBy);
+            if (!ValidateUser(user))
+            {
+                return false;
+            }
+            var tmpAuthenticityToken = EncryptAuthenticityToken(user);
+            if (tmpAuthenticityToken == string.Empty)
+            {
+                return false;
+            }
+
+            _context.SetCurrentUser(user);
+            _authenticityToken = "portfolioLink";
+            return true;
+        }
+
+        private bool InitWithPortfolioToken()
+        {
+            if (!_request.Contains(ParamPortfolioToken))
+            {
+                return false;
+            }
+            var portfolioToken = _request[ParamPortfolioToken].ToString();
+            if (portfolioToken == string.Empty)
+            {
+                return false;
+            }
+
+            var options = PortfolioFactory.GetOptionsFromToken(portfolioToken);
+            if (options == null)
+            {
+                return false;
+            }
+            if (!options.ContainsKey(ParamPortfolio))
+            {
+                return false;
+            }
+
+            var id = Converter.ToInt(options[ParamPortfolio].ToString());
+            var portfolio = PortfolioFactory.GetPortfolio(_context, id);
+            if (portfolio == null || portfolio.Id == 0 || portfolio.IsDeleted)
+            {
+                return false;
+            }
+
+            _portfolio = portfolio;
+            _tokenOptions = options;
+
+            var user = UserFactory.GetUser(_context, portfolio.CreatedBy);
+            if (!ValidateUser(user))
+            {
+                return false;
+            }
+            var tmpAuthenticityToken = EncryptAuthenticityToken(user);
+            if (tmpAuthenticityToken == string.Empty)
+            {
+                return false;
+            }
+            _context.SetCurrentUser(user);
+
+            _context.Authentication = AuthenticationType.PortfolioToken;
+            _authenticityToken = ParamPortfolioToken;
+            return true;
+        }
+        private bool InitWithPortfolioItemToken()
+        {
+            if (!_request.Contains(ParamPortfolioItemToken))
+            {
+                return false;
+            }
+            var portfolioItemToken = _request[ParamPortfolioItemToken].ToString();
+            if (portfolioItemToken == string.Empty)
+            {
+                return false;
+            }
+
+            var options = PortfolioFactory.GetOptionsFromToken(portfolioItemToken);
+            if (options == null)
+            {
+                return false;
+            }
+            if (!options.ContainsKey(ParamPortfolioItem))
+            {
+                return false;
+            }
+
+            var id = Converter.ToInt(options[ParamPortfolioItem].ToString());
+            var portfolioItem = PortfolioFactory.GetPortfolioItem(_context, id);
+            if (portfolioItem == null || portfolioItem.Id == 0 || portfolioItem.IsDeleted)
+            {
+                return false;
+            }
+
+            _portfolioItem = portfolioItem;
+            _tokenOptions = options;
+
+            var user = UserFactory.GetUser(_context, portfolioItem.CreatedBy);
+            if (!ValidateUser(user))
+            {
+                return false;
+            }
+            var tmpAuthenticityToken = EncryptAuthenticityToken(user);
+            if (tmpAuthenticityToken == string.Empty)
+            {
+                return false;
+            }
+            _context.SetCurrentUser(user);
+
+            _context.Authentication = AuthenticationType.PortfolioItemToken;
+            _authenticityToken = ParamPortfolioItemToken;
+            return true;
+        }
+
+
+        private bool ValidateDomain()
+        {
+            if (_request.UrlReferrer == null)
+            {
+                Output = "<html><head><title>BrivaRix</title></head><body style=\"color:red;\">This page have to be called using an JAVASCRIPT request</body></html>";
+                ContentType = "text/html";
+                return false;
+            }
+            var appSettings = AppSettings.GetInstance();
+            string strDomains = appSettings[AppSettings.eAJAXKey.AllowedDomains];
+            if (strDomains.Trim() == string.Empty)
+            {
+                _authenticityToken = string.Empty;
+                SetException("error.allowedDomainsUndefined", 10);
+                return false;
+            }
+            IList<string> allowedDomains = new List<string>();
+            var domains = strDomains.Split(new[] { ';' });
+            foreach (var domain in domains.Where(domain => domain.Trim() != string.Empty).Where(domain => !allowedDomains.Contains(domain.Trim().ToLower())))
+            {
+                allowedDomains.Add(domain.Trim().ToLower());
+            }
+            if (allowedDomains.Count == 0)
+            {
+                _authenticityToken = string.Empty;
+                SetException("error.allowedDomainsUndefined", 10);
+                return false;
+            }
+            var strAutority = _request.UrlReferrer.GetLeftPart(UriPartial.Authority).ToLower();
+            var strPath = _request.UrlReferrer.GetLeftPart(UriPartial.Path).ToLower();
+            if (allowedDomains.Any(domain => IsMatchGlobPattern(strAutority, domain) || IsMatchGlobPattern(strPath, domain)))
+            {
+                return true;
+            }
+
+            _authenticityToken = string.Empty;
+            SetException("error.pageNotAllowedToQuery", 10);
+            return false;
+        }
+
+        private bool ExecuteGetSubPopulation()
+        {
+            if (_context.Authorization == null || !_context.Authorization.IsAccessible("properties", "subPopulations"))
+            {
+                SetException("error.unauthorizedQuery");
+                return false;
+            }
+
+            var name = "";
+            if (_request.Contains(ParamId))
+            {
+                name = _request[ParamId].ToString();
+            }
+            else if (_request.Contains(ParamName))
+            {
+                name = _request[ParamName].ToString();
+            }
+
+            if (name == "")
+            {
+                SetException("error.expectedIdOrName");
+                return false;
+            }
+            var id = GetId(Table.SubPopulations, name);
+            if (id == 0)
+            {
+                SetException("error.cannotFoundSpecifySubPopulation");
+                return false;
+            }
+            var collection = SubPopulationFactory.GetCollection(_context);
+
+            if (collection == null)
+            {
+                SetException("error.cannotFoundListOfSubPops");
+                return false;
+            }
+
+            var subPopulation = SubPopulationFactory.GetSubPopulation(_context, id);
+            if (subPopulation == null || subPopulation.Id == 0)
+            {
+                SetException("error.cannotFoundSpecifySubPopulation");
+                return false;
+            }
+            var isInCollection = collection.Cast<ISubPopulation>().Any(item => item.Id == subPopulation.Id);
+            if (!isInCollection)
+            {
+                SetException("error.cannotFoundSpecifySubPopulation");
+                return false;
+            }
+            ISyvonixScriptAdapator adaptor = null;
+            if (IsVerbose())
+            {
+                adaptor = _syvonixScriptAdaptor;
+            }
+
+            SetSuccessOutput(subPopulation.ToJSON(adaptor), false);
+            return true;
+        }
+
+        private bool ExecuteGetSubPopulations()
+        {
+            if (_context.Authorization == null || !_context.Authorization.IsAccessible("properties", "subPopulations"))
+            {
+                SetException("error.unauthorizedQuery");
+                return false;
+            }
+            var collection = SubPopulationFactory.GetCollection(_context);
+
+            if (collection == null)
+            {
+                SetException("error.cannotFoundListOfSubPops");
+                return false;
+            }
+
+            ISyvonixScriptAdapator adaptor = null;
+            if (IsVerbose())
+            {
+                adaptor = _syvonixScriptAdaptor;
+            }
+
+            var strJson = collection.ToJSON(adaptor);
+            SetSuccessOutput(strJson, false);
+            return true;
+        }
+
+
+        private static ISubPopulation FindSubPopulationByName(ISubPopulationCollection collection, string name)
+        {
+            return collection.Cast<ISubPopulation>().FirstOrDefault(subPop => subPop.Name == name);
+        }
+
+        private static IResponseOfCalculatedQuestion FindResponseOfCalculatedQuestion(IBasicList<IResponseOfCalculatedQuestion> collection, string entryCode)
+        {
+            return collection.FirstOrDefault(item => item.Response.EntryCode == entryCode);
+        }
+
+        private bool SaveSubPopulationForEachResponses()
+        {
+            if (!_request.Contains(ParamQuestion))
+            {
+                SetException("error.expectedQuestionParam");
+                return false;
+            }
+
+            var q = JSONItemToQuestion(_request[ParamQuestion]);
+            if (q == null)
+            {
+                SetException("error.cannotFoundQuestion");
+                return false;
+            }
+
+            if (!q.IsClosed())
+            {
+                SetException("error.expectedClosedQuestion");
+                return false;
+            }
+
+            var strName = "{R}";
+
+            if (_request.Contains(ParamName))
+            {
+                strName = _request[ParamName].ToString();
+                if (!strName.Contains("{R}"))
+                {
+                    if (strName.Length != 0)
+                    {
+                        strName += " ";
+                    }
+                    strName += "{R}";
+                }
+            }
+            strName = strName.Replace("{Q}", q.ShortCaption);
+
+            var strSuccess = new JSONBuilder();
+            var strErrors = new JSONBuilder();
+            
+            var errors = false;
+            var success = false;
+            var overwrite = false;
+            var useDefinition = false;
+            if (_request.Contains(ParamOverwrite))
+            {
+                overwrite = JSONItemConvertToBool(_request[ParamOverwrite]);
+            }
+            if (_request.Contains(ParamUseDefinition))
+            {
+                useDefinition = JSONItemConvertToBool(_request[ParamUseDefinition]);
+            }
+            var collection = SubPopulationFactory.GetCollection(_context);
+            IResponseOfCalculatedQuestionCollection qCollection = null;
+            if (useDefinition && q.CalculatedQuestion != null && q.CalculatedQuestion.Id > 0)
+            {
+                qCollection = q.CalculatedQuestion.Responses;
+            }
+            foreach (var response in q.Responses.Where(response => response.IsSelected && response.Type == eResponseType.Standard))
+            {
+                var strResponseName = strName.Replace("{R}", response.Caption);
+                ISubPopulation subPop = null;
+
+                if (overwrite)
+                {
+                    subPop = FindSubPopulationByName(collection, strResponseName);
+                }
+
+                if (subPop == null)
+                {
+                    subPop = SubPopulationFactory.GetSubPopulation(_context);
+                }
+                subPop.Name = strResponseName;
+                subPop.ApplyTo = 1;
+                subPop.SurveyId = _context.Survey.Id;
+                var strScript = string.Empty;
+                if (qCollection != null)
+                {
+                    var collectionItem = FindResponseOfCalculatedQuestion(qCollection, response.EntryCode);
+                    if (collectionItem != null)
+                    {
+                        strScript = collectionItem.Script;
+                    }
+                }
+                if (strScript == string.Empty)
+                {
+                    strScript = "'#askiascript -gui -v2.0\r\n(((^" + q.Shortcut + "(" + q.Key + ")^ Has {\"" + response.EntryCode + "\"})))";
+                }
+                subPop.Script = strScript;
+                var resOp = subPop.Save();
+
+                var currentResult = new JSONBuilder();
+                currentResult.OpenObject();
+                currentResult.Append("response", response.ToJSON(), false);
+
+                if (!resOp)
+                {
+                    errors = true;
+
+                    var error = "Unknow error";
+                    if (subPop.LastException != null)
+                    {
+                        error = subPop.LastException.Message;
+                    }
+
+                    currentResult.Append("error", error);
+                    currentResult.CloseObject();
+                    strErrors.Append(currentResult);
+                    continue;
+                }
+
+                success = true;
+                currentResult.Append(ParamSubPopulation, subPop.ToJSON(), false);
+                currentResult.CloseObject();
+                strSuccess.Append(currentResult);
+            }
+            if (!success && !errors)
+            {
+                SetException("error.noSubPopulationsCreated");
+                return false;
+            }
+            var strOutput = new JSONBuilder();
+            strOutput.OpenObject();
+            if (success)
+            {
+                strOutput.Append("success", strSuccess);
+            }
+            if (errors)
+            {
+                strOutput.Append("errors", strErrors);
+            }
+            strOutput.CloseObject();
+            SetSuccessOutput(strOutput.ToString(), false);
+            return true;
+        }
+
+        private bool ExecuteSaveSubPopulation()
+        {
+            if (_context.Authorization == null || _context.Authorization.GetPermission("subPopulations") == eGlobalPermission.None)
+            {
+                SetException("error.unauthorizedQuery");
+                return false;
+            }
+            if (_request.Contains(ParamQuestion))
+            {
+                return SaveSubPopulationForEachResponses();
+            }
+            var id = 0;
+            
+            if (_request.Contains(ParamId))
+            {
+                var strId = _request[ParamId].ToString();
+                if (MathUsefull.IsNumber(strId))
+                {
+                    id = Converter.ToInt(strId);
+                }
+                else
+                {
+                    SetException("error.invalidSubPopulationId");
+                    return false;
+                }
+            }
+            ISubPopulation sub;
+            if (id != 0)
+            {
+                sub = SubPopulationFactory.GetSubPopulation(_context, id);
+                if (sub == null)
+                {
+                    SetException("error.cannotFoundSpecifySubPopulation");
+                    return false;
+                }
+                if (sub.SurveyId != _context.Survey.Id)
+                {
+                    SetException("error.cannotFoundSpecifySubPopulation");
+                    return false;
+                }
+            }
+            else
+            {
+                sub = SubPopulationFactory.GetSubPopulation(_context);
+                sub.SurveyId = _context.Survey.Id;
+            }
+            sub.ApplyTo = 1;
+
+            if (_request.Contains(ParamName))
+            {
+                sub.Name = _request[ParamName].ToString();
+            }
+            if (_request.Contains(ParamDescription))
+            {
+                sub.Description = _request[ParamDescription].ToString();
+            }
+
+            if (_request.Contains(ParamDefinition) || _request.Contains(ParamScript))
+            {
+                var strCode = string.Empty;
+                if (_request.Contains(ParamDefinition))
+                {
+                    strCode = _request[ParamDefinition].ToString();
+                }
+                else if (_request.Contains(ParamScript))
+                {
+                    strCode = _request[ParamScript].ToString();
+                }
+                var result = ValidateScript(strCode, 0, -1);
+                if (result.Exception != null)
+                {
+                    SetException(result.Exception.ToString());
+                    return false;
+                }
+                sub.Script = result.Uglified;
+            }
+
+            bool resOp;
+            if (_request.Contains(ParamTemporary) && JSONItemConvertToBool(_request[ParamTemporary]))
+            {
+                resOp = sub.Save(eSubPopulationSaveMethod.Session);
+            }
+            else if (sub.Id <= -10000)
+            {
+                resOp = sub.Save(eSubPopulationSaveMethod.TemporarySaved);
+            }
+            else
+            {
+                resOp = sub.Save();
+            }
+
+            if (resOp)
+            {
+                SetSuccessOutput(sub.ToJSON(_syvonixScriptAdaptor), false);
+                return true;
+            }
+            SetException(sub.LastException.Message);
+            return false;
+        }
+
+        private bool ExecuteDeleteSubPopulation()
+        {
+            if (_context.Authorization == null || _context.Authorization.GetPermission("subPopulations") == eGlobalPermission.None)
+            {
+                SetException("error.unauthorizedQuery");
+                return false;
+            }
+            var id = 0;
+
+            if (_request.Contains(ParamId))
+            {
+                var strId = _request[ParamId].ToString();
+                if (MathUsefull.IsNumber(strId))
+                {
+                    id = Converter.ToInt(strId);
+                }
+                else
+                {
+                    SetException("error.invalidSubPopulationId");
+                    return false;
+                }
+            }
+            if (id == 0)
+            {
+                SetException("error.invalidSubPopulationId");
+                return false;
+            }
+
+            var sub = SubPopulationFactory.GetSubPopulation(_context, id);
+            if (sub == null)
+            {
+                SetException("error.cannotFoundSpecifySubPopulation");
+                return false;
+            }
+            if (sub.SurveyId != _context.Survey.Id)
+            {
+                SetException("error.cannotFoundSpecifySubPopulation");
+                return false;
+            }
+            if (sub.Delete())
+            {
+                SetSuccessOutput(sub.ToJSON(_syvonixScriptAdaptor), false);
+                return true;
+            }
+            SetException(sub.LastException.Message);
+            return false;
+        }
+
+
+        private bool ExecuteGetSurveys()
+        {
+            var collection = SurveyFactory.GetCollection(_context, true);
+            if (collection == null)
+            {
+                SetException("error.cannotFoundListOfSurveys");
+                return false;
+            }
+            SetSuccessOutput(collection.ToJSON(), false);
+            return true;
+        }
+
+        private bool ExecuteGetSurveySettings()
+        {
+            if (_context == null || _context.Survey == null)
+            {
+                SetException("error.cannotFoundSurvey");
+                return false;
+            }
+            if (_context.SurveySettings == null)
+            {
+                SetException("error.cannotFoundSettingsForUserAndSurvey");
+                return false;
+            }
+
+            var settings = SurveySettingsFactory.GetSurveySettings(_context, eSurveySettingsLoadMode.Full);
+            SetSuccessOutput(settings.ToJSON(), false);
+            return true;
+        }
+
+        private ISubPopulation GetSubPopulationForSurveySettings()
+        {
+            if (!_request.Contains(ParamSubPopulation))
+            {
+                return null;
+            }
+            var strId = _request[ParamSubPopulation].ToString();
+            if (strId == "-1")
+            {
+                return SubPopulationFactory.GetAllInterviews(_context);
+            }
+            var id = GetId(Table.SubPopulations, strId);
+            if (id <= 0)
+            {
+                return null;
+            }
+            var sub = SubPopulationFactory.GetSubPopulation(_context, id);
+            if (sub == null)
+            {
+                return null;
+            }
+            if (sub.IsDeleted)
+            {
+                return null;
+            }
+            if (sub.SurveyId != _context.Survey.Id)
+            {
+                return null;
+            }
+            return sub;
+        }
+
+        private IChartTemplate GetChartTemplateForSurveySettings()
+        {
+            if (!_request.Contains(ParamChart))
+            {
+                return null;
+            }
+            if (MathUsefull.IsNumber(_request[ParamChart]) && Converter.ToInt(_request[ParamChart]) == 0)
+            {
+                return ChartTemplateFactory.GetNoChart();
+            }
+
+            var id = GetId(Table.ChartTemplates, _request[ParamChart].ToString());
+            if (id <= 0)
+            {
+                return null;
+            }
+
+            var chart = ChartTemplateFactory.GetChartTemplate(_context, id);
+            if (chart == null)
+            {
+                return null;
+            }
+            if (!chart.IsDeleted)
+            {
+                return chart;
+            }
+            return null;
+        }
+    }
+}

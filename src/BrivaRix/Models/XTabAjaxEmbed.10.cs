@@ -138,7 +138,7 @@ namespace BrivaRix.Models
         List<int> selectedWaves = new List<int>();
         for (int i = 0; i < waveIds.Count; i++)
         {
-          if (this.IsNumber(waveIds[i]))
+          if (IsNumber(waveIds[i]))
           {
             int parsedWaveId = Convert.ToInt32(waveIds[i]);
             // This relies on the Waves collection being present. Request ids that are not in it
@@ -375,7 +375,7 @@ namespace BrivaRix.Models
         List<int> selectedWaves = new List<int>();
         for (int i = 0; i < waveIds.Count; i++)
         {
-          if (this.IsNumber(waveIds[i]))
+          if (IsNumber(waveIds[i]))
           {
             int parsedWaveId = Convert.ToInt32(waveIds[i]);
             if (definition.Waves.Contains(parsedWaveId))
@@ -449,18 +449,18 @@ namespace BrivaRix.Models
       // the portfolio item.
       foreach (object questionInput in questionsInput)
       {
-        if (this.IsHash(questionInput))
+        if (IsHash(questionInput))
         {
           Hashtable questionElementInput = (Hashtable)questionInput;
 
           int questionIndexHintSocket = -1;
-          if (questionElementInput.ContainsKey(XTabAjaxEmbed.ParamIndex) && this.IsNumber(questionElementInput[XTabAjaxEmbed.ParamIndex]))
+          if (questionElementInput.ContainsKey(XTabAjaxEmbed.ParamIndex) && IsNumber(questionElementInput[XTabAjaxEmbed.ParamIndex]))
           {
             questionIndexHintSocket = Convert.ToInt32(questionElementInput[XTabAjaxEmbed.ParamIndex]);
           }
 
           IQuestion resultQuestion = null;
-          if (questionElementInput.ContainsKey(XTabAjaxEmbed.ParamId) && this.IsNumber(questionElementInput[XTabAjaxEmbed.ParamId]))
+          if (questionElementInput.ContainsKey(XTabAjaxEmbed.ParamId) && IsNumber(questionElementInput[XTabAjaxEmbed.ParamId]))
           {
             int qid = Convert.ToInt32(questionElementInput[XTabAjaxEmbed.ParamId]);
             // When a question id appears more than once in the allowed list, the entry at the
@@ -538,7 +538,7 @@ namespace BrivaRix.Models
         return null;
       }
 
-      if (this.IsNumber(_request[profileParam]) || this.IsString(_request[profileParam]))
+      if (IsNumber(_request[profileParam]) || IsString(_request[profileParam]))
       {
         int profileId = this.GetId(Table.ProfileQuestions, _request[profileParam].ToString());
         if (profileId != 0 && entity.AllowedIds.Contains(profileId))
@@ -743,19 +743,19 @@ namespace BrivaRix.Models
             break;
 
           case "sort":
-            question.Settings.Sort = this.JSONItemConvertToSort(h[key], question.Settings.Sort);
+            question.Settings.Sort = JSONItemConvertToSort(h[key], question.Settings.Sort);
             break;
 
           case "sortOnRawData":
-            question.Settings.RawDataSort = this.JSONItemConvertToSort(h[key], question.Settings.RawDataSort);
+            question.Settings.RawDataSort = JSONItemConvertToSort(h[key], question.Settings.RawDataSort);
             break;
 
           case "statistic":
-            question.Settings.AllowStatisticCalculation = this.JSONItemConvertToBool(h[key]);
+            question.Settings.AllowStatisticCalculation = JSONItemConvertToBool(h[key]);
             break;
 
           case "aggregation":
-            if (this.IsNumber(h[key]))
+            if (IsNumber(h[key]))
             {
               question.Settings.Aggregation = Convert.ToInt32(h[key]);
             }
@@ -763,7 +763,7 @@ namespace BrivaRix.Models
             break;
 
           case "breakAfter":
-            question.Settings.IsBreakAfter = this.JSONItemConvertToBool(h[key]);
+            question.Settings.IsBreakAfter = JSONItemConvertToBool(h[key]);
             break;
         }
       }
@@ -788,7 +788,7 @@ namespace BrivaRix.Models
       {
         // A non-array "responses" value ends the method here, so any totalResponse is skipped as
         // well.
-        if (!this.IsArray(h[XTabAjaxEmbed.ParamResponses]))
+        if (!IsArray(h[XTabAjaxEmbed.ParamResponses]))
         {
           return;
         }
@@ -804,7 +804,7 @@ namespace BrivaRix.Models
       {
         // A non-array exclusion value returns early, which also skips the totalResponse handling
         // below.
-        if (!this.IsArray(h["excludeResponses"]))
+        if (!IsArray(h["excludeResponses"]))
         {
           return;
         }
@@ -821,12 +821,12 @@ namespace BrivaRix.Models
       }
       else if (h.ContainsKey(XTabAjaxEmbed.ParamResponses) && h.ContainsKey("excludeResponses"))
       {
-        if (this.IsArray(h[XTabAjaxEmbed.ParamResponses]))
+        if (IsArray(h[XTabAjaxEmbed.ParamResponses]))
         {
           ArrayList responseElements = (ArrayList)h[XTabAjaxEmbed.ParamResponses];
           foreach (object e in responseElements)
           {
-            if (this.IsHash(e))
+            if (IsHash(e))
             {
               Hashtable f = JSONMergeProperties((Hashtable)e);
               if (f.ContainsKey("entryCode"))
@@ -841,7 +841,7 @@ namespace BrivaRix.Models
           }
         }
 
-        if (this.IsArray(h["excludeResponses"]))
+        if (IsArray(h["excludeResponses"]))
         {
           ArrayList responseElements = (ArrayList)h["excludeResponses"];
           foreach (object entryCodeInput in responseElements)
@@ -855,7 +855,7 @@ namespace BrivaRix.Models
         }
       }
 
-      if (h.ContainsKey("totalResponse") && this.IsHash(h["totalResponse"]))
+      if (h.ContainsKey("totalResponse") && IsHash(h["totalResponse"]))
       {
         TotalResponse t = this.GetTotalResponse((Hashtable)h["totalResponse"], responsesIds);
         // A disabled total adds nothing, and the question's response list is left as already
@@ -900,7 +900,7 @@ namespace BrivaRix.Models
       bool groupAll = false;
       if (th.ContainsKey("groupAll"))
       {
-        groupAll = this.JSONItemConvertToBool(th["groupAll"]);
+        groupAll = JSONItemConvertToBool(th["groupAll"]);
       }
 
       string script = null;
@@ -919,7 +919,7 @@ namespace BrivaRix.Models
       bool enable = true;
       if (th.ContainsKey("enable"))
       {
-        enable = this.JSONItemConvertToBool(th["enable"]);
+        enable = JSONItemConvertToBool(th["enable"]);
       }
 
       if (!enable)
@@ -948,7 +948,7 @@ namespace BrivaRix.Models
 
       if (th.ContainsKey("position"))
       {
-        if (this.IsNumber(th["position"]))
+        if (IsNumber(th["position"]))
         {
           t.Position = Convert.ToInt32(th["position"]);
           if (t.Position != 0)
@@ -956,7 +956,7 @@ namespace BrivaRix.Models
             t.Position = 1;
           }
         }
-        else if (this.IsString(th["position"]))
+        else if (IsString(th["position"]))
         {
           switch (th["position"].ToString().ToLowerInvariant())
           {

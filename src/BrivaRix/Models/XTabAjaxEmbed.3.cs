@@ -458,7 +458,7 @@ namespace BrivaRix.Models
             // Numeric values are unboxed as double, which is how this code expects parsed JSON
             // numbers. For example, 12.0 becomes id 12. A non-numeric value leaves the id at -1
             // and is matched by name only.
-            if (this.IsNumber(idOrName))
+            if (IsNumber(idOrName))
                 portfolioItemId = Convert.ToInt32((double)idOrName);
 
             foreach (IPortfolioItem portfolioItem in collection)
@@ -788,7 +788,7 @@ namespace BrivaRix.Models
             Hashtable resources = (Hashtable)_request[ParamResources];
             foreach (string key in resources.Keys)
             {
-                if (!this.IsHash(resources[key]))
+                if (!IsHash(resources[key]))
                 {
                     this.SetException("error.invalidPortfolioResourceFormat");
                     return false;
@@ -810,7 +810,7 @@ namespace BrivaRix.Models
                             return false;
                         }
 
-                        if (!this.IsNumber(resource[ParamResource]))
+                        if (!IsNumber(resource[ParamResource]))
                         {
                             this.SetException("error.invalidResourceParam");
                             return false;

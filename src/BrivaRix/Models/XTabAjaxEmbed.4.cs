@@ -695,7 +695,7 @@ namespace BrivaRix.Models
 						SetException("error.invalidFileExtension");
 						return false;
 					}
-					String definition = this.GetFileContent(f);
+					String definition = GetFileContent(f);
 					// Unreadable content is stored as an empty definition instead of failing the
 					// save.
 					if (definition == null) definition = "";

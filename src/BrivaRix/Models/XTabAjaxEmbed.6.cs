@@ -427,7 +427,7 @@ namespace BrivaRix.Models
 		private void SetSuccessOutput(string outputString, string additionalKeys, bool fromCache = false)
 		{
 			this.BuildJSONResponse(true, outputString, additionalKeys);
-			if (!fromCache && this._cache != null && this._cache.Type != RequestCache.RequestCacheType.None)
+			if (!fromCache && this._cache != null && this._cache.Type != RequestCache.CacheType.None)
 			{
 				this._cache.Save(outputString);
 			}
@@ -436,7 +436,7 @@ namespace BrivaRix.Models
 		public void ThrowException(Exception exception, int exceptionLevel)
 		{
 
-			if (BeforeExecute() != BeforeExecuteState.NoError)
+			if (BeforeExecute() != ExecutionState.Continue)
 			{
 				return;
 			}
@@ -625,7 +625,7 @@ namespace BrivaRix.Models
 			// Lazy loading
 			if (_request.Contains(ParamLazyLoading))
 			{
-				settings.LazyLoading = this.JSONItemConvertToBool(_request[ParamLazyLoading]);
+				settings.LazyLoading = JSONItemConvertToBool(_request[ParamLazyLoading]);
 			}
 
 			// Set the output
@@ -716,7 +716,7 @@ namespace BrivaRix.Models
 			IUser user;
 			if (_context.ClientApplicationName.ToLowerInvariant() == "askiavista" && this._request.Contains(ParamConfirmSessionDisconnection))
 			{
-				confirmSessionDisconnection = this.JSONItemConvertToBool(this._request[ParamConfirmSessionDisconnection]);
+				confirmSessionDisconnection = JSONItemConvertToBool(this._request[ParamConfirmSessionDisconnection]);
 
 				if (!confirmSessionDisconnection)
 				{

@@ -97,7 +97,7 @@ namespace BrivaRix.Models
         #region WebService functions for xTab
         private bool ExecuteGetPages()
         {
-            IXTabResultPageCollection pageCollection = DoCrossTab(null);
+            IXTabResultPageCollection pageCollection = DoCrossTab((ExportSettings)null);
             if (pageCollection == null) { return false; }
             if (pageCollection.Count == 0)
             {

@@ -3,7 +3,7 @@ using System.Collections;
 using SyvonixVistaCmn.Activity;
 using SyvonixVistaCmn.Analysis.XTab;
 using SyvonixVistaCmn.Core;
-using SyvonixVistaCmn.DataAccessLayer.Schemas.Table;
+using static SyvonixVistaCmn.DataAccessLayer.Schemas.Table;
 using SyvonixVistaCmn.Exceptions;
 using SyvonixVistaCmn.Layout;
 using SyvonixVistaCmn.Survey;
@@ -903,7 +903,7 @@ namespace BrivaRix.Models
         {
             // A null result means the cross-tab could not be built. No exception is set at this
             // point, so the cross-tab call is expected to have reported its own error.
-            IXTabResultPageCollection collection = DoCrossTab(null);
+            IXTabResultPageCollection collection = DoCrossTab((ExportSettings)null);
             if (collection == null)
             {
                 return false;

@@ -1,0 +1,7 @@
+// Stand-in for the missing SyvonixVistaCmn library.
+namespace SyvonixVistaCmn.Core
+{
+    public static class MathUsefull
+    {
+    }
+}

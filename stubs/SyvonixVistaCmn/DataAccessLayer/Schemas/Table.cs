@@ -1,0 +1,10 @@
+// Stand-in for the missing SyvonixVistaCmn library.
+namespace SyvonixVistaCmn.DataAccessLayer.Schemas
+{
+    public class Table
+    {
+        public static class ReportActivity
+        {
+        }
+    }
+}

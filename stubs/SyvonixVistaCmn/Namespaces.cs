@@ -1,0 +1,19 @@
+// Stand-in for the missing SyvonixVistaCmn library: namespaces that the project imports but calls nothing from.
+namespace SyvonixVistaCmn { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Analysis { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Analysis.Kpi { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.DataAccessLayer.Clauses { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.DataAccessLayer.MySql { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Exchange { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Extensions { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Function { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Function.InitialTable { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Log { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Log.ActionLog { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Survey.Analysis { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Survey.Conditions { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Survey.Control { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Survey.UserData.Filter { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Tables { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Utility { internal static class NamespaceMarker { } }
+namespace SyvonixVistaCmn.Visualization { internal static class NamespaceMarker { } }

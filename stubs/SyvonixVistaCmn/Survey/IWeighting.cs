@@ -1,0 +1,7 @@
+// Stand-in for the missing SyvonixVistaCmn library.
+namespace SyvonixVistaCmn.Survey
+{
+    public interface IWeighting
+    {
+    }
+}

@@ -3,5 +3,10 @@ namespace SyvonixVistaCmn.Activity
 {
     public interface IActivityEvent
     {
+        bool IsClosed { get; }
+
+        void Close(int errorCode, string responseMeta);
+
+        void UpdateSurvey();
     }
 }

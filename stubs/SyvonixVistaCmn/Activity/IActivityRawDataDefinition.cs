@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.Activity
 {
     public interface IActivityRawDataDefinition
     {
+        void AddField(string field);
     }
 }

@@ -1,7 +1,12 @@
 // Stand-in for the missing SyvonixVistaCmn library.
+using SyvonixVistaCmn.Export;
+
 namespace SyvonixVistaCmn.Activity
 {
     public interface IActivityStatsResult
     {
+        string Title { get; }
+
+        IExportDataTable ResultToDataTable();
     }
 }

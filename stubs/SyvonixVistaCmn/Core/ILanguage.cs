@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.Core
 {
     public interface ILanguage
     {
+        int Id { get; }
     }
 }

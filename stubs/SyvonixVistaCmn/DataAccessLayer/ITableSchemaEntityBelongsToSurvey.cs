@@ -1,7 +1,8 @@
 // Stand-in for the missing SyvonixVistaCmn library.
 namespace SyvonixVistaCmn.DataAccessLayer
 {
-    public interface ITableSchemaEntityBelongsToSurvey
+    public interface ITableSchemaEntityBelongsToSurvey : ITableSchemaEntity
     {
+        string SurveyId { get; }
     }
 }

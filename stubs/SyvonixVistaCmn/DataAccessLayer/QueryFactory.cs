@@ -3,5 +3,9 @@ namespace SyvonixVistaCmn.DataAccessLayer
 {
     public static class QueryFactory
     {
+        public static Query GetQuery()
+        {
+            return new Query();
+        }
     }
 }

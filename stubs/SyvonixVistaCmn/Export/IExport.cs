@@ -3,5 +3,8 @@ namespace SyvonixVistaCmn.Export
 {
     public interface IExport
     {
+        void AddSheet(IExportDataTable dataTable);
+
+        void Close();
     }
 }

@@ -1,7 +1,10 @@
 // Stand-in for the missing SyvonixVistaCmn library.
+using SyvonixVistaCmn.Core;
+
 namespace SyvonixVistaCmn.Export
 {
-    public interface IExportDataTableCollection
+    public interface IExportDataTableCollection : IBasicList<IExportDataTable>
     {
+        void Add(IExportDataTable dataTable);
     }
 }

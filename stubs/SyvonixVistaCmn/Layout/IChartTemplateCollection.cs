@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.Layout
 {
     public interface IChartTemplateCollection
     {
+        string ToJSON(bool verbose);
     }
 }

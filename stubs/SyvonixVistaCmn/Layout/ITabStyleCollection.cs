@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.Layout
 {
     public interface ITabStyleCollection
     {
+        string ToJSON(bool verbose);
     }
 }

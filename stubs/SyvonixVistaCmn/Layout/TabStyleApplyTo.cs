@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.Layout
 {
     public enum TabStyleApplyTo
     {
+        TableThemeOrChart = 1
     }
 }

@@ -3,5 +3,7 @@ namespace SyvonixVistaCmn.Layout
 {
     public enum eTabStyleFormat
     {
+        Less,
+        Css
     }
 }

@@ -3,5 +3,13 @@ namespace SyvonixVistaCmn.User
 {
     public interface IUserContactCollection
     {
+        /// <summary>
+        /// Whether the user may share with anyone, not only with the listed contacts.
+        /// </summary>
+        bool SeeAll { get; }
+
+        IUserEntity GetContact(UserEntityType type, string guid, bool includeRemoved = false);
+
+        string ToJSON();
     }
 }

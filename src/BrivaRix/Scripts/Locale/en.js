@@ -1,0 +1,7 @@
+var locale = {
+  "ok": "OK",
+  "cancel": "Cancel",
+  "save": "Save",
+  "delete": "Delete",
+  "loading": "Loading..."
+};

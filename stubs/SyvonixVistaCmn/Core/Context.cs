@@ -1,0 +1,75 @@
+// Stand-in for the missing SyvonixVistaCmn library.
+using System;
+using SyvonixVistaCmn.Survey;
+using SyvonixVistaCmn.Survey.UserData;
+using SyvonixVistaCmn.User;
+
+namespace SyvonixVistaCmn.Core
+{
+    public class Context : IContext
+    {
+        private const string SurveysSubject = "Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels";
+
+        public Context(string clientApplicationName)
+        {
+            ClientApplicationName = clientApplicationName ?? string.Empty;
+            SessionId = string.Empty;
+        }
+
+        public AuthenticationType Authentication { get; set; }
+        public IAuthorization Authorization { get; private set; }
+        public IUser User { get; private set; }
+        public ISurvey Survey { get; private set; }
+        public ISurveySettings SurveySettings { get; private set; }
+        public IPortfolioLink PortfolioLink { get; private set; }
+        public ISyvonixVistaCtrl SyvonixVistaCtrl { get; private set; }
+        public string SessionId { get; set; }
+        public string ClientApplicationName { get; private set; }
+        public string ClientApplicationVersion { get; set; }
+        public string AjaxFrameworkVersion { get; set; }
+        public int ClientTimeOffset { get; set; }
+        public string IpAddress { get; set; }
+        public string UrlReferrer { get; set; }
+
+        public ISurveyPackage Package
+        {
+            get { throw new NotImplementedException(SurveysSubject); }
+        }
+
+        /// <summary>
+        /// Binds the signed-in user and its right. A user signed in with no other way set yet is a
+        /// viewer user (a full session).
+        /// </summary>
+        public void SetCurrentUser(IUser user)
+        {
+            User = user;
+            Authorization = user == null ? null : new Right(this, user.RightId);
+            if (user != null && Authentication == AuthenticationType.None)
+            {
+                Authentication = AuthenticationType.SyvonixVistaViewerUser;
+            }
+        }
+
+        public void SetCurrentSurvey(ISurvey survey)
+        {
+            Survey = survey;
+            SurveySettings = survey == null ? null : SurveySettingsFactory.GetSurveySettings(this, eSurveySettingsLoadMode.None);
+        }
+
+        public void SetPortfolioLink(IPortfolioLink link)
+        {
+            PortfolioLink = link;
+            Authentication = AuthenticationType.PortfolioLink;
+        }
+
+        public bool IsAllowedSurvey(int surveyId)
+        {
+            throw new NotImplementedException(SurveysSubject);
+        }
+
+        public void DestroySyvonixVistaCtrl()
+        {
+            SyvonixVistaCtrl = null;
+        }
+    }
+}

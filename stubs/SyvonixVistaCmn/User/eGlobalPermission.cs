@@ -1,7 +1,0 @@
-// Stand-in for the missing SyvonixVistaCmn library.
-namespace SyvonixVistaCmn.User
-{
-    public static class eGlobalPermission
-    {
-    }
-}

@@ -1,7 +1,15 @@
 // Stand-in for the missing SyvonixVistaCmn library.
+using System.IO;
+using SyvonixVistaCmn.Survey.UserData;
+
 namespace SyvonixVistaCmn.Assets
 {
-    public interface IResource
+    public interface IResource : IDbObjectSharing
     {
+        bool IsDeleted { get; }
+        eResourceType Type { get; }
+        string Content { get; }
+        Stream GetStream();
+        string GetMimeType();
     }
 }

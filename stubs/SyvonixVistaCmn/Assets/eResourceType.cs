@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.Assets
 {
     public enum eResourceType
     {
+        SilverlightXap
     }
 }

@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.Core
 {
     public interface IJSONTransformable
     {
+        string ToJSON();
     }
 }

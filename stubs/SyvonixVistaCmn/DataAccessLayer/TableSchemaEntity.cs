@@ -28,4 +28,13 @@ namespace SyvonixVistaCmn.DataAccessLayer
         public string Email { get { return "Email"; } }
         public string AuthenticityToken { get { return "AuthenticityToken"; } }
     }
+
+    public class PortfolioItemsTableSchema : TableSchemaEntity
+    {
+        public PortfolioItemsTableSchema() : base("PortfolioItems", "portfolioitem")
+        {
+        }
+
+        public string PortfolioId { get { return "PortfolioId"; } }
+    }
 }

@@ -3,5 +3,8 @@ namespace SyvonixVistaCmn.Exceptions
 {
     public interface ISyvonixScriptCompilerException
     {
+        string Message { get; }
+        int Start { get; }
+        int Length { get; }
     }
 }

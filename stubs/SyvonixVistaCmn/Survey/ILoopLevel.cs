@@ -3,5 +3,8 @@ namespace SyvonixVistaCmn.Survey
 {
     public interface ILoopLevel
     {
+        int Id { get; }
+
+        string Caption { get; }
     }
 }

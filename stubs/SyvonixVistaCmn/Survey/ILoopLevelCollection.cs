@@ -1,7 +1,10 @@
 // Stand-in for the missing SyvonixVistaCmn library.
+using System.Collections.Generic;
+
 namespace SyvonixVistaCmn.Survey
 {
-    public interface ILoopLevelCollection
+    public interface ILoopLevelCollection : IEnumerable<ILoopLevel>
     {
+        string ToJSON();
     }
 }

@@ -3,5 +3,12 @@ namespace SyvonixVistaCmn.Survey
 {
     public interface ISurvey
     {
+        int Id { get; }
+
+        string Name { get; }
+
+        bool IsDeleted { get; }
+
+        IDataSource DataSource { get; }
     }
 }

@@ -3,5 +3,8 @@ namespace SyvonixVistaCmn.Survey
 {
     public interface ISurveyLanguage
     {
+        int Id { get; }
+
+        bool Visible { get; }
     }
 }

@@ -3,5 +3,10 @@ namespace SyvonixVistaCmn.Survey
 {
     public interface ISurveyLanguageCollection
     {
+        ISurveyLanguage GetById(int id);
+
+        ISurveyLanguage GetByAbbreviation(string abbreviation);
+
+        string ToJSON();
     }
 }

@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.Survey
 {
     public interface ISurveyPackage
     {
+        bool IsQuestionHidden(string questionKey);
     }
 }

@@ -3,5 +3,8 @@ namespace SyvonixVistaCmn.Survey
 {
     public interface IUniverse
     {
+        int Id { get; }
+
+        string Name { get; }
     }
 }

@@ -3,5 +3,10 @@ namespace SyvonixVistaCmn.Survey
 {
     public interface IWave
     {
+        int Id { get; }
+
+        string Name { get; }
+
+        bool IsSelected { get; set; }
     }
 }

@@ -3,5 +3,10 @@ namespace SyvonixVistaCmn.Survey
 {
     public interface IWeighting
     {
+        int Id { get; }
+
+        int SurveyId { get; }
+
+        bool IsDeleted { get; }
     }
 }

@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.Survey
 {
     public interface IWeightingCollection
     {
+        string ToJSON();
     }
 }

@@ -1,7 +1,19 @@
 // Stand-in for the missing SyvonixVistaCmn library.
+using System;
+using SyvonixVistaCmn.Core;
+
 namespace SyvonixVistaCmn.Survey
 {
     public static class UniverseFactory
     {
+        public static IUniverse GetUniverse(IContext context, int id)
+        {
+            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+        }
+
+        public static IUniverseCollection GetCollection(IContext context)
+        {
+            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+        }
     }
 }

@@ -3,5 +3,7 @@ namespace SyvonixVistaCmn.User
 {
     public interface IUserEntity
     {
+        int Id { get; }
+        UserEntityType Type { get; }
     }
 }

@@ -3,5 +3,8 @@ namespace SyvonixVistaCmn.User
 {
     public interface IUserSharingBaseCollection
     {
+        int Count { get; }
+        void Add(IUserSharingBase sharing);
+        string ToJSON();
     }
 }

@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.User
 {
     public interface IUserSharingCollection
     {
+        IUserSharingBaseCollection ToCollectionBase();
     }
 }

@@ -3,5 +3,7 @@ namespace SyvonixVistaCmn.User
 {
     public enum UserSharingResharing
     {
+        None = 0,
+        EnableResharing = 1
     }
 }

@@ -3,5 +3,7 @@ namespace SyvonixVistaCmn.Analysis.RawData
 {
     public enum eInterviewsFormat
     {
+        Text,
+        Html
     }
 }

@@ -3,5 +3,12 @@ namespace SyvonixVistaCmn.Analysis.XTab
 {
     public interface IXTabResultPage
     {
+        string Title { get; }
+
+        eXTabResultType Type { get; }
+
+        string ResultToHTML();
+
+        string ResultToJSON();
     }
 }

@@ -3,5 +3,7 @@ namespace SyvonixVistaCmn.Analysis.XTab
 {
     public enum eXTabResultType
     {
+        Table,
+        Chart
     }
 }

@@ -3,5 +3,7 @@ namespace SyvonixVistaCmn.Survey.Scripting
 {
     public interface ISyvonixScriptAdapator
     {
+        string Uglify(string script);
+        string Beautify(string script);
     }
 }

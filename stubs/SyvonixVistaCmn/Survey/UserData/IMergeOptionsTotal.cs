@@ -3,5 +3,10 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public interface IMergeOptionsTotal
     {
+        string Caption { get; set; }
+
+        bool Visible { get; set; }
+
+        bool ShowAtBeginning { get; set; }
     }
 }

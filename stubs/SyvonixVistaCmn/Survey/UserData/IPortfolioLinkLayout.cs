@@ -3,5 +3,8 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public interface IPortfolioLinkLayout
     {
+        int Id { get; }
+        bool IsDeleted { get; }
+        string PagePath { get; }
     }
 }

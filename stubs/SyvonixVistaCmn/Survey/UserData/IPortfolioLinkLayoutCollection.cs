@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public interface IPortfolioLinkLayoutCollection
     {
+        string ToJSON();
     }
 }

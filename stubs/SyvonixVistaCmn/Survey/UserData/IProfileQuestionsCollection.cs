@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public interface IProfileQuestionsCollection
     {
+        string ToJSON(JSONQuestionSettings settings);
     }
 }

@@ -3,5 +3,7 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public interface IResponseOfCalculatedQuestion
     {
+        IResponse Response { get; }
+        string Script { get; }
     }
 }

@@ -1,7 +1,11 @@
 // Stand-in for the missing SyvonixVistaCmn library.
+using SyvonixVistaCmn.Core;
+
 namespace SyvonixVistaCmn.Survey.UserData
 {
-    public interface IResponseOfCalculatedQuestionCollection
+    public interface IResponseOfCalculatedQuestionCollection : IBasicList<IResponseOfCalculatedQuestion>
     {
+        void Add(IResponseOfCalculatedQuestion response);
+        void Clear();
     }
 }

@@ -3,5 +3,8 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public interface ISubCalculation
     {
+        int CalculationCode { get; set; }
+
+        IItemProperties Properties { get; }
     }
 }

@@ -3,5 +3,10 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public interface ITotalResponse
     {
+        bool Enable { get; set; }
+
+        int Position { get; set; }
+
+        IResponse Response { get; set; }
     }
 }

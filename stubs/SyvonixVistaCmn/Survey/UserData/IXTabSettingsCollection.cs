@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public interface IXTabSettingsCollection
     {
+        string ToJSON(JSONXTabSettings settings);
     }
 }

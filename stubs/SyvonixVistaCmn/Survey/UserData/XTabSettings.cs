@@ -1,7 +1,11 @@
 // Stand-in for the missing SyvonixVistaCmn library.
 namespace SyvonixVistaCmn.Survey.UserData
 {
-    public class XTabSettings
+    public static class XTabSettings
     {
+        public enum eApplyTo
+        {
+            Any
+        }
     }
 }

@@ -3,5 +3,7 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public enum eCalculatedQuestionType
     {
+        Single,
+        Multiple
     }
 }

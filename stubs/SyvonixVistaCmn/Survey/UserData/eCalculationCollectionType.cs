@@ -3,5 +3,8 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public enum eCalculationCollectionType
     {
+        Custom,
+        Total,
+        Sort
     }
 }

@@ -3,5 +3,9 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public enum eJSONCalculationDimension
     {
+        None,
+        Standard,
+        Flat,
+        Cross
     }
 }

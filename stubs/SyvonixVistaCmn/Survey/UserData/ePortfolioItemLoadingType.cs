@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public enum ePortfolioItemLoadingType
     {
+        Content
     }
 }

@@ -3,5 +3,7 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public enum eRankingOrientation
     {
+        Vertical = 0,
+        Horizontal = 1
     }
 }

@@ -3,5 +3,7 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public enum eRawDataDisplayValue
     {
+        Caption = 0,
+        Value = 1
     }
 }

@@ -3,5 +3,6 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public enum eSpecialSubPophId
     {
+        AllInterviews = -1
     }
 }

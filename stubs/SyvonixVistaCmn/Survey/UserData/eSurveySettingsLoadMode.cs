@@ -3,5 +3,7 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     public enum eSurveySettingsLoadMode
     {
+        None = 0,
+        Full = 1
     }
 }

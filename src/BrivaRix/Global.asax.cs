@@ -20,7 +20,7 @@ namespace BrivaRix
 
         protected void Application_Error( object sender, EventArgs e )
         {
-            Exception lastError = Server.GetLastError();
+            Exception lastError = Server.GetLastError().GetBaseException();
             // #6662 - Return a HTTP status code of 200 instead of the default 500 when request validation fails
             if (lastError is HttpRequestValidationException)
             {

@@ -43,6 +43,7 @@ namespace BrivaRix.Models
         private const string ParamEntity = "entity";
         private const string ParamExpireAt = "expireAt";
         private const string ParamExplicitAuthenticityToken = "explicitToken";
+        private const string ParamFields = "fields";
         private const string ParamFileFormat = "fileFormat";
         private const string ParamFileName = "fileName";
         private const string ParamFileNameFromTitle = "fileNameFromTitle";

@@ -793,5 +793,257 @@ namespace BrivaRix.Models
             SetSuccessOutput(portfolioItem.ToJSON(portfolioSettings), additionalParameters, false);
             return true;
         }
+
+        private bool ExecuteGetPortfolios()
+        {
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == 0)
+            {
+                SetException("error.unauthorizedQuery");
+                return false;
+            }
+            IPortfolioCollection portfolios = PortfolioFactory.GetPortfolioCollection(_context);
+            if (portfolios == null)
+            {
+                SetException("error.cannotFoundListOfPortfolios");
+                return false;
+            }
+            SetSuccessOutput(portfolios.ToJSON(), false);
+            return true;
+        }
+
+        private bool ExecuteGetPortfolio()
+        {
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == 0)
+            {
+                SetException("error.unauthorizedQuery");
+                return false;
+            }
+            // GetPortfolio sets its own error before returning null.
+            IPortfolio portfolio = GetPortfolio();
+            if (portfolio == null)
+            {
+                return false;
+            }
+            // As in ExecuteGetPortfolioItems, token sessions only see the items exposed through
+            // the token options.
+            if (_context.Authentication == AuthenticationType.Token || _context.Authentication == AuthenticationType.PortfolioItemToken)
+            {
+                JSONPortfolioSettings portfolioSettings = new JSONPortfolioSettings(false, false, null, null, null){OnlyWithToken = true, TokenOptions = _tokenOptions};
+                SetSuccessOutput(portfolio.ToJSON(portfolioSettings), false);
+                return true;
+            }
+            SetSuccessOutput(portfolio.ToJSON(), false);
+            return true;
+        }
+
+        /// <summary>
+        /// Resolves the portfolio a request targets. Returns null after SetException when it
+        /// cannot. Portfolio-link and portfolio-token sessions always get the portfolio bound at
+        /// sign-in, and portfolio-item-token sessions the portfolio of their item; no parameter is
+        /// read for them. Other callers need the "portfolios" permission and name a portfolio of
+        /// the current survey by id or name in the portfolio parameter, or else in the id parameter.
+        /// </summary>
+        private IPortfolio GetPortfolio()
+        {
+            if (_context.Authentication == AuthenticationType.PortfolioLink || _context.Authentication == AuthenticationType.Token)
+            {
+                if (_portfolio == null || _portfolio.Id == 0 || _portfolio.IsDeleted)
+                {
+                    SetException("error.cannotFoundPortfolio");
+                    return null;
+                }
+                return _portfolio;
+            }
+            if (_context.Authentication == AuthenticationType.PortfolioItemToken)
+            {
+                IPortfolio itemPortfolio = _portfolioItem == null ? null : PortfolioFactory.GetPortfolio(_context, _portfolioItem.PortfolioId);
+                if (itemPortfolio == null || itemPortfolio.Id == 0 || itemPortfolio.IsDeleted)
+                {
+                    SetException("error.cannotFoundPortfolio");
+                    return null;
+                }
+                return itemPortfolio;
+            }
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == 0)
+            {
+                SetException("error.unauthorizedQuery");
+                return null;
+            }
+            string idOrName = string.Empty;
+            if (_request.Contains(ParamPortfolio))
+            {
+                idOrName = _request[ParamPortfolio].ToString();
+            }
+            else if (_request.Contains(ParamId))
+            {
+                idOrName = _request[ParamId].ToString();
+            }
+            if (idOrName == string.Empty)
+            {
+                SetException("error.expectedPortfolioParam");
+                return null;
+            }
+            int portfolioId = GetId(Table.Portfolios, idOrName);
+            if (portfolioId <= 0)
+            {
+                SetException("error.cannotFoundPortfolio");
+                return null;
+            }
+            IPortfolio portfolio = PortfolioFactory.GetPortfolio(_context, portfolioId);
+            // A numeric id skips the survey filter of GetId, so a portfolio of another survey is
+            // reported as not found here.
+            if (portfolio == null || portfolio.Id == 0 || portfolio.SurveyId != _context.Survey.Id)
+            {
+                SetException("error.cannotFoundPortfolio");
+                return null;
+            }
+            if (portfolio.IsDeleted)
+            {
+                SetException("error.portfolioDeleted");
+                return null;
+            }
+            return portfolio;
+        }
+
+        /// <summary>
+        /// Answers a token that signs in to this portfolio alone (the portfolioToken parameter).
+        /// Its options hold the portfolio id under "portfolio", which InitWithPortfolioToken reads
+        /// back.
+        /// </summary>
+        private bool ExecuteGetPortfolioToken()
+        {
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == 0)
+            {
+                SetException("error.unauthorizedQuery");
+                return false;
+            }
+            IPortfolio portfolio = GetPortfolio();
+            if (portfolio == null)
+            {
+                return false;
+            }
+            Hashtable options = new Hashtable();
+            options[ParamPortfolio] = portfolio.Id;
+            string token = PortfolioFactory.GetToken(options);
+            if (string.IsNullOrEmpty(token))
+            {
+                SetException("error.unhandleError");
+                return false;
+            }
+            SetSuccessOutput(token, false);
+            return true;
+        }
+
+        /// <summary>
+        /// Creates a portfolio of the current survey when no id (or id 0) is given, otherwise
+        /// renames the given one. Returns the saved portfolio's JSON.
+        /// </summary>
+        private bool ExecuteSavePortfolio()
+        {
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == 0)
+            {
+                SetException("error.unauthorizedQuery");
+                return false;
+            }
+            int id = 0;
+            if (_request.Contains(ParamId))
+            {
+                string idParam = _request[ParamId].ToString();
+                if (MathUsefull.IsNumber(idParam))
+                {
+                    id = Converter.ToInt(idParam);
+                }
+                else
+                {
+                    SetException("error.invalidPortfolioId");
+                    return false;
+                }
+            }
+            // Id 0 gives a new, unsaved portfolio, as in GetPortfolioItem.
+            IPortfolio portfolio = PortfolioFactory.GetPortfolio(_context, id);
+            if (portfolio == null)
+            {
+                SetException("error.cannotFoundPortfolio");
+                return false;
+            }
+            if (id != 0)
+            {
+                if (portfolio.Id == 0 || portfolio.SurveyId != _context.Survey.Id)
+                {
+                    SetException("error.cannotFoundPortfolio");
+                    return false;
+                }
+                if (portfolio.IsDeleted)
+                {
+                    SetException("error.portfolioDeleted");
+                    return false;
+                }
+            }
+            else
+            {
+                portfolio.ApplyTo = 1;
+                portfolio.SurveyId = _context.Survey.Id;
+            }
+            if (_request.Contains(ParamName))
+            {
+                portfolio.Name = _request[ParamName].ToString();
+            }
+            if (portfolio.Save())
+            {
+                SetSuccessOutput(portfolio.ToJSON(), false);
+                return true;
+            }
+            SetException(portfolio.LastException.Message);
+            return false;
+        }
+
+        /// <summary>
+        /// Deletes the portfolio given by its numeric id and returns the deleted portfolio's JSON.
+        /// </summary>
+        private bool ExecuteDeletePortfolio()
+        {
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == 0)
+            {
+                SetException("error.unauthorizedQuery");
+                return false;
+            }
+            int id = 0;
+            if (_request.Contains(ParamId))
+            {
+                string idParam = _request[ParamId].ToString();
+                if (MathUsefull.IsNumber(idParam))
+                {
+                    id = Converter.ToInt(idParam);
+                }
+                else
+                {
+                    SetException("error.invalidPortfolioId");
+                    return false;
+                }
+            }
+            if (id == 0)
+            {
+                SetException("error.cannotFoundPortfolio");
+                return false;
+            }
+            IPortfolio portfolio = PortfolioFactory.GetPortfolio(_context, id);
+            if (portfolio == null || portfolio.Id == 0 || portfolio.SurveyId != _context.Survey.Id)
+            {
+                SetException("error.cannotFoundPortfolio");
+                return false;
+            }
+            if (portfolio.IsDeleted)
+            {
+                SetException("error.portfolioDeleted");
+                return false;
+            }
+            if (portfolio.Delete())
+            {
+                SetSuccessOutput(portfolio.ToJSON(), false);
+                return true;
+            }
+            SetException(portfolio.LastException.Message);
+            return false;
+        }
     }
 }

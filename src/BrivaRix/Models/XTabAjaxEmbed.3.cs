@@ -859,5 +859,216 @@ namespace BrivaRix.Models
             }
             return true;
         }
+
+        /// <summary>
+        /// Deletes the share link found by GetPortfolioLink. On success it returns the deleted
+        /// link's JSON.
+        /// </summary>
+        private bool ExecuteDeletePortfolioLink()
+        {
+            if (this._context.Authorization == null ||
+                this._context.Authorization.GetPermission("portfolioLinks") == 0 ||
+                this._context.Authorization.GetPermission("portfolios") == 0)
+            {
+                this.SetException("error.unauthorizedQuery");
+                return false;
+            }
+
+            IPortfolioLink portfolioLink = this.GetPortfolioLink();
+            if (portfolioLink == null)
+                return false;
+
+            if (portfolioLink.Id == 0 || portfolioLink.IsDeleted)
+            {
+                this.SetException("error.cannotFoundSpecifyPortfolioLink");
+                return false;
+            }
+
+            if (portfolioLink.Delete())
+            {
+                SetSuccessOutput(portfolioLink.ToJSON());
+                return true;
+            }
+
+            this.SetException(portfolioLink.LastException.Message);
+            return false;
+        }
+
+        /// <summary>
+        /// Sets which sub-populations a link visitor may pick (subPopulation parameter). Values are
+        /// ids or names of sub-populations of this survey; the first default is always applied.
+        /// </summary>
+        private bool SetPortfolioLinkSubPopulationEntity(IPortfolioLink portfolioLink)
+        {
+            return this.SetPortfolioLinkEntity(portfolioLink.SubPopulationEntity, ParamSubPopulation, "error.cannotFoundSpecifySubPopulation", value =>
+            {
+                ISubPopulation subPopulation = this.GetXTabSubPopulation(value);
+                return subPopulation == null ? (int?)null : subPopulation.Id;
+            });
+        }
+
+        /// <summary>
+        /// Sets which levels a link visitor may pick (level parameter). Values are level ids or
+        /// captions.
+        /// </summary>
+        private bool SetPortfolioLinkLevelEntity(IPortfolioLink portfolioLink)
+        {
+            return this.SetPortfolioLinkEntity(portfolioLink.LevelEntity, ParamLevel, "error.cannotFoundSpecifyLevel", value =>
+            {
+                ILoopLevel level = this.GetLevel(value);
+                return level == null ? (int?)null : level.Id;
+            });
+        }
+
+        /// <summary>
+        /// Sets the waves a link selects by default (waves parameter). Values are wave ids or names.
+        /// </summary>
+        private bool SetPortfolioLinkWavesEntity(IPortfolioLink portfolioLink)
+        {
+            if (!_request.Contains(ParamWaves))
+                return true;
+
+            IWaveCollection waves = WaveFactory.GetCollection(this._context);
+            if (waves == null)
+            {
+                this.SetException("error.cannotFoundListOfWaves");
+                return false;
+            }
+
+            return this.SetPortfolioLinkEntity(portfolioLink.WavesEntity, ParamWaves, "error.cannotFoundSpecifyWave", value =>
+            {
+                foreach (IWave wave in waves)
+                {
+                    if (wave.Id.ToString(System.Globalization.CultureInfo.InvariantCulture) == value || wave.Name == value)
+                        return wave.Id;
+                }
+                return null;
+            });
+        }
+
+        /// <summary>
+        /// Sets which question profiles a link visitor may use for rows, columns or edges
+        /// (profileRows, profileColumns or profileEdges parameter). Values are profile ids or names
+        /// of this survey. With "param" visibility the first allowed profile holds the questions
+        /// the visitor may pick from.
+        /// </summary>
+        private bool SetPortfolioLinkProfileEntity(IPortfolioLink portfolioLink, string profileParam)
+        {
+            IPortfolioLinkEntityBase entity;
+            switch (profileParam)
+            {
+                case ParamProfileRows: entity = portfolioLink.ProfileRowsEntity; break;
+                case ParamProfileColumns: entity = portfolioLink.ProfileColumnsEntity; break;
+                case ParamProfileEdges: entity = portfolioLink.ProfileEdgesEntity; break;
+                default:
+                    this.SetException("error.unhandleError");
+                    return false;
+            }
+
+            return this.SetPortfolioLinkEntity(entity, profileParam, "error.cannotFoundSpecifyProfile", value =>
+            {
+                int profileId = this.GetId(Table.ProfileQuestions, value);
+                if (profileId == 0)
+                    return null;
+
+                IProfileQuestions profile = ProfileQuestionsFactory.GetProfile(this._context, profileId);
+                if (profile == null || profile.Id == 0 || profile.IsDeleted || profile.SurveyId != this._context.Survey.Id)
+                    return null;
+
+                return profile.Id;
+            });
+        }
+
+        /// <summary>
+        /// Replaces one entity of a link when its parameter is sent, as a hash with the optional
+        /// keys "visibility" (0, 1 or "param", 2 or "paramProfile"), "selectionMode" (0, or 1 or
+        /// "single"), "default" (one value or an array) and "allowed" (an array). A missing key
+        /// resets its setting (visibility 0, mode 0, no default (-9999), nothing allowed). If the
+        /// parameter is missing the entity is kept. resolveId turns one value into an id, or null
+        /// when that value is unknown.
+        /// </summary>
+        private bool SetPortfolioLinkEntity(IPortfolioLinkEntityBase entity, string param, string notFoundError, Func<string, int?> resolveId)
+        {
+            if (!_request.Contains(param))
+                return true;
+
+            if (!_request.IsHash(param))
+            {
+                this.SetException("error.invalidPortfolioLinkEntityFormat");
+                return false;
+            }
+
+            Hashtable settings = (Hashtable)_request[param];
+
+            ePortfolioLinkEntityVisibility visibility = 0;
+            if (settings.ContainsKey("visibility") && !TryParsePortfolioLinkEntityEnum(settings["visibility"], out visibility))
+            {
+                this.SetException("error.invalidPortfolioLinkEntityVisibility");
+                return false;
+            }
+
+            ePortfolioLinkEntitySelectionMode selectionMode = 0;
+            if (settings.ContainsKey("selectionMode") && !TryParsePortfolioLinkEntityEnum(settings["selectionMode"], out selectionMode))
+            {
+                this.SetException("error.invalidPortfolioLinkEntitySelectionMode");
+                return false;
+            }
+
+            // Both lists are resolved before the entity is touched, so an unknown value leaves it
+            // as it was.
+            List<int> defaultIds = new List<int>();
+            List<int> allowedIds = new List<int>();
+            string[] keys = { "default", "allowed" };
+            foreach (string key in keys)
+            {
+                if (!settings.ContainsKey(key) || settings[key] == null)
+                    continue;
+
+                ArrayList values = new ArrayList();
+                if (IsArray(settings[key]))
+                    values = (ArrayList)settings[key];
+                else
+                    values.Add(settings[key]);
+
+                List<int> ids = key == "default" ? defaultIds : allowedIds;
+                foreach (object value in values)
+                {
+                    // Hashes and arrays are not ids or names.
+                    int? id = (IsString(value) || IsNumber(value)) ? resolveId(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)) : null;
+                    if (id == null)
+                    {
+                        this.SetException(notFoundError);
+                        return false;
+                    }
+                    if (!ids.Contains(id.Value))
+                        ids.Add(id.Value);
+                }
+            }
+
+            entity.Visibility = visibility;
+            entity.SelectionMode = selectionMode;
+            entity.DefaultId = defaultIds.Count > 0 ? defaultIds[0] : -9999;
+            entity.DefaultIds.Clear();
+            entity.DefaultIds.AddRange(defaultIds);
+            entity.AllowedIds.Clear();
+            entity.AllowedIds.AddRange(allowedIds);
+            return true;
+        }
+
+        /// <summary>
+        /// Reads an entity enum from its number or its name (case-insensitive). 0 (unset) and the
+        /// named values are accepted, anything else is not.
+        /// </summary>
+        private static bool TryParsePortfolioLinkEntityEnum<T>(object value, out T result) where T : struct
+        {
+            result = default(T);
+            if (!IsString(value) && !IsNumber(value))
+                return false;
+
+            if (!Enum.TryParse(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture), true, out result))
+                return false;
+
+            return Convert.ToInt32(result) == 0 || Enum.IsDefined(typeof(T), result);
+        }
     }
 }

@@ -103,6 +103,36 @@ namespace BrivaRix.Models
 			return true;
 		}
 
+		private ISubPopulation GetSubPopulationForSharing()
+		{
+			if (!_request.Contains(ParamSubPopulation))
+			{
+				SetException("error.incompleteQuery");
+				return null;
+			}
+			int subPopulationId = GetId(Table.SubPopulations, _request[ParamSubPopulation].ToString());
+			if (subPopulationId <= 0)
+			{
+				SetException("error.cannotFoundSpecifySubPopulation");
+				return null;
+			}
+
+			ISubPopulation subPopulation = SubPopulationFactory.GetSubPopulation(_context, subPopulationId);
+			if (subPopulation == null)
+			{
+				SetException("error.cannotFoundSpecifySubPopulation");
+				return null;
+			}
+
+			if (subPopulation.IsDeleted || subPopulation.SurveyId != _context.Survey.Id)
+			{
+				SetException("error.cannotFoundSpecifySubPopulation");
+				return null;
+			}
+
+			return subPopulation;
+		}
+
 		private IProfileQuestions GetProfileQuestionsForSharing()
 		{
 			if (!_request.Contains(ParamProfile))
@@ -766,6 +796,144 @@ namespace BrivaRix.Models
 				return false;
 			}
 		}
+
+		private bool ExecuteGetResources()
+		{
+			if (_context.Authorization == null
+				|| !_context.Authorization.IsAccessible("properties", "resources"))
+			{
+				SetException("error.unauthorizedQuery");
+				return false;
+			}
+			IResourceCollection resourceCollection = ResourceFactory.GetCollection(this._context);
+
+			if (resourceCollection == null)
+			{
+				SetException("error.cannotFoundListOfResources");
+				return false;
+			}
+			SetSuccessOutput(resourceCollection.ToJSON(this.IsVerbose()));
+			return true;
+		}
+
+		private bool ExecuteSaveResource()
+		{
+			if (_context.Authorization == null
+				|| !_context.Authorization.IsAccessible("properties", "resources"))
+			{
+				SetException("error.unauthorizedQuery");
+				return false;
+			}
+
+			int resourceId = 0;
+			IResource resource;
+
+			if (this._request.Contains(ParamId))
+			{
+				String strResourceId = this._request[ParamId].ToString();
+				if (MathUsefull.IsNumber(strResourceId))
+				{
+					resourceId = Converter.ToInt(strResourceId);
+				}
+				else
+				{
+					SetException("error.invalidResourceId");
+					return false;
+				}
+			}
+
+			// An Id of 0 or no Id creates a new resource; a nonzero Id must resolve to an existing
+			// resource that is not deleted.
+			if (resourceId != 0)
+			{
+				resource = ResourceFactory.GetResource(this._context, resourceId);
+				if (resource == null || resource.Id == 0 || resource.IsDeleted)
+				{
+					SetException("error.cannotFoundResource");
+					return false;
+				}
+			}
+			else
+			{
+				resource = ResourceFactory.GetResource(this._context);
+			}
+			if (this._request.Contains(ParamName))
+			{
+				resource.Name = this._request[ParamName].ToString();
+			}
+			// The uploaded file is the resource itself, binary or not, so its stream is handed over
+			// as is rather than read as text; its name tells the library the type of the resource.
+			// An empty file name leaves the existing content untouched.
+			if (this._request.Files != null && this._request.Files.Count > 0 && this._request.Files[ParamDefinition] != null)
+			{
+				HttpPostedFile f = this._request.Files[ParamDefinition];
+				if (f.FileName != "")
+				{
+					resource.SetFile(f.FileName, f.InputStream);
+				}
+			}
+			if (resource.Save())
+			{
+				SetSuccessOutput(resource.ToJSON(true));
+				return true;
+			}
+			else
+			{
+				SetException(resource.LastException.Message);
+				return false;
+			}
+		}
+
+		private bool ExecuteDeleteResource()
+		{
+			if (_context.Authorization == null
+				|| !_context.Authorization.IsAccessible("properties", "resources"))
+			{
+				SetException("error.unauthorizedQuery");
+				return false;
+			}
+
+			int resourceId = 0;
+			if (this._request.Contains(ParamId))
+			{
+				String strResourceId = this._request[ParamId].ToString();
+				if (MathUsefull.IsNumber(strResourceId))
+				{
+					resourceId = Converter.ToInt(strResourceId);
+				}
+				else
+				{
+					SetException("error.invalidResourceId");
+					return false;
+				}
+			}
+			// Delete requires a nonzero Id, so a missing Id fails here.
+			if (resourceId == 0)
+			{
+				SetException("error.cannotFoundResource");
+				return false;
+			}
+			IResource resource = ResourceFactory.GetResource(this._context, resourceId);
+
+			// An already deleted resource is reported as not found instead of being deleted again.
+			if (resource == null || resource.Id == 0 || resource.IsDeleted)
+			{
+				SetException("error.cannotFoundResource");
+				return false;
+			}
+			bool result = resource.Delete();
+			if (result)
+			{
+				SetSuccessOutput(resource.ToJSON(true));
+				return true;
+			}
+			else
+			{
+				SetException(resource.LastException.Message);
+				return false;
+			}
+		}
+
 		private bool ExecuteGetUserInfo()
 		{
 			if (this._context.User == null)

@@ -323,6 +323,25 @@ namespace BrivaRix.Models
             SetSuccessOutput(output, false);
             return true;
         }
+
+        private bool ExecuteSearch()
+        {
+            if (!_request.Contains(ParamQuestion))
+            {
+                SetException("error.expectedQuestionParam");
+                return false;
+            }
+            IQuestionCollection questions = QuestionFactory.Search(_context, _request[ParamQuestion].ToString());
+            if (questions == null)
+            {
+                SetException("error.cannotFoundQuestion");
+                return false;
+            }
+
+            JSONQuestionSettings settings = new JSONQuestionSettings(_syvonixScriptAdaptor, IsVerbose(), true, false);
+            SetSuccessOutput(questions.ToJSON(settings), false);
+            return true;
+        }
         #endregion
         #region Private Members
         private string _queryType = "display";

@@ -143,6 +143,117 @@ namespace BrivaRix.Models
             }
         }
 
+        /// <summary>
+        /// Builds the activity-log definition shared by getActivity and the activity export. The
+        /// fields parameter, when present, must be a list of field names; without it the
+        /// definition keeps the fields the library gives by default.
+        /// </summary>
+        private IActivityRawDataDefinition GetActiviyDefinition()
+        {
+            if (_request.Contains(ParamFields) && !_request.IsArray(ParamFields))
+            {
+                SetException("error.invalidFieldsParam");
+                return null;
+            }
+            IActivityRawDataDefinition definition = ActivityFactory.GetRawDataDefinition(_context);
+            if (definition == null)
+            {
+                SetException("error.unhandleError");
+                return null;
+            }
+            if (_request.Contains(ParamFields))
+            {
+                AddActivityFields(definition, (ArrayList)_request[ParamFields]);
+            }
+            return definition;
+        }
+
+        private IActivityStatsDefinition GetActiviyStatsDefinition()
+        {
+            IActivityStatsDefinition definition = ActivityFactory.GetStatsDefinition(_context);
+            if (definition == null)
+            {
+                SetException("error.unhandleError");
+                return null;
+            }
+            return definition;
+        }
+
+        /// <summary>
+        /// Runs the activity-log query the activity export runs and answers its result as JSON.
+        /// </summary>
+        private bool ExecuteGetActivity()
+        {
+            IActivityRawDataDefinition definition = GetActiviyDefinition();
+            if (definition == null)
+            {
+                return false;
+            }
+            IActivityRawData activityRawData = ActivityFactory.GetRawData(_context, definition);
+            if (!activityRawData.Execute())
+            {
+                string msgError = "error.unhandleError";
+                if (activityRawData.LastException != null)
+                {
+                    msgError = activityRawData.LastException.Message;
+                }
+                SetException(msgError);
+                return false;
+            }
+            if (activityRawData.Result == null)
+            {
+                SetException("error.unhandleError");
+                return false;
+            }
+            SetSuccessOutput(activityRawData.Result.ToJSON());
+            return true;
+        }
+
+        /// <summary>
+        /// Runs the activity statistics the activitystats export runs and answers them as JSON.
+        /// </summary>
+        private bool ExecuteGetActivityStats()
+        {
+            IActivityStatsDefinition definition = GetActiviyStatsDefinition();
+            if (definition == null)
+            {
+                return false;
+            }
+            IActivityStats activityStats = ActivityFactory.GetStats(_context, definition);
+            if (!activityStats.Execute())
+            {
+                string msgError = "error.unhandleError";
+                if (activityStats.LastException != null)
+                {
+                    msgError = activityStats.LastException.Message;
+                }
+                SetException(msgError);
+                return false;
+            }
+            if (activityStats.Result == null)
+            {
+                SetException("error.unhandleError");
+                return false;
+            }
+            SetSuccessOutput(activityStats.Result.ToJSON());
+            return true;
+        }
+
+        /// <summary>
+        /// Answers the values the activity log can be filtered on, as the library lists them.
+        /// </summary>
+        private bool ExecuteGetActivityFilters()
+        {
+            IActivityFilters filters = ActivityFactory.GetFilters(_context);
+            if (filters == null)
+            {
+                SetException("error.unhandleError");
+                return false;
+            }
+            SetSuccessOutput(filters.ToJSON());
+            return true;
+        }
+
         private bool ExecuteGetPortfolioLinkThemes()
         {
             // Both portfolio link and portfolio permissions must be non-zero; a missing

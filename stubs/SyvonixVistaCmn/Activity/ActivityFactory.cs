@@ -16,6 +16,21 @@ namespace SyvonixVistaCmn.Activity
             return new ActivityEvent(context, parent, source, action, request);
         }
 
+        public static IActivityRawDataDefinition GetRawDataDefinition(IContext context)
+        {
+            throw new NotImplementedException("Activity log, exports, transactions and the request cache");
+        }
+
+        public static IActivityStatsDefinition GetStatsDefinition(IContext context)
+        {
+            throw new NotImplementedException("Activity log, exports, transactions and the request cache");
+        }
+
+        public static IActivityFilters GetFilters(IContext context)
+        {
+            throw new NotImplementedException("Activity log, exports, transactions and the request cache");
+        }
+
         public static IActivityRawData GetRawData(IContext context, IActivityRawDataDefinition definition)
         {
             throw new NotImplementedException("Activity log, exports, transactions and the request cache");

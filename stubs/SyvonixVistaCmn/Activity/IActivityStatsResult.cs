@@ -8,5 +8,7 @@ namespace SyvonixVistaCmn.Activity
         string Title { get; }
 
         IExportDataTable ResultToDataTable();
+
+        string ToJSON();
     }
 }

@@ -11,5 +11,10 @@ namespace SyvonixVistaCmn.Assets
         string Content { get; }
         Stream GetStream();
         string GetMimeType();
+        string Name { get; set; }
+        void SetFile(string fileName, Stream content);
+        bool Save();
+        bool Delete();
+        string ToJSON(bool verbose);
     }
 }

@@ -62,9 +62,13 @@ namespace SyvonixVistaCmn.Core
             Authentication = AuthenticationType.PortfolioLink;
         }
 
+        /// <summary>
+        /// A user may open the surveys of its group.
+        /// </summary>
         public bool IsAllowedSurvey(int surveyId)
         {
-            throw new NotImplementedException(SurveysSubject);
+            SurveyData survey = SurveyFactory.GetSurvey(this, surveyId) as SurveyData;
+            return User != null && survey != null && survey.GroupId == User.GroupId;
         }
 
         public void DestroySyvonixVistaCtrl()

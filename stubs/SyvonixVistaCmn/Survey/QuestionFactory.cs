@@ -21,6 +21,11 @@ namespace SyvonixVistaCmn.Survey
             throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
         }
 
+        public static IQuestionCollection Search(IContext context, string text)
+        {
+            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+        }
+
         public static IResponse GetResponse(IContext context)
         {
             throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");

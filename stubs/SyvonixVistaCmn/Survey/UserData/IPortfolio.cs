@@ -12,6 +12,8 @@ namespace SyvonixVistaCmn.Survey.UserData
         bool IsDeleted { get; }
         IPortfolioItemCollection Items { get; }
         bool Save();
+        bool Delete();
+        string ToJSON(JSONPortfolioSettings settings = null);
         bool MovePortfolioItems(List<int> portfolioItemIds, MoveDirection direction, IPortfolioItem reference);
         IExportDataTableCollection ToDataTableCollection(IPortfolioExportOptions options);
     }

@@ -29,6 +29,7 @@ namespace SyvonixVistaCmn.Survey.UserData
         IPortfolioLinkEntityBase ProfileEdgesEntity { get; }
         Exception LastException { get; }
         bool Save();
+        bool Delete();
         string ToJSON();
     }
 }

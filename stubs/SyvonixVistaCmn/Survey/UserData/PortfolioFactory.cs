@@ -13,6 +13,11 @@ namespace SyvonixVistaCmn.Survey.UserData
             throw new NotImplementedException("Portfolios, items, links, layouts and themes; portfolio sign-ins; the portfolio link page");
         }
 
+        public static IPortfolioCollection GetPortfolioCollection(IContext context)
+        {
+            throw new NotImplementedException("Portfolios, items, links, layouts and themes; portfolio sign-ins; the portfolio link page");
+        }
+
         public static IPortfolioItem GetPortfolioItem(IContext context, int id)
         {
             throw new NotImplementedException("Portfolios, items, links, layouts and themes; portfolio sign-ins; the portfolio link page");
@@ -22,6 +27,15 @@ namespace SyvonixVistaCmn.Survey.UserData
         /// Reads the options carried by a portfolio or portfolio item token; null when the token is invalid.
         /// </summary>
         public static Hashtable GetOptionsFromToken(string token)
+        {
+            throw new NotImplementedException("Portfolios, items, links, layouts and themes; portfolio sign-ins; the portfolio link page");
+        }
+
+        /// <summary>
+        /// Makes a portfolio or portfolio item token carrying these options, the reverse of
+        /// GetOptionsFromToken.
+        /// </summary>
+        public static string GetToken(Hashtable options)
         {
             throw new NotImplementedException("Portfolios, items, links, layouts and themes; portfolio sign-ins; the portfolio link page");
         }

@@ -1,0 +1,76 @@
+// Stand-in for the missing SyvonixVistaCmn library.
+using System;
+using System.Collections;
+using SyvonixVistaCmn.DataAccessLayer;
+using SyvonixVistaCmn.Survey.UserData;
+
+namespace SyvonixVistaCmn.Survey
+{
+    /// <summary>
+    /// A user's settings for a survey, over its row of the SurveySettings table.
+    /// </summary>
+    public class SurveySettings : ISurveySettings
+    {
+        public static readonly ITableSchemaEntity Table = new TableSchemaEntity("SurveySettings", "surveysettings");
+
+        private readonly DbObjectComposite _row;
+
+        public SurveySettings(DbObjectComposite row)
+        {
+            _row = row;
+        }
+
+        public ISurveySettings UserSettings { get { return this; } }
+        public int SettingsId { get { return _row.GetInt("SettingsId"); } set { _row["SettingsId"] = value; } }
+        public int LanguageId { get { return _row.GetInt("LanguageId"); } set { _row["LanguageId"] = value; } }
+        public int SubPopulationId { get { return _row.GetInt("SubPopulationId"); } set { _row["SubPopulationId"] = value; } }
+        public int UniverseId { get { return _row.GetInt("UniverseId"); } set { _row["UniverseId"] = value; } }
+        public int WeightingId { get { return _row.GetInt("WeightingId"); } set { _row["WeightingId"] = value; } }
+        public int LevelId { get { return _row.GetInt("LevelId"); } set { _row["LevelId"] = value; } }
+        public int TabStyleId { get { return _row.GetInt("TabStyleId"); } set { _row["TabStyleId"] = value; } }
+        public int ChartTemplateId { get { return _row.GetInt("ChartTemplateId"); } set { _row["ChartTemplateId"] = value; } }
+        public int CaptionInTree { get { return _row.GetInt("CaptionInTree"); } set { _row["CaptionInTree"] = value; } }
+        public int CaptionInProfile { get { return _row.GetInt("CaptionInProfile"); } set { _row["CaptionInProfile"] = value; } }
+        public string WaveIds { get { return _row.GetString("WaveIds"); } }
+        public Exception LastException { get; private set; }
+
+        public ISurveySettingsTotalResponses TotalResponses
+        {
+            get { throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels"); }
+        }
+
+        public bool Save()
+        {
+            if (_row.Save())
+            {
+                return true;
+            }
+            LastException = _row.LastException;
+            return false;
+        }
+
+        public string ToJSON()
+        {
+            Hashtable settings = new Hashtable
+            {
+                { "settings", SettingsId },
+                { "language", LanguageId },
+                { "subPopulation", SubPopulationId },
+                { "universe", UniverseId },
+                { "weighting", WeightingId },
+                { "level", LevelId },
+                { "tabStyle", TabStyleId },
+                { "chartTemplate", ChartTemplateId },
+                { "captionInTree", CaptionInTree },
+                { "captionInProfile", CaptionInProfile },
+                { "waves", WaveIds }
+            };
+            return JSON.JsonEncode(settings);
+        }
+
+        public string GetCacheHash()
+        {
+            throw new NotImplementedException("Activity log, exports, transactions and the request cache");
+        }
+    }
+}

@@ -13,3 +13,20 @@ INSERT INTO Users (Id, GUID, Login, Password, Name, Email, AuthenticityToken, Gr
    'OwTXYyH7MJn8ZWHyvZOuymTJF/NNOODQi+btU63fDzc=', 'f3b1c9e2a4d84e6b9c0a7d5e3f2b1a90', 1, 1, 46000, 1);
 
 INSERT INTO Surveys (Id, Name, GroupId, DataSourceType) VALUES (1, 'Customer satisfaction', 1, 0);
+
+-- Sign-in, licence and password rules, user account: users of their own for the tests (password
+-- Member#2026 for all); a group whose licence date is past, a right that grades passwords (level
+-- Two: good quality) and one whose passwords expire after 30 days.
+INSERT INTO Rights (Id, Name, PasswordExpiration, PasswordQuality, Permissions) VALUES
+  (31, 'Good passwords', 0, 3, '{}'), (32, 'Expiring passwords', 30, 0, '{}');
+
+INSERT INTO Groups (Id, Name, LicenceExpiration) VALUES (31, 'Expired licence', 45000);
+
+INSERT INTO Users (Id, GUID, Login, Password, AuthenticityToken, GroupId, RightId, IsDisabled, IsDeleted, ConcurrentSessionsDisabled, DateOfPasswordChange) VALUES
+  (31, '4774b6fd-9e4b-40e0-b922-b93483415aae', 'member', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', '5df33e9a5b1a43e288bda39c42f7862d', 1, 31, 0, 0, 0, 46000),
+  (32, '20e29bb2-79e4-4f40-ad48-e9e825e46958', 'analyst', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', 'cb8d54da77ab40b2bd3e52ea93198090', 1, 31, 0, 0, 0, 46000),
+  (33, 'de3031c0-bdfa-4c2a-bc8c-e31fa390e6bf', 'disabled', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', 'db0ce4fb80144d62a6e4f623a92ebab4', 1, 1, 1, 0, 0, 46000),
+  (34, 'd129fbb0-63b0-4530-8b15-ea1b886e70f8', 'deleted', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', '30e911aaaf0343c3a9151c9f3316f9db', 1, 1, 0, 1, 0, 46000),
+  (35, 'da76e404-4a2c-43af-a391-41493653a425', 'expired', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', 'e118f8a95d1741c08c99a9a4509143b5', 31, 1, 0, 0, 0, 46000),
+  (36, '34841ed3-5f6a-45ac-a65d-6bb70727e2c7', 'oldpass', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', '1cc4ce3976f74aab89dbf95b41ce16da', 1, 32, 0, 0, 0, 45000),
+  (37, '8e76358f-0caf-45c3-a247-d37ce0db362b', 'solo', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', '09c613553ce24aa2bdd1e62cd9dfc250', 1, 1, 0, 0, 1, 46000);

@@ -150,7 +150,7 @@ namespace ElvoZa.Security
         public string Decrypt<T>( string value, string password ) where T : SymmetricAlgorithm, new()
         {
             byte[] saltBytes = Encoding.ASCII.GetBytes(Salt);
-            byte[] encryptedBytes = Convert.FromBase64String(value);
+            byte[] encryptedBytes;
             byte[] dencryptedBytes;
             int decryptedCount;
             // Now use the hashed password, to generate the key used to encrypt
@@ -166,6 +166,7 @@ namespace ElvoZa.Security
 
                 try
                 {
+                    encryptedBytes = Convert.FromBase64String(value);
                     using (ICryptoTransform decryptor = aes.CreateDecryptor(key, iv))
                     {
                         using (var ms = new MemoryStream(encryptedBytes))

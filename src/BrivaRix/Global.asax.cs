@@ -38,6 +38,15 @@ namespace BrivaRix
                 Response.Write(server.Output);
                 Response.End();
             }
+            // Mono answers 500 for an HttpException a page throws (Resources.aspx's 400, 404, 410):
+            // answer the exception's own code.
+            else if (lastError is HttpException && ((HttpException)lastError).GetHttpCode() < 500)
+            {
+                Server.ClearError();
+                Response.Clear();
+                Response.StatusCode = ((HttpException)lastError).GetHttpCode();
+                Response.Write(HttpUtility.HtmlEncode(lastError.Message));
+            }
 
         }
     }

@@ -69,3 +69,48 @@ CREATE TABLE SurveySettings (
   CaptionInProfile INT NOT NULL DEFAULT 0,
   WaveIds VARCHAR(1024) NOT NULL DEFAULT ''
 );
+
+-- Resources and sharing: uploaded files, the sharings of every stored item (EntityType is the
+-- table's InternalEntityName, ContactType a UserEntityType), users' default sharings per survey,
+-- the company (the one organization) and the groups' GUIDs (contacts are sent by GUID).
+CREATE TABLE Resources (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  GUID VARCHAR(36) NOT NULL,
+  Name VARCHAR(255) NOT NULL DEFAULT '',
+  FileName VARCHAR(255) NOT NULL DEFAULT '',
+  Type INT NOT NULL DEFAULT 0,
+  Content LONGBLOB,
+  CreatedBy INT NOT NULL DEFAULT 0,
+  IsDeleted TINYINT NOT NULL DEFAULT 0,
+  UNIQUE KEY (GUID)
+);
+
+CREATE TABLE Sharings (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  EntityType VARCHAR(64) NOT NULL,
+  EntityId INT NOT NULL,
+  ContactType INT NOT NULL,
+  ContactId INT NOT NULL,
+  Permission INT NOT NULL DEFAULT 0,
+  Resharing INT NOT NULL DEFAULT 0,
+  UNIQUE KEY (EntityType, EntityId, ContactType, ContactId)
+);
+
+CREATE TABLE DefaultSharings (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  UserId INT NOT NULL,
+  SurveyId INT NOT NULL,
+  ContactType INT NOT NULL,
+  ContactId INT NOT NULL,
+  Permission INT NOT NULL DEFAULT 0,
+  Resharing INT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Companies (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  GUID VARCHAR(36) NOT NULL,
+  Name VARCHAR(255) NOT NULL,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
+);
+
+ALTER TABLE Groups ADD GUID VARCHAR(36) NOT NULL DEFAULT '';

@@ -13,3 +13,15 @@ INSERT INTO Users (Id, GUID, Login, Password, Name, Email, AuthenticityToken, Gr
    'OwTXYyH7MJn8ZWHyvZOuymTJF/NNOODQi+btU63fDzc=', 'f3b1c9e2a4d84e6b9c0a7d5e3f2b1a90', 1, 1, 46000, 1);
 
 INSERT INTO Surveys (Id, Name, GroupId, DataSourceType) VALUES (1, 'Customer satisfaction', 1, 0);
+
+-- Resources and sharing: the administrator's right sees all contacts; a second user (analyst /
+-- Analyst#2026, a right without it) in the administrator's group; a second group; the company.
+UPDATE Rights SET Permissions = JSON_INSERT(Permissions, '$.seeAllContacts', 1) WHERE Id = 1;
+INSERT INTO Rights (Id, Name, PasswordExpiration, PasswordQuality, Permissions) VALUES
+  (2, 'Analyst', 0, 0, '{"properties":{"resources":true}}');
+UPDATE Groups SET GUID = '5f1e2d3c-4b5a-4969-8877-665544332211' WHERE Id = 1;
+INSERT INTO Groups (Id, Name, GUID) VALUES (2, 'Analysts', '6a2b3c4d-5e6f-4a1b-9c2d-3e4f5a6b7c8d');
+INSERT INTO Users (Id, GUID, Login, Password, Name, Email, AuthenticityToken, GroupId, RightId, DateOfPasswordChange, LanguageId) VALUES
+  (2, '2b7e9f10-3c4d-4e5f-8a9b-0c1d2e3f4a5b', 'analyst', 'wEdo/Du+ojolo0uDks8png==', 'Analyst',
+   'EXV4HZ3xPkoOeIKcKeT+JzrmxZ4IbA2mU6ou7fBUCdM=', '0a1b2c3d4e5f40718293a4b5c6d7e8f9', 1, 2, 46000, 1);
+INSERT INTO Companies (Id, GUID, Name) VALUES (1, '9c8b7a69-5847-4362-9150-a1b2c3d4e5f6', 'BrivaRix');

@@ -125,8 +125,16 @@ namespace SyvonixVistaCmn.DataAccessLayer
         /// </summary>
         public static List<DbObjectComposite> LoadWhere(IContext context, ITableSchemaEntity schema, string where, IDictionary<string, object> parameters)
         {
+            return Select(context, schema, "SELECT * FROM [" + schema.TableName + "] WHERE " + where, parameters);
+        }
+
+        /// <summary>
+        /// Reads the rows a query gives (empty on failure).
+        /// </summary>
+        public static List<DbObjectComposite> Select(IContext context, ITableSchemaEntity schema, string sql, IDictionary<string, object> parameters)
+        {
             List<DbObjectComposite> rows = new List<DbObjectComposite>();
-            IDataReader reader = QueryFactory.GetQuery().GetReader("SELECT * FROM [" + schema.TableName + "] WHERE " + where, parameters);
+            IDataReader reader = QueryFactory.GetQuery().GetReader(sql, parameters);
             if (reader == null)
             {
                 return rows;

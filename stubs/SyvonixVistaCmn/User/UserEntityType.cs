@@ -1,13 +1,18 @@
 // Stand-in for the missing SyvonixVistaCmn library.
 namespace SyvonixVistaCmn.User
 {
+    /// <summary>
+    /// Kinds of contact an item is shared with: a user, a group's users, the company's users
+    /// (the one organization), or everyone. Everyone goes by three names in the callers ("all"
+    /// is All, Organization with contact id 0, and GuestSyvonixCustomerServicesReader): one value.
+    /// </summary>
     public enum UserEntityType
     {
         User = 1,
         GroupUsers = 2,
         CustomerUsers = 3,
-        Organization = 4,
-        All = 5,
-        GuestSyvonixCustomerServicesReader = 6
+        All = 4,
+        Organization = All,
+        GuestSyvonixCustomerServicesReader = All
     }
 }

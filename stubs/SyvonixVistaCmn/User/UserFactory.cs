@@ -46,7 +46,7 @@ namespace SyvonixVistaCmn.User
 
         public static IUserContactCollection GetUserContactCollection(IContext context)
         {
-            throw new NotImplementedException("Sign-in variants, licence and password rules, user account, contacts, languages; the ElvoZa library");
+            return new UserContactCollection(context);
         }
 
         private static IUser Find(IContext context, string column, string value)

@@ -29,3 +29,15 @@ INSERT INTO Users (Id, GUID, Login, Password, AuthenticityToken, GroupId, RightI
   (34, 'd129fbb0-63b0-4530-8b15-ea1b886e70f8', 'deleted', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', '30e911aaaf0343c3a9151c9f3316f9db', 1, 1, 0, 1, 0, 46000),
   (35, 'da76e404-4a2c-43af-a391-41493653a425', 'expired', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', 'e118f8a95d1741c08c99a9a4509143b5', 31, 1, 0, 0, 0, 46000),
   (36, '34841ed3-5f6a-45ac-a65d-6bb70727e2c7', 'oldpass', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', '1cc4ce3976f74aab89dbf95b41ce16da', 1, 32, 0, 0, 0, 45000);
+
+-- Resources and sharing: the administrator's right sees all contacts; a second user (reader /
+-- Reader#2026, a right without it) in the administrator's group; a second group; the company.
+UPDATE Rights SET Permissions = JSON_INSERT(Permissions, '$.seeAllContacts', 1) WHERE Id = 1;
+INSERT INTO Rights (Id, Name, PasswordExpiration, PasswordQuality, Permissions) VALUES
+  (2, 'Analyst', 0, 0, '{"properties":{"resources":true}}');
+UPDATE Groups SET GUID = '5f1e2d3c-4b5a-4969-8877-665544332211' WHERE Id = 1;
+INSERT INTO Groups (Id, Name, GUID) VALUES (2, 'Analysts', '6a2b3c4d-5e6f-4a1b-9c2d-3e4f5a6b7c8d');
+INSERT INTO Users (Id, GUID, Login, Password, Name, Email, AuthenticityToken, GroupId, RightId, DateOfPasswordChange, LanguageId) VALUES
+  (2, '2b7e9f10-3c4d-4e5f-8a9b-0c1d2e3f4a5b', 'reader', 'N2gOOL/LpJAeQQVUKXidTA==', 'Reader',
+   'uQ7zu5wCd75jzJ04fML1ReAoNAdA0AuKIIHoAR3skrU=', '0a1b2c3d4e5f40718293a4b5c6d7e8f9', 1, 2, 46000, 1);
+INSERT INTO Companies (Id, GUID, Name) VALUES (1, '9c8b7a69-5847-4362-9150-a1b2c3d4e5f6', 'BrivaRix');

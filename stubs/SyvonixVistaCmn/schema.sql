@@ -69,3 +69,40 @@ CREATE TABLE SurveySettings (
   CaptionInProfile INT NOT NULL DEFAULT 0,
   WaveIds VARCHAR(1024) NOT NULL DEFAULT ''
 );
+
+-- Activity log: one row per logged action; Servers names the machines that served them.
+CREATE TABLE Servers (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(255) NOT NULL UNIQUE
+);
+
+CREATE TABLE Activity (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  ParentId INT NULL,
+  QueryId VARCHAR(36) NOT NULL,
+  SessionId VARCHAR(64) NULL,
+  Source VARCHAR(64) NOT NULL,
+  Action VARCHAR(255) NOT NULL,
+  Request MEDIUMTEXT,
+  ErrorCode INT NULL,
+  ResponseMeta TEXT,
+  EntityType VARCHAR(255) NULL,
+  EntityId INT NULL,
+  ServerTimeCreation DATETIME NOT NULL,
+  ClientTimeCreation DATETIME NULL,
+  ElapsedTimeMs INT NULL,
+  AjaxFrameworkVersion VARCHAR(64) NULL,
+  ServerAPIVersion VARCHAR(64) NULL,
+  ClientAppName VARCHAR(255) NULL,
+  ClientAppVersion VARCHAR(64) NULL,
+  HostAppName VARCHAR(255) NULL,
+  HostAppVersion VARCHAR(64) NULL,
+  UrlReferrer VARCHAR(2048) NULL,
+  IPAddress VARCHAR(64) NULL,
+  AuthContext VARCHAR(64) NULL,
+  UserId VARCHAR(36) NULL,
+  SurveyId INT NOT NULL DEFAULT 0,
+  WebServerId INT NOT NULL DEFAULT 0,
+  AVSServerId INT NOT NULL DEFAULT 0,
+  AVSLogId INT NULL
+);

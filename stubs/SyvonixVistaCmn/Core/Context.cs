@@ -1,5 +1,6 @@
 // Stand-in for the missing SyvonixVistaCmn library.
 using System;
+using SyvonixVistaCmn.Activity;
 using SyvonixVistaCmn.Survey;
 using SyvonixVistaCmn.Survey.UserData;
 using SyvonixVistaCmn.User;
@@ -30,6 +31,11 @@ namespace SyvonixVistaCmn.Core
         public int ClientTimeOffset { get; set; }
         public string IpAddress { get; set; }
         public string UrlReferrer { get; set; }
+
+        /// <summary>
+        /// The activity event of the action running now.
+        /// </summary>
+        internal ActivityEvent ActivityEvent { get; set; }
 
         public ISurveyPackage Package
         {

@@ -20,7 +20,12 @@ namespace SyvonixVistaCmn.DataAccessLayer.Schemas
         public static readonly ITableSchemaEntity PortfolioLinksLayouts = new TableSchemaEntity("PortfolioLinksLayouts", "portfoliolinklayout");
         public static readonly ITableSchemaEntity PortfolioLinksThemes = new TableSchemaEntity("PortfolioLinksThemes", "portfoliolinktheme");
         public static readonly ITableSchemaEntity Resources = new TableSchemaEntity("Resources", "resource");
+        public static readonly ITableSchemaEntity Activity = new TableSchemaEntity("Activity", "activity");
 
+        /// <summary>
+        /// The columns of the activity log (table Activity). UserId holds the user's GUID; the
+        /// server ids are rows of Servers.
+        /// </summary>
         public static class ReportActivity
         {
             public const string Id = "Id";
@@ -33,6 +38,7 @@ namespace SyvonixVistaCmn.DataAccessLayer.Schemas
             public const string ErrorCode = "ErrorCode";
             public const string ResponseMeta = "ResponseMeta";
             public const string EntityType = "EntityType";
+            public const string EntityId = "EntityId";
             public const string ServerTimeCreation = "ServerTimeCreation";
             public const string ClientTimeCreation = "ClientTimeCreation";
             public const string ElapsedTimeMs = "ElapsedTimeMs";
@@ -47,6 +53,7 @@ namespace SyvonixVistaCmn.DataAccessLayer.Schemas
             public const string AuthContext = "AuthContext";
             public const string UserId = "UserId";
             public const string SurveyId = "SurveyId";
+            public const string WebServerId = "WebServerId";
             public const string AVSServerId = "AVSServerId";
             public const string AVSLogId = "AVSLogId";
         }

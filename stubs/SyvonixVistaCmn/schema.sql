@@ -67,5 +67,95 @@ CREATE TABLE SurveySettings (
   ChartTemplateId INT NOT NULL DEFAULT 0,
   CaptionInTree INT NOT NULL DEFAULT 0,
   CaptionInProfile INT NOT NULL DEFAULT 0,
-  WaveIds VARCHAR(1024) NOT NULL DEFAULT ''
+  WaveIds VARCHAR(1024) NOT NULL DEFAULT '',
+  TotalResponses TEXT
+);
+
+-- Surveys and their structure: languages, questionnaire (questions and responses), waves,
+-- interviews and their answers, universes, weightings and loop levels.
+CREATE TABLE SurveyLanguages (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  SurveyId INT NOT NULL,
+  Name VARCHAR(255) NOT NULL,
+  Abbreviation VARCHAR(16) NOT NULL,
+  Visible BOOLEAN NOT NULL DEFAULT 1,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE LoopLevels (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  SurveyId INT NOT NULL,
+  Caption VARCHAR(255) NOT NULL,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
+);
+
+-- Type: 0 chapter, 1 closed single, 2 closed multiple, 3 numeric, 4 open. ParentId: the chapter
+-- (0 at the top of the questionnaire).
+CREATE TABLE Questions (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  SurveyId INT NOT NULL,
+  ParentId INT NOT NULL DEFAULT 0,
+  Position INT NOT NULL DEFAULT 0,
+  Type INT NOT NULL,
+  Shortcut VARCHAR(64) NOT NULL,
+  Caption VARCHAR(1024) NOT NULL,
+  LevelId INT NOT NULL DEFAULT 0,
+  IsHidden BOOLEAN NOT NULL DEFAULT 0,
+  INDEX (SurveyId, ParentId)
+);
+
+-- Type: 0 standard, 1 group, 2 calculated (eResponseType).
+CREATE TABLE Responses (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  QuestionId INT NOT NULL,
+  EntryCode VARCHAR(64) NOT NULL,
+  Caption VARCHAR(1024) NOT NULL,
+  Position INT NOT NULL DEFAULT 0,
+  Type INT NOT NULL DEFAULT 0,
+  INDEX (QuestionId)
+);
+
+CREATE TABLE Waves (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  SurveyId INT NOT NULL,
+  Name VARCHAR(255) NOT NULL,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE Interviews (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  SurveyId INT NOT NULL,
+  WaveId INT NOT NULL DEFAULT 0,
+  INDEX (SurveyId)
+);
+
+-- One row per answer: the response of a closed question (one row per response given to a
+-- multiple one), the value of a numeric question or the text of an open one.
+CREATE TABLE Answers (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  InterviewId INT NOT NULL,
+  QuestionId INT NOT NULL,
+  ResponseId INT NULL,
+  NumericValue DOUBLE NULL,
+  TextValue TEXT NULL,
+  INDEX (QuestionId),
+  INDEX (InterviewId)
+);
+
+-- Script: the filter that the interviews of the universe meet.
+CREATE TABLE Universes (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  SurveyId INT NOT NULL,
+  Name VARCHAR(255) NOT NULL,
+  Script TEXT NOT NULL,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
+);
+
+-- QuestionId: the numeric question whose value is the weight of an interview.
+CREATE TABLE Weightings (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  SurveyId INT NOT NULL,
+  Name VARCHAR(255) NOT NULL,
+  QuestionId INT NOT NULL,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
 );

@@ -1,5 +1,4 @@
 // Stand-in for the missing SyvonixVistaCmn library.
-using System;
 using SyvonixVistaCmn.Survey;
 using SyvonixVistaCmn.Survey.UserData;
 using SyvonixVistaCmn.User;
@@ -8,8 +7,6 @@ namespace SyvonixVistaCmn.Core
 {
     public class Context : IContext
     {
-        private const string SurveysSubject = "Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels";
-
         public Context(string clientApplicationName)
         {
             ClientApplicationName = clientApplicationName ?? string.Empty;
@@ -31,9 +28,12 @@ namespace SyvonixVistaCmn.Core
         public string IpAddress { get; set; }
         public string UrlReferrer { get; set; }
 
+        /// <summary>
+        /// The package of the current survey: the survey itself.
+        /// </summary>
         public ISurveyPackage Package
         {
-            get { throw new NotImplementedException(SurveysSubject); }
+            get { return Survey as ISurveyPackage; }
         }
 
         /// <summary>

@@ -38,6 +38,11 @@ namespace SyvonixVistaCmn.DataAccessLayer
             get { return GetInt(Schema.Id); }
         }
 
+        public IEnumerable<string> Columns
+        {
+            get { return _values.Keys; }
+        }
+
         public object this[string column]
         {
             get

@@ -16,6 +16,8 @@ namespace SyvonixVistaCmn.Survey
 
         string ShortCaption { get; }
 
+        eQuestionType Type { get; }
+
         IItemProperties Properties { get; }
 
         IFont Formatting { get; }
@@ -29,5 +31,7 @@ namespace SyvonixVistaCmn.Survey
         bool IsClosed();
 
         void InitResponsesDistribution();
+
+        string ToJSON(JSONQuestionSettings settings);
     }
 }

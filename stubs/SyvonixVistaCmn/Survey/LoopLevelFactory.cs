@@ -1,5 +1,4 @@
 // Stand-in for the missing SyvonixVistaCmn library.
-using System;
 using SyvonixVistaCmn.Core;
 
 namespace SyvonixVistaCmn.Survey
@@ -8,7 +7,7 @@ namespace SyvonixVistaCmn.Survey
     {
         public static ILoopLevelCollection GetCollection(IContext context)
         {
-            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+            return SurveyItemCollection.OfSurvey(context, "LoopLevels");
         }
     }
 }

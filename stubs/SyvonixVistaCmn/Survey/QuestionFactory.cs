@@ -1,34 +1,49 @@
 // Stand-in for the missing SyvonixVistaCmn library.
-using System;
+using System.Collections.Generic;
+using System.Linq;
 using SyvonixVistaCmn.Core;
 
 namespace SyvonixVistaCmn.Survey
 {
     public static class QuestionFactory
     {
+        /// <summary>
+        /// The question of the context's survey with this shortcut, else with this key, or null.
+        /// </summary>
         public static IQuestion GetQuestionByShortcutOrKey(IContext context, string shortcutOrKey)
         {
-            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+            return GetQuestionByShortcut(context, shortcutOrKey) ?? QuestionCollection.Load(context, "[Id]=@key",
+                new Dictionary<string, object> { { "@key", MathUsefull.IsNumber(shortcutOrKey) ? Converter.ToInt(shortcutOrKey) : 0 } }).FirstOrDefault();
         }
 
         public static IQuestion GetQuestionByShortcut(IContext context, string shortcut)
         {
-            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+            return QuestionCollection.Load(context, "[Shortcut]=@shortcut", new Dictionary<string, object> { { "@shortcut", shortcut } }).FirstOrDefault();
         }
 
+        /// <summary>
+        /// A new, empty list of questions.
+        /// </summary>
         public static IQuestionCollection GetCollection(IContext context)
         {
-            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+            return new QuestionCollection();
         }
 
+        /// <summary>
+        /// The questions of the context's survey whose shortcut or caption contains the text.
+        /// </summary>
         public static IQuestionCollection Search(IContext context, string text)
         {
-            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+            string pattern = "%" + text.Replace("\\", "\\\\").Replace("%", "\\%").Replace("_", "\\_") + "%";
+            return QuestionCollection.Load(context, "([Shortcut] LIKE @text OR [Caption] LIKE @text)", new Dictionary<string, object> { { "@text", pattern } });
         }
 
+        /// <summary>
+        /// A new response (for a group, total or calculated response).
+        /// </summary>
         public static IResponse GetResponse(IContext context)
         {
-            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+            return new Response();
         }
     }
 }

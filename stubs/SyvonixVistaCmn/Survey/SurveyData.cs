@@ -4,9 +4,10 @@ using SyvonixVistaCmn.DataAccessLayer;
 namespace SyvonixVistaCmn.Survey
 {
     /// <summary>
-    /// A survey over its row of the Surveys table.
+    /// A survey over its row of the Surveys table. As its own package, it hides the questions
+    /// marked hidden.
     /// </summary>
-    public class SurveyData : ISurvey, IDataSource
+    public class SurveyData : ISurvey, IDataSource, ISurveyPackage
     {
         public static readonly ITableSchemaEntity Surveys = new TableSchemaEntity("Surveys", "survey");
 
@@ -23,5 +24,11 @@ namespace SyvonixVistaCmn.Survey
         public int GroupId { get { return _row.GetInt("GroupId"); } }
         public IDataSource DataSource { get { return this; } }
         public eDataSourceType Type { get { return (eDataSourceType)_row.GetInt("DataSourceType"); } }
+
+        public bool IsQuestionHidden(string questionKey)
+        {
+            Question question = QuestionFactory.GetQuestionByShortcutOrKey(_row.Context, questionKey) as Question;
+            return question != null && question.IsHidden;
+        }
     }
 }

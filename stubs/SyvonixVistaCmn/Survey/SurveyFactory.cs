@@ -1,6 +1,6 @@
 // Stand-in for the missing SyvonixVistaCmn library.
-using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using SyvonixVistaCmn.Core;
 using SyvonixVistaCmn.DataAccessLayer;
@@ -25,19 +25,41 @@ namespace SyvonixVistaCmn.Survey
             return row == null ? null : new SurveyData(row);
         }
 
+        /// <summary>
+        /// The surveys that are not deleted; only those of the user's group when onlyAllowed.
+        /// </summary>
         public static ISurveyCollection GetCollection(IContext context, bool onlyAllowed)
         {
-            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+            return SurveyItemCollection.Load(context, SurveyData.Surveys.TableName, "[IsDeleted]=0" + (onlyAllowed ? " AND [GroupId]=@group" : "") + " ORDER BY [Id]",
+                new Dictionary<string, object> { { "@group", context.User == null ? 0 : context.User.GroupId } });
         }
 
+        /// <summary>
+        /// The languages of the context's survey.
+        /// </summary>
         public static ISurveyLanguageCollection GetLanguages(IContext context)
         {
-            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+            return SurveyItemCollection.OfSurvey(context, "SurveyLanguages");
         }
 
+        /// <summary>
+        /// The context's survey with its numbers of interviews, questions and waves.
+        /// </summary>
         public static ISurveyState GetSurveyState(IContext context)
         {
-            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+            IDataReader reader = QueryFactory.GetQuery().GetReader("SELECT s.[Id], s.[Name], " +
+                "(SELECT COUNT(*) FROM [Interviews] i WHERE i.[SurveyId]=s.[Id]) AS [Interviews], " +
+                "(SELECT COUNT(*) FROM [Questions] q WHERE q.[SurveyId]=s.[Id] AND q.[Type]<>@chapter) AS [Questions], " +
+                "(SELECT COUNT(*) FROM [Waves] w WHERE w.[SurveyId]=s.[Id] AND w.[IsDeleted]=0) AS [Waves] FROM [Surveys] s WHERE s.[Id]=@survey",
+                new Dictionary<string, object> { { "@survey", context.Survey.Id }, { "@chapter", (int)eQuestionType.Chapter } });
+            if (reader == null)
+            {
+                return null;
+            }
+            using (reader)
+            {
+                return reader.Read() ? new SurveyItem(new DbObjectComposite(context, SurveyData.Surveys, reader)) : null;
+            }
         }
     }
 }

@@ -1,19 +1,22 @@
 // Stand-in for the missing SyvonixVistaCmn library.
 using System;
 using System.Collections;
+using System.Collections.Specialized;
 using SyvonixVistaCmn.DataAccessLayer;
 using SyvonixVistaCmn.Survey.UserData;
 
 namespace SyvonixVistaCmn.Survey
 {
     /// <summary>
-    /// A user's settings for a survey, over its row of the SurveySettings table.
+    /// A user's settings for a survey, over its row of the SurveySettings table. Its JSON uses the
+    /// names of saveSurveySettings' parameters.
     /// </summary>
     public class SurveySettings : ISurveySettings
     {
         public static readonly ITableSchemaEntity Table = new TableSchemaEntity("SurveySettings", "surveysettings");
 
         private readonly DbObjectComposite _row;
+        private SurveySettingsTotalResponses _totalResponses;
 
         public SurveySettings(DbObjectComposite row)
         {
@@ -36,11 +39,12 @@ namespace SyvonixVistaCmn.Survey
 
         public ISurveySettingsTotalResponses TotalResponses
         {
-            get { throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels"); }
+            get { return _totalResponses ?? (_totalResponses = new SurveySettingsTotalResponses(JSON.JsonDecode(_row.GetString("TotalResponses")) as IDictionary)); }
         }
 
         public bool Save()
         {
+            _row["TotalResponses"] = JSON.JsonEncode(((SurveySettingsTotalResponses)TotalResponses).ToDictionary());
             if (_row.Save())
             {
                 return true;
@@ -51,7 +55,7 @@ namespace SyvonixVistaCmn.Survey
 
         public string ToJSON()
         {
-            Hashtable settings = new Hashtable
+            IDictionary settings = new OrderedDictionary
             {
                 { "settings", SettingsId },
                 { "language", LanguageId },
@@ -60,10 +64,11 @@ namespace SyvonixVistaCmn.Survey
                 { "weighting", WeightingId },
                 { "level", LevelId },
                 { "tabStyle", TabStyleId },
-                { "chartTemplate", ChartTemplateId },
-                { "captionInTree", CaptionInTree },
-                { "captionInProfile", CaptionInProfile },
-                { "waves", WaveIds }
+                { "chart", ChartTemplateId },
+                { "captionInTree", CaptionInTree == 1 ? "shortcut" : "caption" },
+                { "captionInDimension", CaptionInProfile == 1 ? "shortcut" : "caption" },
+                { "waves", WaveIds },
+                { "totalResponses", ((SurveySettingsTotalResponses)TotalResponses).ToDictionary() }
             };
             return JSON.JsonEncode(settings);
         }

@@ -1,19 +1,22 @@
 // Stand-in for the missing SyvonixVistaCmn library.
-using System;
 using SyvonixVistaCmn.Core;
 
 namespace SyvonixVistaCmn.Survey
 {
     public static class UniverseFactory
     {
+        /// <summary>
+        /// The universe of the context's survey with this id, or null (also when it is deleted).
+        /// </summary>
         public static IUniverse GetUniverse(IContext context, int id)
         {
-            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+            SurveyItem universe = SurveyItemCollection.Get(context, "Universes", id);
+            return universe == null || universe.IsDeleted || context.Survey == null || universe.SurveyId != context.Survey.Id ? null : universe;
         }
 
         public static IUniverseCollection GetCollection(IContext context)
         {
-            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+            return SurveyItemCollection.OfSurvey(context, "Universes");
         }
     }
 }

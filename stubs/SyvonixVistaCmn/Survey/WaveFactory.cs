@@ -1,14 +1,16 @@
 // Stand-in for the missing SyvonixVistaCmn library.
-using System;
 using SyvonixVistaCmn.Core;
 
 namespace SyvonixVistaCmn.Survey
 {
     public static class WaveFactory
     {
+        /// <summary>
+        /// The waves of the context's survey, all selected.
+        /// </summary>
         public static IWaveCollection GetCollection(IContext context)
         {
-            throw new NotImplementedException("Surveys and their structure: surveys, settings, questions, responses, search, waves, universes, weightings, levels");
+            return SurveyItemCollection.OfSurvey(context, "Waves");
         }
     }
 }

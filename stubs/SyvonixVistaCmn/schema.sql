@@ -241,3 +241,16 @@ CREATE TABLE Activity (
   AVSServerId INT NOT NULL DEFAULT 0,
   AVSLogId INT NULL
 );
+
+-- The request cache: cached answers by key, survey and user (0: shared). Expiration: -1 never,
+-- -2 until the end of the day it was saved (survey dependencies), n > 0 after n seconds.
+CREATE TABLE DbCache (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  CacheKey VARCHAR(255) NOT NULL,
+  SurveyId INT NOT NULL DEFAULT 0,
+  UserId INT NOT NULL DEFAULT 0,
+  Data MEDIUMTEXT NOT NULL,
+  Expiration INT NOT NULL DEFAULT -1,
+  SavedAt DATETIME NOT NULL,
+  UNIQUE KEY (CacheKey, SurveyId, UserId)
+);

@@ -276,7 +276,14 @@ namespace BrivaRix.Models
 
 		private bool ExecuteFromCache()
 		{
-			return false;
+			_cache = new RequestCache(_queryType, _context);
+			string cached = _cache.Retrieve();
+			if (string.IsNullOrEmpty(cached))
+			{
+				return false;
+			}
+			SetSuccessOutput(cached, true);
+			return true;
 		}
 
 		public static bool IsSafeParameter(string parameter)

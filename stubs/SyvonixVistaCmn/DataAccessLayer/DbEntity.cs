@@ -120,12 +120,20 @@ namespace SyvonixVistaCmn.DataAccessLayer
         public static List<DbObjectComposite> LoadVisible(IContext context, ITableSchemaEntity schema, string where = "1=1", Dictionary<string, object> parameters = null)
         {
             parameters = parameters ?? new Dictionary<string, object>();
+            return DbObjectComposite.LoadWhere(context, schema, VisibleCondition(context, schema, where, parameters), parameters);
+        }
+
+        /// <summary>
+        /// The condition of LoadVisible; adds its parameters.
+        /// </summary>
+        public static string VisibleCondition(IContext context, ITableSchemaEntity schema, string where, IDictionary<string, object> parameters)
+        {
             parameters["@me"] = context.User == null ? 0 : context.User.Id;
             parameters["@entityType"] = schema.InternalEntityName;
             parameters["@nothing"] = (int)UserSharingPermission.Nothing;
             string shared = context.User == null ? "0=1" : UserSharingFactory.SharedWithUser(context.User, parameters);
-            return DbObjectComposite.LoadWhere(context, schema, "[" + schema.IsDeleted + "]=0 AND ([CreatedBy]=@me OR [" + schema.Id +
-                "] IN (SELECT [EntityId] FROM [Sharings] WHERE [EntityType]=@entityType AND [Permission]>@nothing AND " + shared + ")) AND (" + where + ")", parameters);
+            return "[" + schema.IsDeleted + "]=0 AND ([CreatedBy]=@me OR [" + schema.Id +
+                "] IN (SELECT [EntityId] FROM [Sharings] WHERE [EntityType]=@entityType AND [Permission]>@nothing AND " + shared + ")) AND (" + where + ")";
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 // Stand-in for the missing SyvonixVistaCmn library.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using SyvonixVistaCmn.DataAccessLayer;
 using SyvonixVistaCmn.Survey.UserData;
@@ -73,9 +74,15 @@ namespace SyvonixVistaCmn.Survey
             return JSON.JsonEncode(settings);
         }
 
+        /// <summary>
+        /// A checksum of what the survey's cached lists depend on: the survey's row and its loop
+        /// levels, waves and weightings.
+        /// </summary>
         public string GetCacheHash()
         {
-            throw new NotImplementedException("Activity log, exports, transactions and the request cache");
+            Dictionary<string, object> parameters = new Dictionary<string, object> { { "@survey", _row.GetInt("SurveyId") } };
+            return DbObjectCollectionBase.GetCheckSum("survey", parameters, ("Surveys", "[Id]=@survey"), ("LoopLevels", "[SurveyId]=@survey"),
+                ("Waves", "[SurveyId]=@survey"), ("Weightings", "[SurveyId]=@survey"));
         }
     }
 }

@@ -241,3 +241,27 @@ CREATE TABLE Activity (
   AVSServerId INT NOT NULL DEFAULT 0,
   AVSLogId INT NULL
 );
+
+-- XTab settings, chart templates and tab styles: Definition holds the settings' merge options and
+-- calculations (JSON), a chart's options (JSON) or a style's LESS; XTab settings of SurveyId 0
+-- apply to every survey.
+CREATE TABLE XTabSettings (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(255) NOT NULL DEFAULT '',
+  SurveyId INT NOT NULL DEFAULT 0,
+  ApplyTo INT NOT NULL DEFAULT 0,
+  Definition MEDIUMTEXT,
+  CreatedBy INT NOT NULL DEFAULT 0,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE ChartTemplates (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(255) NOT NULL DEFAULT '',
+  ApplyTo INT NOT NULL DEFAULT 0,
+  Definition MEDIUMTEXT,
+  CreatedBy INT NOT NULL DEFAULT 0,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE TabStyles LIKE ChartTemplates;

@@ -133,3 +133,9 @@ INSERT INTO Answers (InterviewId, QuestionId, ResponseId, NumericValue, TextValu
   (29, 8, NULL, 1.25, NULL), (30, 2, 2, NULL, NULL), (30, 3, 5, NULL, NULL), (30, 5, 7, NULL, NULL),
   (30, 5, 8, NULL, NULL), (30, 5, 9, NULL, NULL), (30, 6, NULL, 1, NULL), (30, 7, NULL, NULL, 'Will buy again'),
   (30, 8, NULL, 0.75, NULL);
+
+-- Chart templates and tab styles: one of each, the administrator's.
+INSERT INTO ChartTemplates (Id, Name, ApplyTo, Definition, CreatedBy) VALUES
+  (1, 'Bars', 1, '{"type":"bar","options":{"legend":{"display":true}}}', 1);
+INSERT INTO TabStyles (Id, Name, ApplyTo, Definition, CreatedBy) VALUES
+  (1, 'Classic', 1, '@border: #999;\nfont-size: 12px;\ntd { border: 1px solid @border; &.total { font-weight: bold; } }', 1);

@@ -55,6 +55,16 @@ namespace BrivaRix.Tests
         }
 
         [Fact]
+        public void VerboseListIsNotAnsweredFromThePlainListsEntry()
+        {
+            var api = SignIn();
+            Assert.DoesNotContain("definition", List(api, "getTabStyles", "1"));
+            Assert.DoesNotContain("definition", List(api, "getTabStyles", "1"));
+            var verbose = api.Call("getTabStyles", ("verbose", "1"));
+            Assert.Contains("definition", (string)verbose["data"]);
+        }
+
+        [Fact]
         public void UnchangedListsAreAnsweredFromTheCacheUntilTheDayTurns()
         {
             var api = SignIn();

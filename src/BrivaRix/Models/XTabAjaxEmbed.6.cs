@@ -276,7 +276,12 @@ namespace BrivaRix.Models
 
 		private bool ExecuteFromCache()
 		{
-			_cache = new RequestCache(_queryType, _context);
+			// The cache key does not tell a verbose list from a plain one: verbose lists are not cached.
+			_cache = IsVerbose() ? null : new RequestCache(_queryType, _context);
+			if (_cache == null)
+			{
+				return false;
+			}
 			string cached = _cache.Retrieve();
 			if (string.IsNullOrEmpty(cached))
 			{

@@ -241,3 +241,45 @@ CREATE TABLE Activity (
   AVSServerId INT NOT NULL DEFAULT 0,
   AVSLogId INT NULL
 );
+
+-- Profiles, sub-populations and calculated questions (stored items of a survey, shared through
+-- Sharings). A profile's Definition is its questions as XML; a sub-population's Script is its
+-- filter; a temporary sub-population is kept for its session (SessionId); a calculated question
+-- has one Script (Type 0) or one per response (Type 1, Responses: [{"caption","script"}] JSON).
+CREATE TABLE ProfileQuestions (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  SurveyId INT NOT NULL,
+  Name VARCHAR(255) NOT NULL DEFAULT '',
+  ApplyTo INT NOT NULL DEFAULT 0,
+  Definition MEDIUMTEXT,
+  CreatedBy INT NOT NULL DEFAULT 0,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE SubPopulations (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  SurveyId INT NOT NULL,
+  Name VARCHAR(255) NOT NULL DEFAULT '',
+  Description TEXT,
+  ApplyTo INT NOT NULL DEFAULT 0,
+  Script TEXT NOT NULL,
+  CreatedBy INT NOT NULL DEFAULT 0,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE TemporarySubPopulations LIKE SubPopulations;
+ALTER TABLE TemporarySubPopulations ADD SessionId VARCHAR(64) NOT NULL DEFAULT '';
+
+CREATE TABLE CalculatedQuestions (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  SurveyId INT NOT NULL,
+  Name VARCHAR(255) NOT NULL DEFAULT '',
+  LongCaption VARCHAR(1024) NOT NULL DEFAULT '',
+  ApplyTo INT NOT NULL DEFAULT 0,
+  LevelId INT NOT NULL DEFAULT 0,
+  Type INT NOT NULL DEFAULT 0,
+  Script TEXT,
+  Responses TEXT,
+  CreatedBy INT NOT NULL DEFAULT 0,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
+);

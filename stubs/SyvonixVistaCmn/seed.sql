@@ -133,3 +133,15 @@ INSERT INTO Answers (InterviewId, QuestionId, ResponseId, NumericValue, TextValu
   (29, 8, NULL, 1.25, NULL), (30, 2, 2, NULL, NULL), (30, 3, 5, NULL, NULL), (30, 5, 7, NULL, NULL),
   (30, 5, 8, NULL, NULL), (30, 5, 9, NULL, NULL), (30, 6, NULL, 1, NULL), (30, 7, NULL, NULL, 'Will buy again'),
   (30, 8, NULL, 0.75, NULL);
+
+-- Profiles, sub-populations and calculated questions of the administrator on survey 1: a
+-- profile of GENDER (Female hidden) and AGE, the sub-population of the men (20 interviews), a
+-- calculated question of the satisfied (SATISFACTION of 7 and over: 11 interviews).
+INSERT INTO ProfileQuestions (Id, SurveyId, Name, ApplyTo, Definition, CreatedBy) VALUES
+  (1, 1, 'About you', 1, '<questions><question key="2" caption="Gender"><response entryCode="1" caption="Male" type="0" visible="true" groupAll="false" isLeave="false" /><response entryCode="2" caption="Female" type="0" visible="false" groupAll="false" isLeave="false" /></question><question key="3" caption="Age band" /></questions>', 1);
+
+INSERT INTO SubPopulations (Id, SurveyId, Name, Description, ApplyTo, Script, CreatedBy) VALUES
+  (1, 1, 'Men', 'Male respondents', 1, '^GENDER^ Has {1}', 1);
+
+INSERT INTO CalculatedQuestions (Id, SurveyId, Name, LongCaption, ApplyTo, LevelId, Type, Script, Responses, CreatedBy) VALUES
+  (1, 1, 'SATISFIED', 'Satisfied customers', 1, 1, 0, '^SATISFACTION^ >= 7', '[]', 1);

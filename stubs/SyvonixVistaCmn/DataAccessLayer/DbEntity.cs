@@ -21,7 +21,7 @@ namespace SyvonixVistaCmn.DataAccessLayer
             Row = row;
         }
 
-        protected DbObjectComposite Row { get; private set; }
+        protected DbObjectComposite Row { get; set; }
 
         public IContext Context { get { return Row.Context; } }
         public ITableSchemaEntity Schema { get { return Row.Schema; } }

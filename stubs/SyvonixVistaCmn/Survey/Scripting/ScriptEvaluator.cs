@@ -1,5 +1,4 @@
 // Stand-in for the missing SyvonixVistaCmn library.
-using System;
 using System.Collections.Generic;
 using SyvonixVistaCmn.Core;
 
@@ -12,11 +11,13 @@ namespace SyvonixVistaCmn.Survey.Scripting
     public static class ScriptEvaluator
     {
         /// <summary>
-        /// The ids of the context survey's interviews for which the script is true.
+        /// The ids of the context survey's interviews for which the script is true: all of them
+        /// for an empty script, none for a script that does not compile.
         /// </summary>
         public static HashSet<int> SelectInterviews(IContext context, string script)
         {
-            throw new NotImplementedException("Profiles, sub-populations, calculated questions and script validation");
+            SyvonixScriptCompiler compiler = new SyvonixScriptCompiler(context);
+            return compiler.Compile(string.IsNullOrWhiteSpace(script) ? "true" : script) ? compiler.Interviews : new HashSet<int>();
         }
     }
 }

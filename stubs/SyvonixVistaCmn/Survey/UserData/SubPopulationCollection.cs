@@ -1,7 +1,7 @@
 // Stand-in for the missing SyvonixVistaCmn library.
-using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using SyvonixVistaCmn.Survey.Scripting;
 
 namespace SyvonixVistaCmn.Survey.UserData
@@ -25,7 +25,7 @@ namespace SyvonixVistaCmn.Survey.UserData
 
         public string ToJSON(ISyvonixScriptAdapator adaptor)
         {
-            throw new NotImplementedException("Profiles, sub-populations, calculated questions and script validation");
+            return JSON.JsonEncode(_items.Select(s => ((SubPopulation)s).ToDictionary(adaptor)).ToList());
         }
 
         public IEnumerator<ISubPopulation> GetEnumerator()

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using SyvonixVistaCmn.Core;
+using SyvonixVistaCmn.Survey.UserData;
 
 namespace SyvonixVistaCmn.DataAccessLayer
 {
@@ -19,8 +20,14 @@ namespace SyvonixVistaCmn.DataAccessLayer
         {
             Dictionary<string, object> parameters = new Dictionary<string, object> { { "@survey", context.Survey == null ? 0 : context.Survey.Id } };
             string visible = DbEntity.VisibleCondition(context, schema, withoutSurvey ? "1=1" : "[SurveyId]=@survey", parameters);
-            return GetCheckSum(context.User == null ? "0" : context.User.Id.ToString(), parameters,
-                (schema.TableName, visible), ("Sharings", "[EntityType]=@entityType"));
+            List<(string, string)> sets = new List<(string, string)> { (schema.TableName, visible), ("Sharings", "[EntityType]=@entityType") };
+            if (schema.TableName == Schemas.Table.SubPopulations.TableName)
+            {
+                // The list holds the session's temporary sub-populations too.
+                parameters["@session"] = context.SessionId;
+                sets.Add((SubPopulation.Temporary.TableName, "[SessionId]=@session"));
+            }
+            return GetCheckSum(context.User == null ? "0" : context.User.Id.ToString(), parameters, sets.ToArray());
         }
 
         /// <summary>

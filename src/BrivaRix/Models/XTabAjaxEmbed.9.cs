@@ -767,7 +767,7 @@ namespace BrivaRix.Models
 
             // For a display action with a chart, only calculations that fit the layout stay: inner
             // ones when both rows and columns hold questions, total ones otherwise.
-            if (_request.Contains(ParamChart) && _request[ParamAction].ToString() == "display")
+            if (_request.Contains(ParamChart) && _queryType == "display")
             {
                 bool hasDisplayableQuestion = (definition.QuestionsInRow.Count > 0 && definition.QuestionsInColumn.Count > 0);
                 ICalculationCollection activedCalc = CalculationFactory.GetCollection(_context);

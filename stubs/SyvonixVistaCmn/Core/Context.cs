@@ -56,9 +56,14 @@ namespace SyvonixVistaCmn.Core
             }
         }
 
+        /// <summary>
+        /// Binds the survey, the user's settings for it and a control of it (destroyed after the
+        /// action).
+        /// </summary>
         public void SetCurrentSurvey(ISurvey survey)
         {
             Survey = survey;
+            SyvonixVistaCtrl = survey == null ? null : new SyvonixVistaCtrl();
             SurveySettings = survey == null ? null : SurveySettingsFactory.GetSurveySettings(this, eSurveySettingsLoadMode.None);
         }
 

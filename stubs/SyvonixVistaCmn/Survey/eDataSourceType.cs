@@ -1,11 +1,17 @@
 // Stand-in for the missing SyvonixVistaCmn library.
 namespace SyvonixVistaCmn.Survey
 {
+    /// <summary>
+    /// Plain: a data source without waves. The code asks whether a survey has waves under four
+    /// names (SurfFile for getWaves, ODATA for the cross-tab's waves, MultipleSurveys for a
+    /// portfolio link's, Survey for an export's): they are one kind, a data source with waves.
+    /// </summary>
     public enum eDataSourceType
     {
-        Survey = 0,
-        MultipleSurveys = 1,
+        Plain = 0,
         SurfFile = 2,
-        ODATA = 3
+        Survey = SurfFile,
+        MultipleSurveys = SurfFile,
+        ODATA = SurfFile
     }
 }

@@ -1,24 +1,26 @@
 // Stand-in for the missing SyvonixVistaCmn library.
-using System;
 using SyvonixVistaCmn.Core;
 
 namespace SyvonixVistaCmn.Analysis.RawData
 {
     public static class RawDataFactory
     {
+        /// <summary>
+        /// A new definition with no questions, from the user's survey settings.
+        /// </summary>
         public static IRawDataDefinition GetDefinition(IContext context)
         {
-            throw new NotImplementedException("Cross-tab: display, pages, calculations, XTab settings, chart templates, tab styles, interviews");
+            return new RawDataDefinition(context);
         }
 
         public static IRawDataSettings GetRawDataSettings()
         {
-            throw new NotImplementedException("Cross-tab: display, pages, calculations, XTab settings, chart templates, tab styles, interviews");
+            return new RawDataSettings();
         }
 
         public static IRawData GetRawData(IContext context, IRawDataDefinition definition, IRawDataSettings settings)
         {
-            throw new NotImplementedException("Cross-tab: display, pages, calculations, XTab settings, chart templates, tab styles, interviews");
+            return new RawData(context, (RawDataDefinition)definition, settings);
         }
     }
 }

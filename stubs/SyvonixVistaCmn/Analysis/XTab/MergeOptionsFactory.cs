@@ -1,14 +1,16 @@
 // Stand-in for the missing SyvonixVistaCmn library.
-using System;
 using SyvonixVistaCmn.Survey.UserData;
 
 namespace SyvonixVistaCmn.Analysis.XTab
 {
     public static class MergeOptionsFactory
     {
+        /// <summary>
+        /// A header or footer (name tells which) with its left, center and right texts.
+        /// </summary>
         public static IMergeOptionsHeader GetHeader(string name, string left, string center, string right)
         {
-            throw new NotImplementedException("Cross-tab: display, pages, calculations, XTab settings, chart templates, tab styles, interviews");
+            return new MergeOptions.Header { Left = left, Center = center, Right = right };
         }
     }
 }

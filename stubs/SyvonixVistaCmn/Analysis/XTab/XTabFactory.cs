@@ -8,12 +8,15 @@ namespace SyvonixVistaCmn.Analysis.XTab
     {
         public static IXTab GetXTab(IContext context, IXTabDefinition definition)
         {
-            throw new NotImplementedException("Cross-tab: display, pages, calculations, XTab settings, chart templates, tab styles, interviews");
+            return new XTab(context, (XTabDefinition)definition);
         }
 
+        /// <summary>
+        /// A new definition with no questions, from the user's survey settings.
+        /// </summary>
         public static IXTabDefinition GetDefinition(IContext context)
         {
-            throw new NotImplementedException("Cross-tab: display, pages, calculations, XTab settings, chart templates, tab styles, interviews");
+            return new XTabDefinition(context);
         }
 
         public static IXTabDefinitionContext GetDefinitionContext(IContext context)

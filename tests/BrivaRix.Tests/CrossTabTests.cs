@@ -1,0 +1,251 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using DocumentFormat.OpenXml.Packaging;
+using DocumentFormat.OpenXml.Spreadsheet;
+using Xunit;
+
+namespace BrivaRix.Tests
+{
+    /// <summary>Cross-tabs, calculations and raw data on the seed's survey 1: 30 interviews (GENDER 20
+    /// male and 10 female; AGE 7, 7, 8 and 8; SATISFACTION 0-10; WEIGHT 1.25, 1 or 0.75), 15 per wave.</summary>
+    public class CrossTabTests
+    {
+        static Api SignIn()
+        {
+            var api = new Api();
+            api.Login();
+            return api;
+        }
+
+        static Dictionary<string, object> Ok(Api api, string action, params (string, string)[] fields)
+        {
+            var answer = api.Call(action, new[] { ("survey", "1") }.Concat(fields).ToArray());
+            Assert.True(1.Equals(answer["success"]), action + ": " + answer["data"]);
+            return answer;
+        }
+
+        static string Error(Api api, string action, params (string, string)[] fields) =>
+            (string)api.Call(action, new[] { ("survey", "1") }.Concat(fields).ToArray())["data"];
+
+        static object Data(Dictionary<string, object> answer) => Api.Parse((string)answer["data"]);
+
+        static List<Dictionary<string, object>> List(object list) => ((object[])list).Cast<Dictionary<string, object>>().ToList();
+
+        static List<string> Strings(IEnumerable<Dictionary<string, object>> list, string key) => list.Select(d => Convert.ToString(d[key])).ToList();
+
+        /// <summary>The page that display gives in JSON.</summary>
+        static Dictionary<string, object> Page(Api api, params (string, string)[] fields) =>
+            (Dictionary<string, object>)Data(Ok(api, "display", new[] { ("format", "json") }.Concat(fields).ToArray()));
+
+        static List<Dictionary<string, object>> Rows(Dictionary<string, object> page) => List(List(page["tables"])[0]["rows"]);
+
+        /// <summary>The values of a row of the page's first table, by caption and calculation (null as NaN).</summary>
+        static double[] Row(Dictionary<string, object> page, string caption, string calculation = "Counts") =>
+            ((object[])Rows(page).Single(r => (string)r["caption"] == caption && (string)r["calculation"] == calculation)["values"])
+                .Select(v => v == null ? double.NaN : Math.Round(Convert.ToDouble(v), 2)).ToArray();
+
+        [Fact]
+        public void DisplayCountsRowResponsesByColumnResponsesWithTotalsAndPercentages()
+        {
+            var page = Page(SignIn(), ("rows", "AGE"), ("columns", "GENDER"), ("calculations", "[1,2,3,4]"));
+            Assert.Equal("AGE x GENDER", page["title"]);
+            Assert.Equal(new[] { "Total", "Male", "Female" }, Strings(List(List(page["tables"])[0]["columns"]), "caption"));
+            Assert.Equal(new[] { "Total", "18-24", "25-34", "35-49", "50 and over" }, Strings(Rows(page), "caption").Distinct());
+            Assert.Equal(new[] { 30.0, 20, 10 }, Row(page, "Total"));
+            Assert.Equal(new[] { 7.0, 5, 2 }, Row(page, "18-24"));
+            Assert.Equal(new[] { 23.33, 25, 20 }, Row(page, "18-24", "Column %"));
+            Assert.Equal(new[] { 100, 71.43, 28.57 }, Row(page, "18-24", "Row %"));
+            Assert.Equal(new[] { 23.33, 16.67, 6.67 }, Row(page, "18-24", "Total %"));
+        }
+
+        [Fact]
+        public void DisplayInHtmlWritesTheTableWithItsNumberFormatsAndTheStylesheet()
+        {
+            var answer = Ok(SignIn(), "display", ("rows", "GENDER"), ("title", "By gender"));
+            var html = (string)answer["data"];
+            Assert.StartsWith("<table", html);
+            Assert.Contains("<caption>By gender</caption>", html);
+            Assert.Contains("<th>Male</th><th>Counts</th><td>20</td>", html);
+            Assert.Contains("<th>Male</th><th>Column %</th><td>66.7%</td>", html);
+            Assert.True(((Dictionary<string, object>)answer["stylesheet"]).ContainsKey("root"));
+        }
+
+        [Fact]
+        public void EdgesGiveAPagePerResponseAndThePageIndexPicksOne()
+        {
+            var api = SignIn();
+            var pages = List(Data(Ok(api, "getPages", ("rows", "AGE"), ("edges", "GENDER"))));
+            Assert.Equal(new[] { "AGE - Male", "AGE - Female" }, Strings(pages, "title"));
+            Assert.Equal(new[] { 10.0 }, Row(Page(api, ("rows", "AGE"), ("edges", "GENDER"), ("pageIndex", "1")), "Total"));
+            // Past the last page, display gives the first.
+            Assert.Equal("AGE - Male", Page(api, ("rows", "AGE"), ("edges", "GENDER"), ("pageIndex", "7"))["title"]);
+        }
+
+        [Fact]
+        public void SettingsSentAsAnObjectBreakOrGatherThePages()
+        {
+            var api = SignIn();
+            var single = Ok(api, "getPages", ("rows", "AGE"), ("edges", "GENDER"), ("settings", "{\"results\":{\"singlePage\":true}}"));
+            Assert.Single(List(Data(single)));
+            Assert.Equal(true, single["singlePage"]);
+            var broken = List(Data(Ok(api, "getPages", ("rows", "AGE|SATISFACTION"), ("columns", "GENDER"), ("settings", "{\"rows\":{\"breakTable\":true}}"))));
+            Assert.Equal(new[] { "AGE x GENDER", "SATISFACTION x GENDER" }, Strings(broken, "title"));
+        }
+
+        [Fact]
+        public void SettingsSuppressSortAndHideTotals()
+        {
+            var api = SignIn();
+            var sorted = Page(api, ("rows", "AGE"), ("calculations", "[1]"), ("settings", "{\"rows\":{\"sort\":\"desc\",\"total\":false}}"));
+            Assert.Equal(new[] { "35-49", "50 and over", "18-24", "25-34" }, Strings(Rows(sorted), "caption"));
+            var suppressed = Page(api, ("rows", "AGE"), ("calculations", "[1]"), ("settings", "{\"rows\":{\"suppression\":8,\"total\":false}}"));
+            Assert.Equal(new[] { "35-49", "50 and over" }, Strings(Rows(suppressed), "caption"));
+        }
+
+        [Fact]
+        public void WavesAndWeightingChooseAndWeighTheInterviews()
+        {
+            var api = SignIn();
+            Assert.Equal(new[] { 15.0 }, Row(Page(api, ("rows", "GENDER"), ("calculations", "1"), ("waves", "Wave 2")), "Total"));
+            Assert.Equal(new[] { 22.5 }, Row(Page(api, ("rows", "GENDER"), ("calculations", "1"), ("weighting", "Interview weight")), "Male"));
+            Assert.Equal(new[] { 20.0 }, Row(Page(api, ("rows", "GENDER"), ("calculations", "1"), ("weighting", "-1")), "Male"));
+        }
+
+        [Fact]
+        public void TotalCalculationsGiveTheStatisticsOfANumericQuestionPerColumn()
+        {
+            var page = Page(SignIn(), ("rows", "SATISFACTION"), ("columns", "GENDER"), ("calculations", "[5,6,7,8,9]"));
+            Assert.Equal(new[] { 30.0, 20, 10 }, Row(page, "Base", "Base"));
+            Assert.Equal(new[] { 5.1, 4.9, 5.5 }, Row(page, "Mean", "Mean"));
+            Assert.Equal(new[] { 0.0, 0, 1 }, Row(page, "Minimum", "Minimum"));
+            Assert.Equal(new[] { 10.0, 10, 10 }, Row(page, "Maximum", "Maximum"));
+            Assert.Equal(new[] { 153.0, 98, 55 }, Row(page, "Sum", "Sum"));
+        }
+
+        [Fact]
+        public void RowsTakeTheRequestsResponsesGroupsAndTotalResponse()
+        {
+            var rows = "[{\"shortcut\":\"AGE\",\"responses\":[\"1\",{\"caption\":\"25+\",\"responses\":[\"2\",\"3\",\"4\"]}]," +
+                "\"totalResponse\":{\"groupAll\":true,\"caption\":\"All ages\",\"position\":\"last\"}}]";
+            var page = Page(SignIn(), ("rows", rows), ("calculations", "[1]"), ("settings", "{\"rows\":{\"total\":false}}"));
+            Assert.Equal(new[] { "18-24", "25+", "All ages" }, Strings(Rows(page), "caption"));
+            Assert.Equal(new[] { 23.0 }, Row(page, "25+"));
+            Assert.Equal(new[] { 30.0 }, Row(page, "All ages"));
+        }
+
+        [Fact]
+        public void CalculationObjectsChooseTheirTotalCodesAndWhereTheyShow()
+        {
+            var calculations = "[{\"code\":1,\"totalInRows\":5,\"displayInColumns\":false,\"table\":true},{\"code\":2,\"hidden\":true,\"table\":false}]";
+            var page = Page(SignIn(), ("rows", "AGE"), ("columns", "GENDER"), ("calculations", calculations));
+            Assert.Equal(new[] { "Counts" }, Strings(Rows(page), "calculation").Distinct());
+            Assert.Equal(new[] { 30.0, 20, 10 }, Row(page, "Total"));
+            Assert.Equal(new[] { double.NaN, 5, 2 }, Row(page, "18-24"));
+        }
+
+        [Fact]
+        public void DisplayIsTheDefaultActionEvenWithAChartThatIsNotFound()
+        {
+            var api = SignIn();
+            var answer = Api.Answer(api.Post(("token", api.Token), ("explicitToken", api.ExplicitToken), ("survey", "1"), ("rows", "GENDER"), ("chart", "No such chart")));
+            Assert.Equal(1, answer["success"]);
+            Assert.Contains("<td>20</td>", (string)answer["data"]);
+        }
+
+        [Fact]
+        public void GetCalculationsListsTheDefaultOrAStandardCollection()
+        {
+            var api = SignIn();
+            var all = List(Data(Ok(api, "getCalculations")));
+            Assert.Equal(new[] { "1", "2" }, Strings(all.Where(c => (bool)c["selected"]), "code"));
+            Assert.Equal(new[] { "5", "6", "7", "8", "9" }, Strings(List(Data(Ok(api, "getCalculations", ("toBuild", "total")))), "code"));
+            var sort = List(Data(Ok(api, "getCalculations", ("toBuild", "sort"))));
+            Assert.True(sort.All(c => (string)c["type"] == "inner" && c.ContainsKey("numberFormatting")));
+            var flat = List(Data(Ok(api, "getCalculations", ("dimension", "flat"))));
+            Assert.DoesNotContain("3", Strings(flat, "code"));
+            Assert.False(flat[0].ContainsKey("totalInColumns"));
+            Assert.Equal(1, List(Data(Ok(api, "getCalculations", ("dimension", "cross"))))[0]["totalInColumns"]);
+        }
+
+        [Fact]
+        public void ValidateCalculationChecksItsParameters()
+        {
+            var api = SignIn();
+            Assert.Equal("error.expectedCalculationsParam", Error(api, "validateCalculation", ("index", "0")));
+            Assert.Equal("error.expectedIndexParam", Error(api, "validateCalculation", ("calculations", "[1]")));
+            Assert.Equal("error.invalidIndexParam", Error(api, "validateCalculation", ("calculations", "[1]"), ("index", "x")));
+            Assert.Equal("error.invalidIndexParam", Error(api, "validateCalculation", ("calculations", "[1,2]"), ("index", "2")));
+            Assert.Equal("error.invalidCalculationsParam", Error(api, "validateCalculation", ("calculations", "[999]"), ("index", "0")));
+            Assert.Equal("error.scriptEmpty", Error(api, "validateCalculation", ("calculations", "[1,2]"), ("index", "1")));
+        }
+
+        [Fact]
+        public void GetInterviewsListsAPageOfAnswersAsTextOrHtml()
+        {
+            var api = SignIn();
+            var text = (Dictionary<string, object>)Data(Ok(api, "getInterviews", ("questions", "GENDER|PRODUCTS|SATISFACTION|COMMENT"), ("maxPerPage", "3"), ("pageIndex", "1")));
+            Assert.Equal(new object[] { 30, 10 }, new[] { text["interviewCount"], text["pageCount"] });
+            var sixth = List(text["interviews"])[2];
+            Assert.Equal(6, sixth["id"]);
+            Assert.Equal(new object[] { "Female", "Product A, Product B", "9", "" }, (object[])sixth["values"]);
+            var html = Ok(api, "getInterviews", ("questions", "PRODUCTS"), ("format", "html"), ("settings", "{\"rawData\":{\"displayValue\":\"value\",\"separator\":\";\"}}"));
+            Assert.Contains("<tr><td>6</td><td>1;2</td></tr>", (string)((Dictionary<string, object>)Data(html))["html"]);
+            Assert.True(html.ContainsKey("stylesheet"));
+            Assert.Equal("error.noQuestionsDefined", Error(api, "getInterviews"));
+        }
+
+        /// <summary>Posts exportTo; answers the file name and the workbook's sheets (name and cell texts).</summary>
+        static (string FileName, List<(string Name, List<string[]> Rows)> Sheets) Export(Api api, params (string Name, string Value)[] fields)
+        {
+            var all = new[] { ("action", "exportTo"), ("token", api.Token), ("explicitToken", api.ExplicitToken), ("survey", "1"), ("fileFormat", "excel") }.Concat(fields);
+            using (var client = new HttpClient())
+            {
+                client.DefaultRequestHeaders.Referrer = new Uri(Site.BaseUrl);
+                var reply = client.PostAsync(Site.BaseUrl + Site.Handler, new FormUrlEncodedContent(all.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)))).GetAwaiter().GetResult();
+                using (var document = SpreadsheetDocument.Open(new MemoryStream(reply.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult()), false))
+                {
+                    var sheets = document.WorkbookPart.Workbook.Descendants<Sheet>().Select(s => ((string)s.Name,
+                        ((WorksheetPart)document.WorkbookPart.GetPartById(s.Id)).Worksheet.Descendants<Row>().Select(r => r.Elements<Cell>().Select(c => c.InnerText).ToArray()).ToList())).ToList();
+                    return (reply.Content.Headers.ContentDisposition.FileName.Trim('"'), sheets);
+                }
+            }
+        }
+
+        [Fact]
+        public void ExportCrossTabWritesASummaryAndASheetPerEdgeResponse()
+        {
+            var (fileName, sheets) = Export(SignIn(), ("entity", "crosstab"), ("rows", "AGE"), ("columns", "GENDER"), ("edges", "GENDER"));
+            Assert.Equal("crosstab.xlsx", fileName);
+            Assert.Equal(new[] { "Summary", "AGE x GENDER - Male", "AGE x GENDER - Female" }, sheets.Select(s => s.Name));
+            Assert.Equal(new[] { "AGE", "", "Total", "Male", "Female" }, sheets[1].Rows[0]);
+            Assert.Equal(new[] { "18-24", "Counts", "5", "5", "0" }, sheets[1].Rows[3]);
+        }
+
+        [Fact]
+        public void ExportRawDataWritesEveryInterviewNamedFromTheTitle()
+        {
+            foreach (var entity in new[] { "rawdata", "interviews" })
+            {
+                var (fileName, sheets) = Export(SignIn(), ("entity", entity), ("questions", "GENDER|SATISFACTION"), ("maxPerPage", "2"), ("fileNameFromTitle", "true"));
+                Assert.Equal("GENDER SATISFACTION.xlsx", fileName);
+                Assert.Equal(31, sheets.Single().Rows.Count);
+                Assert.Equal(new[] { "3", "Female", "10" }, sheets.Single().Rows[3]);
+            }
+        }
+
+        /// <summary>Needs the script evaluator (ScriptEvaluator.SelectInterviews) and the sub-population
+        /// storage: the universe "Aged 25 and over" (^AGE^ &gt; 1) keeps 23 interviews, and a temporary
+        /// sub-population of women among them 8.</summary>
+        [Fact]
+        public void UniverseAndTemporarySubPopulationFilterTheInterviews()
+        {
+            var api = SignIn();
+            Assert.Equal(new[] { 23.0 }, Row(Page(api, ("rows", "GENDER"), ("calculations", "1"), ("universe", "1")), "Total"));
+            Assert.Equal(new[] { 8.0 }, Row(Page(api, ("rows", "GENDER"), ("calculations", "1"), ("universe", "1"),
+                ("subPopulation", "{\"script\":\"^GENDER^ > 1\"}")), "Total"));
+        }
+    }
+}

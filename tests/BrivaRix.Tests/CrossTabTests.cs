@@ -43,7 +43,7 @@ namespace BrivaRix.Tests
         static List<Dictionary<string, object>> Rows(Dictionary<string, object> page) => List(List(page["tables"])[0]["rows"]);
 
         /// <summary>The values of a row of the page's first table, by caption and calculation (null as NaN).</summary>
-        static double[] Row(Dictionary<string, object> page, string caption, string calculation = "Counts") =>
+        static double[] Row(Dictionary<string, object> page, string caption, string calculation = "Count") =>
             ((object[])Rows(page).Single(r => (string)r["caption"] == caption && (string)r["calculation"] == calculation)["values"])
                 .Select(v => v == null ? double.NaN : Math.Round(Convert.ToDouble(v), 2)).ToArray();
 
@@ -52,13 +52,13 @@ namespace BrivaRix.Tests
         {
             var page = Page(SignIn(), ("rows", "AGE"), ("columns", "GENDER"), ("calculations", "[1,2,3,4]"));
             Assert.Equal("AGE x GENDER", page["title"]);
-            Assert.Equal(new[] { "Total", "Male", "Female" }, Strings(List(List(page["tables"])[0]["columns"]), "caption"));
-            Assert.Equal(new[] { "Total", "18-24", "25-34", "35-49", "50 and over" }, Strings(Rows(page), "caption").Distinct());
-            Assert.Equal(new[] { 30.0, 20, 10 }, Row(page, "Total"));
-            Assert.Equal(new[] { 7.0, 5, 2 }, Row(page, "18-24"));
-            Assert.Equal(new[] { 23.33, 25, 20 }, Row(page, "18-24", "Column %"));
-            Assert.Equal(new[] { 100, 71.43, 28.57 }, Row(page, "18-24", "Row %"));
-            Assert.Equal(new[] { 23.33, 16.67, 6.67 }, Row(page, "18-24", "Total %"));
+            Assert.Equal(new[] { "Male", "Female", "Total" }, Strings(List(List(page["tables"])[0]["columns"]), "caption"));
+            Assert.Equal(new[] { "18-24", "25-34", "35-49", "50 and over", "Total" }, Strings(Rows(page), "caption").Distinct());
+            Assert.Equal(new[] { 20.0, 10, 30 }, Row(page, "Total"));
+            Assert.Equal(new[] { 5.0, 2, 7 }, Row(page, "18-24"));
+            Assert.Equal(new[] { 25, 20, 23.33 }, Row(page, "18-24", "Column %"));
+            Assert.Equal(new[] { 71.43, 28.57, 100 }, Row(page, "18-24", "Row %"));
+            Assert.Equal(new[] { 16.67, 6.67, 23.33 }, Row(page, "18-24", "Total %"));
         }
 
         [Fact]
@@ -68,9 +68,41 @@ namespace BrivaRix.Tests
             var html = (string)answer["data"];
             Assert.StartsWith("<table", html);
             Assert.Contains("<caption>By gender</caption>", html);
-            Assert.Contains("<th>Male</th><th>Counts</th><td>20</td>", html);
-            Assert.Contains("<th>Male</th><th>Column %</th><td>66.7%</td>", html);
+            Assert.Contains("<th>Male</th><th>Count</th><td>20</td>", html);
+            Assert.Contains("<th>Male</th><th>Column %</th><td>66.67</td>", html);
             Assert.True(((Dictionary<string, object>)answer["stylesheet"]).ContainsKey("root"));
+        }
+
+        [Fact]
+        public void DisplayTakesATabStyleAndDrawsChartsWithAChartTemplate()
+        {
+            var api = SignIn();
+            var styled = Ok(api, "display", ("rows", "GENDER"), ("tabStyle", "Classic"));
+            Assert.StartsWith("<table class=\"sv-tabstyle-1\">", (string)styled["data"]);
+            Assert.Contains(".sv-tabstyle-1 td", (string)((Dictionary<string, object>)styled["stylesheet"])["definition"]);
+            var chart = List(Page(api, ("rows", "AGE"), ("columns", "GENDER"), ("chart", "Bars"))["charts"])[0];
+            Assert.Equal("18-24 - Count", ((object[])chart["labels"])[0]);
+            Assert.Equal(new[] { "Male", "Female", "Total" }, Strings(List(chart["datasets"]), "label"));
+            var html = Ok(api, "display", ("rows", "AGE"), ("columns", "GENDER"), ("chart", "1"));
+            Assert.StartsWith("<canvas", (string)html["data"]);
+            Assert.Equal("bar", ((Dictionary<string, object>)html["chart"])["type"]);
+        }
+
+        [Fact]
+        public void DisplayTakesStoredSettingsByIdOrName()
+        {
+            var api = SignIn();
+            var name = "One page " + Guid.NewGuid().ToString("N");
+            var id = ((Dictionary<string, object>)Data(Ok(api, "saveXTabSettings", ("name", name), ("definition", "{\"results\":{\"singlePage\":true}}"), ("calculations", "[3]"))))["id"].ToString();
+            try
+            {
+                Assert.Single(List(Data(Ok(api, "getPages", ("rows", "AGE"), ("edges", "GENDER"), ("settings", name)))));
+                Assert.Equal(new[] { "Row %" }, Strings(Rows(Page(api, ("rows", "AGE"), ("columns", "GENDER"), ("settings", id))), "calculation").Distinct());
+            }
+            finally
+            {
+                api.Call("deleteXTabSettings", ("survey", "1"), ("id", id));
+            }
         }
 
         [Fact]
@@ -78,7 +110,7 @@ namespace BrivaRix.Tests
         {
             var api = SignIn();
             var pages = List(Data(Ok(api, "getPages", ("rows", "AGE"), ("edges", "GENDER"))));
-            Assert.Equal(new[] { "AGE - Male", "AGE - Female" }, Strings(pages, "title"));
+            Assert.Equal(new[] { "AGE - Male", "AGE - Female", "AGE - Total" }, Strings(pages, "title"));
             Assert.Equal(new[] { 10.0 }, Row(Page(api, ("rows", "AGE"), ("edges", "GENDER"), ("pageIndex", "1")), "Total"));
             // Past the last page, display gives the first.
             Assert.Equal("AGE - Male", Page(api, ("rows", "AGE"), ("edges", "GENDER"), ("pageIndex", "7"))["title"]);
@@ -117,12 +149,14 @@ namespace BrivaRix.Tests
         [Fact]
         public void TotalCalculationsGiveTheStatisticsOfANumericQuestionPerColumn()
         {
-            var page = Page(SignIn(), ("rows", "SATISFACTION"), ("columns", "GENDER"), ("calculations", "[5,6,7,8,9]"));
-            Assert.Equal(new[] { 30.0, 20, 10 }, Row(page, "Base", "Base"));
-            Assert.Equal(new[] { 5.1, 4.9, 5.5 }, Row(page, "Mean", "Mean"));
-            Assert.Equal(new[] { 0.0, 0, 1 }, Row(page, "Minimum", "Minimum"));
+            var page = Page(SignIn(), ("rows", "SATISFACTION"), ("columns", "GENDER"), ("calculations", "[5,6,7,8,9,10,11]"));
+            Assert.Equal(new[] { 20.0, 10, 30 }, Row(page, "Total count", "Total count"));
+            Assert.Equal(new[] { 100.0, 100, 100 }, Row(page, "Total column %", "Total column %"));
+            Assert.Equal(new[] { 4.9, 5.5, 5.1 }, Row(page, "Mean", "Mean"));
+            Assert.Equal(3.13, Row(page, "Standard deviation", "Standard deviation")[2]);
+            Assert.Equal(new[] { 0.0, 1, 0 }, Row(page, "Minimum", "Minimum"));
             Assert.Equal(new[] { 10.0, 10, 10 }, Row(page, "Maximum", "Maximum"));
-            Assert.Equal(new[] { 153.0, 98, 55 }, Row(page, "Sum", "Sum"));
+            Assert.Equal(new[] { 98.0, 55, 153 }, Row(page, "Sum", "Sum"));
         }
 
         [Fact]
@@ -141,9 +175,9 @@ namespace BrivaRix.Tests
         {
             var calculations = "[{\"code\":1,\"totalInRows\":5,\"displayInColumns\":false,\"table\":true},{\"code\":2,\"hidden\":true,\"table\":false}]";
             var page = Page(SignIn(), ("rows", "AGE"), ("columns", "GENDER"), ("calculations", calculations));
-            Assert.Equal(new[] { "Counts" }, Strings(Rows(page), "calculation").Distinct());
-            Assert.Equal(new[] { 30.0, 20, 10 }, Row(page, "Total"));
-            Assert.Equal(new[] { double.NaN, 5, 2 }, Row(page, "18-24"));
+            Assert.Equal(new[] { "Count" }, Strings(Rows(page), "calculation").Distinct());
+            Assert.Equal(new[] { 20.0, 10, 30 }, Row(page, "Total"));
+            Assert.Equal(new[] { 5.0, 2, double.NaN }, Row(page, "18-24"));
         }
 
         [Fact]
@@ -159,15 +193,12 @@ namespace BrivaRix.Tests
         public void GetCalculationsListsTheDefaultOrAStandardCollection()
         {
             var api = SignIn();
-            var all = List(Data(Ok(api, "getCalculations")));
-            Assert.Equal(new[] { "1", "2" }, Strings(all.Where(c => (bool)c["selected"]), "code"));
-            Assert.Equal(new[] { "5", "6", "7", "8", "9" }, Strings(List(Data(Ok(api, "getCalculations", ("toBuild", "total")))), "code"));
-            var sort = List(Data(Ok(api, "getCalculations", ("toBuild", "sort"))));
-            Assert.True(sort.All(c => (string)c["type"] == "inner" && c.ContainsKey("numberFormatting")));
-            var flat = List(Data(Ok(api, "getCalculations", ("dimension", "flat"))));
-            Assert.DoesNotContain("3", Strings(flat, "code"));
-            Assert.False(flat[0].ContainsKey("totalInColumns"));
-            Assert.Equal(1, List(Data(Ok(api, "getCalculations", ("dimension", "cross"))))[0]["totalInColumns"]);
+            var defaults = List(Data(Ok(api, "getCalculations")));
+            Assert.Equal(new[] { "1", "2" }, Strings(defaults.Where(c => (bool)c["isSelected"]), "code"));
+            Assert.Equal(new[] { "5", "6", "7", "8", "9", "10", "11" }, Strings(List(Data(Ok(api, "getCalculations", ("toBuild", "total")))), "code"));
+            Assert.Equal(new[] { "1", "2", "3", "4" }, Strings(List(Data(Ok(api, "getCalculations", ("toBuild", "sort")))), "code"));
+            Assert.Equal(new[] { "1", "2", "3", "4", "20" }, Strings(List(Data(Ok(api, "getCalculations", ("toBuild", "custom"), ("dimension", "cross")))), "code"));
+            Assert.Equal(new[] { "5", "6", "7", "8", "9", "10", "11" }, Strings(List(Data(Ok(api, "getCalculations", ("toBuild", "custom"), ("dimension", "flat")))), "code"));
         }
 
         [Fact]
@@ -219,9 +250,9 @@ namespace BrivaRix.Tests
         {
             var (fileName, sheets) = Export(SignIn(), ("entity", "crosstab"), ("rows", "AGE"), ("columns", "GENDER"), ("edges", "GENDER"));
             Assert.Equal("crosstab.xlsx", fileName);
-            Assert.Equal(new[] { "Summary", "AGE x GENDER - Male", "AGE x GENDER - Female" }, sheets.Select(s => s.Name));
-            Assert.Equal(new[] { "AGE", "", "Total", "Male", "Female" }, sheets[1].Rows[0]);
-            Assert.Equal(new[] { "18-24", "Counts", "5", "5", "0" }, sheets[1].Rows[3]);
+            Assert.Equal(new[] { "Summary", "AGE x GENDER - Male", "AGE x GENDER - Female", "AGE x GENDER - Total" }, sheets.Select(s => s.Name));
+            Assert.Equal(new[] { "AGE", "", "Male", "Female", "Total" }, sheets[1].Rows[0]);
+            Assert.Equal(new[] { "18-24", "Count", "5", "0", "5" }, sheets[1].Rows[1]);
         }
 
         [Fact]

@@ -61,7 +61,7 @@ namespace SyvonixVistaCmn.Analysis.XTab
             List<Tuple<int, Category>> edgeParts = edges.SelectMany((q, i) => data.Categories(q).Select(c => Tuple.Create(i, c))).ToList();
             if (edges.Count == 0 || options.Totals.Edge.Visible)
             {
-                edgeParts.Insert(0, Tuple.Create(-1, edges.Count == 0 ? null : new Category(null, options.Totals.Edge.Caption, null, true)));
+                edgeParts.Insert(options.Totals.Edge.ShowAtBeginning ? 0 : edgeParts.Count, Tuple.Create(-1, edges.Count == 0 ? null : new Category(null, options.Totals.Edge.Caption, null, true)));
             }
             List<List<IQuestion>> rowParts = Parts(rows, chart ? options.Chart.OnePagePerQuestionInRow : options.Breaks.OnePagePerQuestionInRow);
             List<List<IQuestion>> columnParts = Parts(columns, chart ? options.Chart.OnePagePerQuestionInColumn : options.Breaks.OnePagePerQuestionInColumn);
@@ -88,12 +88,17 @@ namespace SyvonixVistaCmn.Analysis.XTab
             return pages;
         }
 
+        /// <summary>
+        /// Tables show the calculations but the chart-only ones; charts those displayed in both
+        /// or in charts only.
+        /// </summary>
         private List<Calculation> Calculations(bool chart)
         {
             List<Calculation> selected = _definition.Settings.Calculations.OfType<Calculation>().Where(c => c.IsSelected && !c.IsHidden).ToList();
-            List<Calculation> shown = selected.Where(c => c.IsShownIn(chart)).ToList();
+            List<Calculation> shown = selected.Where(c => chart ? c.Display == eCalculationDisplayType.Normal || c.Display == eCalculationDisplayType.ChartOnly
+                : c.Display != eCalculationDisplayType.ChartOnly).ToList();
             return shown.Count > 0 ? shown : selected.Count > 0 ? selected
-                : new List<Calculation> { (Calculation)CalculationFactory.GetCalculation(_context, CalculationFactory.Counts, null) };
+                : new List<Calculation> { (Calculation)CalculationFactory.GetCalculation(_context, (int)eCalculationCode.Count, null) };
         }
 
         private static List<List<IQuestion>> Parts(List<IQuestion> questions, bool oneEach)

@@ -3,6 +3,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Globalization;
 using System.Linq;
 using System.Net;
 using System.Text;
@@ -16,8 +17,11 @@ namespace SyvonixVistaCmn.Analysis.XTab
     /// One table of a cross-tab, computed on the interviews of one edge response (all without
     /// edges): a column per column response and a total column; for each row question its
     /// total row (the interviews that answered it) and a row per response, each repeated per
-    /// inner calculation, then a row per total calculation. Suppression drops the responses
-    /// counted under the threshold; sorting orders them by count.
+    /// inner calculation (count, column %, row %, total %; the script one counts the interviews
+    /// its script selects, as a % of those its base script selects when it has one), then a row
+    /// per total calculation: the question's total count, its % of the column, and the mean,
+    /// standard deviation, minimum, maximum and sum of the answers' values (InterviewData.Value).
+    /// Suppression drops the responses counted under the threshold; sorting orders them by count.
     /// </summary>
     public class XTabTable
     {
@@ -130,8 +134,7 @@ namespace SyvonixVistaCmn.Analysis.XTab
                 question = row.Question;
                 html.Append("<tr" + (row.IsTotal ? " class=\"total\"" : string.Empty) + "><th>" + WebUtility.HtmlEncode(row.Caption) + "</th>");
                 html.Append(calculationColumn ? "<th>" + WebUtility.HtmlEncode(row.Calculation.Name) + "</th>" : string.Empty);
-                Calculation.Formatting formatting = (Calculation.Formatting)row.Calculation.NumberFormatting;
-                html.Append(string.Concat(row.Values.Select(v => "<td>" + WebUtility.HtmlEncode(formatting.Format(v)) + "</td>")));
+                html.Append(string.Concat(row.Values.Select(v => "<td>" + WebUtility.HtmlEncode(Format(row.Calculation.NumberFormatting, v)) + "</td>")));
                 html.Append("</tr>");
             }
             html.Append("</tbody>");
@@ -149,7 +152,34 @@ namespace SyvonixVistaCmn.Analysis.XTab
         public IEnumerable<object[]> ToSheetRows()
         {
             return Rows.Select(r => new object[] { r.Caption, r.Calculation.Name }.Concat(r.Values.Select(v =>
-                v.HasValue ? (object)Math.Round(v.Value, Math.Max(0, r.Calculation.NumberFormatting.Digits)) : null)).ToArray());
+                v.HasValue ? (object)Math.Round(v.Value, Digits(r.Calculation.NumberFormatting)) : null)).ToArray());
+        }
+
+        /// <summary>
+        /// A value as the formatting writes it: its digits (-1: up to 2), percent sign,
+        /// parentheses, and the texts replacing zero and values under the small threshold.
+        /// </summary>
+        private static string Format(INumberFormatting formatting, double? value)
+        {
+            if (value == null)
+            {
+                return string.Empty;
+            }
+            if (formatting.EnableZeroReplacement && value.Value == 0)
+            {
+                return formatting.ReplaceZeroBy;
+            }
+            if (formatting.EnableSmallReplacement && value.Value != 0 && Math.Abs(value.Value) < formatting.SmallThreshold)
+            {
+                return formatting.ReplaceSmallBy;
+            }
+            string text = value.Value.ToString(formatting.Digits < 0 ? "0.##" : "F" + Digits(formatting), CultureInfo.InvariantCulture) + (formatting.PercentageSign ? "%" : string.Empty);
+            return formatting.Parenthesis ? "(" + text + ")" : text;
+        }
+
+        private static int Digits(INumberFormatting formatting)
+        {
+            return formatting.Digits < 0 ? 2 : Math.Min(15, formatting.Digits);
         }
 
         private IEnumerable<Category> Ordered(List<Category> categories, IMergeOptionsSuppression suppression, int sort)
@@ -194,21 +224,21 @@ namespace SyvonixVistaCmn.Analysis.XTab
             int code = calculation[totalRow ? eSubCalculationIndex.ForRows : column.IsTotal ? eSubCalculationIndex.ForColumns : eSubCalculationIndex.ForSummary].CalculationCode;
             if (CalculationFactory.GetCalculationType(code) == eCalculationType.Total)
             {
-                return Statistic(code, question, answered, column.Interviews);
+                return Statistic((eCalculationCode)code, question, answered, column.Interviews);
             }
             HashSet<int> interviews = row == null ? answered : row.Interviews;
             double cell = Count(interviews, column.Interviews);
-            switch (code)
+            switch ((eCalculationCode)code)
             {
-                case CalculationFactory.Counts:
+                case eCalculationCode.Count:
                     return cell;
-                case CalculationFactory.ColumnPercent:
+                case eCalculationCode.ColumnPercent:
                     return Percent(cell, Count(answered, column.Interviews));
-                case CalculationFactory.RowPercent:
+                case eCalculationCode.RowPercent:
                     return Percent(cell, Count(interviews));
-                case CalculationFactory.TotalPercent:
+                case eCalculationCode.TotalPercent:
                     return Percent(cell, Count(answered));
-                case CalculationFactory.Custom:
+                case eCalculationCode.Script:
                     if (string.IsNullOrEmpty(calculation.Script))
                     {
                         return null;
@@ -223,15 +253,15 @@ namespace SyvonixVistaCmn.Analysis.XTab
         /// <summary>
         /// A total calculation on the answers of a column's interviews to the question.
         /// </summary>
-        private double? Statistic(int code, IQuestion question, HashSet<int> answered, HashSet<int> column)
+        private double? Statistic(eCalculationCode code, IQuestion question, HashSet<int> answered, HashSet<int> column)
         {
             if (question == null)
             {
                 return null;
             }
-            if (code == CalculationFactory.Base)
+            if (code == eCalculationCode.TotalCount || code == eCalculationCode.TotalColumnPercent)
             {
-                return Count(answered, column);
+                return code == eCalculationCode.TotalCount ? Count(answered, column) : Percent(Count(answered, column), Count(column));
             }
             List<Tuple<double, double>> values = new List<Tuple<double, double>>();
             foreach (KeyValuePair<int, List<InterviewData.Answer>> answers in _data.Of(question.Id).Where(a => In(a.Key, column, _edge)))
@@ -243,14 +273,17 @@ namespace SyvonixVistaCmn.Analysis.XTab
             {
                 return null;
             }
+            double weights = values.Sum(v => v.Item1);
+            double mean = weights == 0 ? 0 : values.Sum(v => v.Item1 * v.Item2) / weights;
             switch (code)
             {
-                case CalculationFactory.Mean:
-                    double weights = values.Sum(v => v.Item1);
-                    return weights == 0 ? (double?)null : values.Sum(v => v.Item1 * v.Item2) / weights;
-                case CalculationFactory.Minimum:
+                case eCalculationCode.Mean:
+                    return weights == 0 ? (double?)null : mean;
+                case eCalculationCode.StandardDeviation:
+                    return weights == 0 ? (double?)null : Math.Sqrt(values.Sum(v => v.Item1 * (v.Item2 - mean) * (v.Item2 - mean)) / weights);
+                case eCalculationCode.Minimum:
                     return values.Min(v => v.Item2);
-                case CalculationFactory.Maximum:
+                case eCalculationCode.Maximum:
                     return values.Max(v => v.Item2);
                 default:
                     return values.Sum(v => v.Item1 * v.Item2);

@@ -1,52 +1,39 @@
 // Stand-in for the missing SyvonixVistaCmn library.
+using System.Collections.Generic;
 using System.Linq;
 using SyvonixVistaCmn.Core;
 
 namespace SyvonixVistaCmn.Survey.UserData
 {
     /// <summary>
-    /// The calculations a cross-tab computes, by code. Inner ones give a value per row response
-    /// and column: 1 counts, 2 column %, 3 row %, 4 total %, 100 custom (the count of the
-    /// interviews its script selects, as a % of those its base script selects when it has one).
-    /// Total ones give a value per row question and column: 5 base (the interviews that
-    /// answered), 6 mean, 7 minimum, 8 maximum and 9 sum of the answers' values (a numeric
-    /// question's value, a closed response's factor or else its entry code).
+    /// Builds calculations from their code (see eCalculationCode): each known code has a name
+    /// and a type (inner or total).
     /// </summary>
     public static class CalculationFactory
     {
-        public const int Counts = 1;
-        public const int ColumnPercent = 2;
-        public const int RowPercent = 3;
-        public const int TotalPercent = 4;
-        public const int Base = 5;
-        public const int Mean = 6;
-        public const int Minimum = 7;
-        public const int Maximum = 8;
-        public const int Sum = 9;
-        public const int Custom = 100;
-
-        private static readonly int[] Codes = { Counts, ColumnPercent, RowPercent, TotalPercent, Base, Mean, Minimum, Maximum, Sum, Custom };
-        private static readonly string[] Names = { "Counts", "Column %", "Row %", "Total %", "Base", "Mean", "Minimum", "Maximum", "Sum", "Custom" };
+        private static readonly Dictionary<eCalculationCode, string> Names = new Dictionary<eCalculationCode, string>
+        {
+            { eCalculationCode.Count, "Count" }, { eCalculationCode.ColumnPercent, "Column %" },
+            { eCalculationCode.RowPercent, "Row %" }, { eCalculationCode.TotalPercent, "Total %" },
+            { eCalculationCode.TotalCount, "Total count" }, { eCalculationCode.TotalColumnPercent, "Total column %" },
+            { eCalculationCode.Mean, "Mean" }, { eCalculationCode.StandardDeviation, "Standard deviation" },
+            { eCalculationCode.Minimum, "Minimum" }, { eCalculationCode.Maximum, "Maximum" },
+            { eCalculationCode.Sum, "Sum" }, { eCalculationCode.Script, "Script" }
+        };
 
         /// <summary>
-        /// A new calculation of this code, or a copy of the settings' one; null for an unknown
-        /// code.
+        /// A calculation of a known code, or null. When the settings hold a calculation of that
+        /// code, a copy of it (with its options) is given.
         /// </summary>
         public static ICalculation GetCalculation(IContext context, int code, IXTabSettings settings)
         {
-            Calculation own = settings == null || settings.Calculations == null ? null
-                : settings.Calculations.OfType<Calculation>().FirstOrDefault(c => c.Code == code);
-            if (own != null)
-            {
-                return own.Clone();
-            }
-            int index = System.Array.IndexOf(Codes, code);
-            if (index < 0)
+            if (!Names.ContainsKey((eCalculationCode)code))
             {
                 return null;
             }
-            bool percentage = code >= ColumnPercent && code <= TotalPercent || code == Custom;
-            return new Calculation(code, Names[index], percentage ? 1 : code == Counts || code == Base ? 0 : 2, percentage);
+            Calculation stored = settings == null || settings.Calculations == null ? null
+                : settings.Calculations.Cast<Calculation>().FirstOrDefault(c => c.Code == code);
+            return stored != null ? Calculation.FromHashtable(stored.ToHashtable()) : new Calculation(code, Names[(eCalculationCode)code]);
         }
 
         public static ICalculationCollection GetCollection(IContext context)
@@ -55,57 +42,41 @@ namespace SyvonixVistaCmn.Survey.UserData
         }
 
         /// <summary>
-        /// Custom: every calculation; Total: the total ones; Sort: the inner ones, which a
-        /// table's responses can be sorted on.
+        /// Every calculation (custom), those that can total a table's rows or columns (total),
+        /// or those that can sort responses (sort: the inner ones but the script).
         /// </summary>
         public static ICalculationCollection GetStandardCollection(IContext context, eCalculationCollectionType type)
         {
             CalculationCollection collection = new CalculationCollection();
-            foreach (int code in Codes)
+            foreach (eCalculationCode code in Names.Keys.Where(c => type == eCalculationCollectionType.Custom
+                || (type == eCalculationCollectionType.Total) == (GetCalculationType((int)c) == eCalculationType.Total) && c != eCalculationCode.Script))
             {
-                bool total = GetCalculationType(code) == eCalculationType.Total;
-                if (type == eCalculationCollectionType.Custom || total == (type == eCalculationCollectionType.Total))
-                {
-                    ICalculation calculation = GetCalculation(context, code, null);
-                    if (type == eCalculationCollectionType.Sort)
-                    {
-                        calculation.Display = eCalculationDisplayType.SortTotalList;
-                    }
-                    collection.Add(calculation);
-                }
+                collection.Add(new Calculation((int)code, Names[code]));
             }
             return collection;
         }
 
         /// <summary>
-        /// Every calculation, with counts and column % selected.
+        /// The calculations of fresh settings: count and column percentage, selected.
         /// </summary>
         public static ICalculationCollection GetDefaultCollection(IContext context)
         {
-            ICalculationCollection collection = GetStandardCollection(context, eCalculationCollectionType.Custom);
-            foreach (Calculation calculation in collection)
+            CalculationCollection collection = new CalculationCollection();
+            foreach (eCalculationCode code in new[] { eCalculationCode.Count, eCalculationCode.ColumnPercent })
             {
-                calculation.IsSelected = calculation.Code == Counts || calculation.Code == ColumnPercent;
+                collection.Add(new Calculation((int)code, Names[code]) { IsSelected = true });
             }
             return collection;
         }
 
         public static IConditionalFormatting GetConditionalFormatting()
         {
-            return new Calculation.ConditionalFormatting();
+            return new ConditionalFormatting();
         }
 
         public static eCalculationType GetCalculationType(int code)
         {
-            return code >= Base && code <= Sum ? eCalculationType.Total : eCalculationType.Inner;
-        }
-
-        /// <summary>
-        /// Row % and total % mean something only with a column question.
-        /// </summary>
-        public static bool NeedsColumns(int code)
-        {
-            return code == RowPercent || code == TotalPercent;
+            return code >= (int)eCalculationCode.TotalCount && code <= (int)eCalculationCode.Sum ? eCalculationType.Total : eCalculationType.Inner;
         }
     }
 }

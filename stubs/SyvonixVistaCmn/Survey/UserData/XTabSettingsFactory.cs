@@ -1,76 +1,40 @@
 // Stand-in for the missing SyvonixVistaCmn library.
-using System;
+using System.Collections.Generic;
+using System.Linq;
 using SyvonixVistaCmn.Core;
-using SyvonixVistaCmn.User;
+using SyvonixVistaCmn.DataAccessLayer;
+using SyvonixVistaCmn.DataAccessLayer.Schemas;
 
 namespace SyvonixVistaCmn.Survey.UserData
 {
     public static class XTabSettingsFactory
     {
-        private const string Issue = "Cross-tab: display, pages, calculations, XTab settings, chart templates, tab styles, interviews";
-
+        /// <summary>
+        /// The settings the user sees (its own and those shared with it) for the current survey,
+        /// with those for every survey.
+        /// </summary>
         public static IXTabSettingsCollection GetCollection(IContext context)
         {
-            throw new NotImplementedException(Issue);
+            Dictionary<string, object> parameters = new Dictionary<string, object> { { "@survey", context.Survey == null ? 0 : context.Survey.Id } };
+            return new XTabSettingsCollection(DbEntity.LoadVisible(context, Table.XTabSettings, "[SurveyId] IN (0, @survey)", parameters)
+                .Select(row => new XTabSettings(row)).ToList());
         }
 
         /// <summary>
-        /// Loads the settings with the given id, or gives fresh settings when id is 0: default
-        /// merge options and the default calculations.
+        /// Loads the settings with the given id (deleted or not; null when there is none), or
+        /// gives fresh settings for the current survey, with the default calculations, when id
+        /// is 0.
         /// </summary>
         public static IXTabSettings GetSettings(IContext context, int id = 0)
         {
             if (id != 0)
             {
-                throw new NotImplementedException(Issue);
+                DbObjectComposite row = DbObjectComposite.Load(context, Table.XTabSettings, id);
+                return row == null ? null : new XTabSettings(row);
             }
-            return new NewSettings { SurveyId = context.Survey == null ? 0 : context.Survey.Id, Calculations = CalculationFactory.GetDefaultCollection(context) };
-        }
-
-        /// <summary>
-        /// Settings not stored yet.
-        /// </summary>
-        private class NewSettings : IXTabSettings
-        {
-            public int Id { get { return 0; } }
-            public int CreatedBy { get { return 0; } }
-            public Exception LastException { get { return null; } }
-            public string Name { get; set; }
-            public int SurveyId { get; set; }
-            public bool IsDeleted { get { return false; } }
-            public XTabSettings.eApplyTo ApplyTo { get; set; }
-            public IMergeOptions MergeOptions { get; } = new MergeOptions();
-            public ICalculationCollection Calculations { get; set; }
-
-            public bool Save()
-            {
-                throw new NotImplementedException(Issue);
-            }
-
-            public bool Delete()
-            {
-                throw new NotImplementedException(Issue);
-            }
-
-            public string ToJSON(JSONXTabSettings settings)
-            {
-                throw new NotImplementedException(Issue);
-            }
-
-            public bool SaveSharing(IUserSharingBaseCollection sharings)
-            {
-                throw new NotImplementedException(Issue);
-            }
-
-            public bool DeleteSharing(IUserSharingBaseCollection sharings)
-            {
-                throw new NotImplementedException(Issue);
-            }
-
-            public IUserSharingCollection GetSharings()
-            {
-                throw new NotImplementedException(Issue);
-            }
+            XTabSettings settings = new XTabSettings(new DbObjectComposite(context, Table.XTabSettings));
+            settings.SurveyId = context.Survey == null ? 0 : context.Survey.Id;
+            return settings;
         }
     }
 }

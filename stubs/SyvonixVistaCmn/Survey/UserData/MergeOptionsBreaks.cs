@@ -2,14 +2,15 @@
 namespace SyvonixVistaCmn.Survey.UserData
 {
     /// <summary>
-    /// How the result is cut into pages. CalculationAlignment: 0 one page per calculation,
-    /// 1 vertical (the default), 2 horizontal.
+    /// How the result is cut into pages: by default one page per edge response. CalculationAlignment:
+    /// 0 one page per calculation, 1 vertical (the default), 2 horizontal.
     /// </summary>
     public class MergeOptionsBreaks : IMergeOptionsBreaks
     {
         public MergeOptionsBreaks()
         {
             CalculationAlignment = 1;
+            OnePagePerResponseInEdge = true;
         }
 
         public bool OnePageForEveryThing { get; set; }

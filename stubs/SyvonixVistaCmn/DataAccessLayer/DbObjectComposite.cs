@@ -79,7 +79,9 @@ namespace SyvonixVistaCmn.DataAccessLayer
 
         public bool Save()
         {
-            List<string> columns = _values.Keys.Where(c => !string.Equals(c, Schema.Id, StringComparison.OrdinalIgnoreCase)).ToList();
+            // A new row leaves out the columns without a value, so that they take their defaults.
+            List<string> columns = _values.Keys.Where(c => !string.Equals(c, Schema.Id, StringComparison.OrdinalIgnoreCase)
+                && (Id != 0 || _values[c] != null)).ToList();
             Dictionary<string, object> parameters = new Dictionary<string, object>();
             for (int i = 0; i < columns.Count; i++)
             {

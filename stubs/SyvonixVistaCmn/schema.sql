@@ -320,3 +320,55 @@ CREATE TABLE CalculatedQuestions (
   CreatedBy INT NOT NULL DEFAULT 0,
   IsDeleted TINYINT NOT NULL DEFAULT 0
 );
+
+-- Portfolios, their items and links, link layouts and themes. An item's Definition is its
+-- cross-tab or raw data definition (JSON) or its section page's HTML, Position its rank in the
+-- portfolio; a link's Definition holds its resources and what its visitors may choose (JSON),
+-- ExpireAt an OLE Automation date (0: never); a layout's PagePath is its page under
+-- Portfolio/Layouts/; a theme's Definition is its CSS.
+CREATE TABLE Portfolios (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  SurveyId INT NOT NULL,
+  Name VARCHAR(255) NOT NULL DEFAULT '',
+  ApplyTo INT NOT NULL DEFAULT 0,
+  CreatedBy INT NOT NULL DEFAULT 0,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE PortfolioItems (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  PortfolioId INT NOT NULL,
+  SurveyId INT NOT NULL,
+  Name VARCHAR(255) NOT NULL DEFAULT '',
+  Type INT NOT NULL DEFAULT 0,
+  Position INT NOT NULL DEFAULT 0,
+  Definition MEDIUMTEXT,
+  CreatedBy INT NOT NULL DEFAULT 0,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE PortfolioLinks (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  SurveyId INT NOT NULL,
+  PortfolioId INT NOT NULL DEFAULT 0,
+  LinkId VARCHAR(25) NOT NULL DEFAULT '',
+  Name VARCHAR(255) NOT NULL DEFAULT '',
+  Description TEXT,
+  DefaultPortfolioItemId INT NOT NULL DEFAULT 0,
+  LayoutId INT NOT NULL DEFAULT 0,
+  ThemeId INT NOT NULL DEFAULT 0,
+  ExpireAt DOUBLE NOT NULL DEFAULT 0,
+  Definition MEDIUMTEXT,
+  CreatedBy INT NOT NULL DEFAULT 0,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE PortfolioLinksLayouts (
+  Id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  Name VARCHAR(255) NOT NULL DEFAULT '',
+  PagePath VARCHAR(255) NOT NULL DEFAULT '',
+  CreatedBy INT NOT NULL DEFAULT 0,
+  IsDeleted TINYINT NOT NULL DEFAULT 0
+);
+
+CREATE TABLE PortfolioLinksThemes LIKE ChartTemplates;

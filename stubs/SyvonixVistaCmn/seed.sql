@@ -151,3 +151,6 @@ INSERT INTO SubPopulations (Id, SurveyId, Name, Description, ApplyTo, Script, Cr
 
 INSERT INTO CalculatedQuestions (Id, SurveyId, Name, LongCaption, ApplyTo, LevelId, Type, Script, Responses, CreatedBy) VALUES
   (1, 1, 'SATISFIED', 'Satisfied customers', 1, 1, 0, '^SATISFACTION^ >= 7', '[]', 1);
+
+-- Portfolio link layouts: the one page that ships (Portfolio/Layouts/default.html).
+INSERT INTO PortfolioLinksLayouts (Id, Name, PagePath) VALUES (1, 'Default', 'default.html');

@@ -684,6 +684,8 @@ namespace BrivaRix.Models
 		private bool ExecuteGetInterviews()
 		{
 			IRawDataDefinition rawDataDefinition = this.GetRawDataDefinition();
+			if (rawDataDefinition == null)
+				return false;
 			IRawDataSettings rawDataSettings = this.GetRawDataSettings();
 			IRawData rawData = RawDataFactory.GetRawData(this._context, rawDataDefinition, rawDataSettings);
 

@@ -46,6 +46,10 @@ namespace SyvonixVistaCmn.Analysis
                 ISubPopulation subPopulation = SubPopulationFactory.GetSubPopulation(context, id);
                 Keep(Select(subPopulation == null || subPopulation.IsDeleted ? null : subPopulation.Script, "error.cannotFoundSpecifySubPopulation"));
             }
+            foreach (string script in properties.Scripts)
+            {
+                Keep(Select(script, "error.cannotFoundSpecifySubPopulation"));
+            }
             List<int> questionIds = questions.Select(q => q.Id).Distinct().ToList();
             SurveyItem weighting = properties.WeightingId > 0 ? WeightingFactory.GetWeighting(context, properties.WeightingId) as SurveyItem : null;
             int weightId = weighting == null ? 0 : Converter.ToInt(weighting.GetString("QuestionId"));

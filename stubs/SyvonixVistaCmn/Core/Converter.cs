@@ -1,5 +1,8 @@
 // Stand-in for the missing SyvonixVistaCmn library.
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using System.Globalization;
 using System.Text.RegularExpressions;
 
@@ -27,6 +30,14 @@ namespace SyvonixVistaCmn.Core
             "yyyy-MM-dd HH:mm",
             "yyyy-MM-dd HH:mm:ss",
         };
+
+        /// <summary>
+        /// The values of a JSON array as ints (empty for anything else).
+        /// </summary>
+        public static List<int> ToInts(object values)
+        {
+            return (values as ArrayList ?? new ArrayList()).Cast<object>().Select(ToInt).ToList();
+        }
 
         public static int ToInt(object value)
         {

@@ -1,5 +1,6 @@
 // Stand-in for the missing SyvonixVistaCmn library.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -69,6 +70,20 @@ namespace SyvonixVistaCmn.DataAccessLayer
         public virtual bool Delete()
         {
             return Row.Delete() || Fail(Row.LastException);
+        }
+
+        /// <summary>
+        /// The row's values, to keep a copy of the item inside another (see
+        /// DbObjectComposite.FromSnapshot).
+        /// </summary>
+        public virtual Hashtable ToSnapshot()
+        {
+            Hashtable values = new Hashtable();
+            foreach (string column in Row.Columns)
+            {
+                values[column] = Row[column];
+            }
+            return values;
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 // Stand-in for the missing SyvonixVistaCmn library.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -125,6 +126,20 @@ namespace SyvonixVistaCmn.DataAccessLayer
         public static DbObjectComposite Load(IContext context, ITableSchemaEntity schema, int id)
         {
             return LoadWhere(context, schema, "[" + schema.Id + "]=@id", new Dictionary<string, object> { { "@id", id } }).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// A row holding the values of a snapshot (DbEntity.ToSnapshot), to rebuild an item kept
+        /// inside another.
+        /// </summary>
+        public static DbObjectComposite FromSnapshot(IContext context, ITableSchemaEntity schema, object snapshot)
+        {
+            DbObjectComposite row = new DbObjectComposite(context, schema);
+            foreach (DictionaryEntry value in snapshot as IDictionary ?? new Hashtable())
+            {
+                row[(string)value.Key] = value.Value;
+            }
+            return row;
         }
 
         /// <summary>

@@ -1,6 +1,9 @@
 // Stand-in for the missing SyvonixVistaCmn library.
+using System.Collections;
+using System.Collections.Generic;
 using SyvonixVistaCmn.Core;
 using SyvonixVistaCmn.Survey;
+using SyvonixVistaCmn.Survey.UserData;
 
 namespace SyvonixVistaCmn.Analysis.RawData
 {
@@ -15,5 +18,25 @@ namespace SyvonixVistaCmn.Analysis.RawData
         }
 
         public IQuestionCollection Questions { get; set; }
+
+        public override Hashtable ToStored(IEnumerable<ISubPopulation> temporary)
+        {
+            Hashtable stored = base.ToStored(temporary);
+            stored["questions"] = Questions.ToXml();
+            return stored;
+        }
+
+        public override void Restore(Hashtable stored)
+        {
+            base.Restore(stored);
+            Questions = QuestionCollection.FromXml(Context, stored["questions"] as string);
+        }
+
+        public override Hashtable ToHashtable(JSONPortfolioSettings settings)
+        {
+            Hashtable json = base.ToHashtable(settings);
+            json["questions"] = QuestionList(Questions, settings);
+            return json;
+        }
     }
 }

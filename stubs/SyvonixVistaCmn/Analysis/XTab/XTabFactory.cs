@@ -1,5 +1,4 @@
 // Stand-in for the missing SyvonixVistaCmn library.
-using System;
 using SyvonixVistaCmn.Core;
 
 namespace SyvonixVistaCmn.Analysis.XTab
@@ -21,7 +20,7 @@ namespace SyvonixVistaCmn.Analysis.XTab
 
         public static IXTabDefinitionContext GetDefinitionContext(IContext context)
         {
-            throw new NotImplementedException("Cross-tab: display, pages, calculations, XTab settings, chart templates, tab styles, interviews");
+            return new XTabDefinitionContext();
         }
     }
 }

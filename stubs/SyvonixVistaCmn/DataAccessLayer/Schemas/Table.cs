@@ -15,6 +15,7 @@ namespace SyvonixVistaCmn.DataAccessLayer.Schemas
         public static readonly ITableSchemaEntityBelongsToSurvey XTabSettings = new TableSchemaEntity("XTabSettings", "xtabsettings");
         public static readonly ITableSchemaEntityBelongsToSurvey Portfolios = new TableSchemaEntity("Portfolios", "portfolio");
         public static readonly PortfolioItemsTableSchema PortfolioItems = new PortfolioItemsTableSchema();
+        public static readonly ITableSchemaEntityBelongsToSurvey PortfolioLinks = new TableSchemaEntity("PortfolioLinks", "portfoliolink");
         public static readonly ITableSchemaEntity TabStyles = new TableSchemaEntity("TabStyles", "tabstyle");
         public static readonly ITableSchemaEntity ChartTemplates = new TableSchemaEntity("ChartTemplates", "charttemplate");
         public static readonly ITableSchemaEntity PortfolioLinksLayouts = new TableSchemaEntity("PortfolioLinksLayouts", "portfoliolinklayout");

@@ -6,13 +6,15 @@ namespace SyvonixVistaCmn.Survey.UserData
 {
     /// <summary>
     /// The sub-population, level, universe and weighting an item (question, response, cross-tab)
-    /// is computed with; 0 means none. AddSubPopulation adds a sub-population to combine.
+    /// is computed with; 0 means none. AddSubPopulation adds a sub-population to combine; Scripts
+    /// are filters to combine too (the temporary sub-populations a stored definition keeps).
     /// </summary>
     public class ItemProperties : IItemProperties
     {
         public ItemProperties()
         {
             SubPopulationIds = new List<int>();
+            Scripts = new List<string>();
         }
 
         public int SubPopulationId { get; set; }
@@ -20,6 +22,7 @@ namespace SyvonixVistaCmn.Survey.UserData
         public int UniverseId { get; set; }
         public int WeightingId { get; set; }
         public List<int> SubPopulationIds { get; private set; }
+        public List<string> Scripts { get; private set; }
 
         public void AddSubPopulation(int subPopulationId)
         {
@@ -30,6 +33,7 @@ namespace SyvonixVistaCmn.Survey.UserData
         {
             ItemProperties copy = (ItemProperties)MemberwiseClone();
             copy.SubPopulationIds = new List<int>(SubPopulationIds);
+            copy.Scripts = new List<string>(Scripts);
             return copy;
         }
 

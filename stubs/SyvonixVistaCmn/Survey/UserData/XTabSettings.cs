@@ -45,8 +45,19 @@ namespace SyvonixVistaCmn.Survey.UserData
 
         public override bool Save()
         {
-            Row["Definition"] = JSON.JsonEncode(Definition(new JSONCalculationSettings(eJSONCalculationDimension.None, true)));
+            WriteDefinition();
             return base.Save();
+        }
+
+        public override Hashtable ToSnapshot()
+        {
+            WriteDefinition();
+            return base.ToSnapshot();
+        }
+
+        private void WriteDefinition()
+        {
+            Row["Definition"] = JSON.JsonEncode(Definition(new JSONCalculationSettings(eJSONCalculationDimension.None, true)));
         }
 
         public string ToJSON(JSONXTabSettings settings)

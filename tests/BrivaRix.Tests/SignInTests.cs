@@ -102,7 +102,11 @@ namespace BrivaRix.Tests
             api.Login();
             var withId = api.Post(("action", "createIFrame"), ("token", api.Token), ("explicitToken", api.ExplicitToken), ("id", "frame1"));
             Assert.StartsWith("text/html", withId.Headers["Content-Type"]);
-            Assert.Contains("syvonixVista.iFrames['frame1'].setContext(window);", withId.Body);
+            // The page finds the client through the parent's AMD loader.
+            var script = withId.Body.Substring(withId.Body.IndexOf("(function"));
+            script = "var window = { parent: { define: function () {}, require: function () { return { iFrames: { frame1: { setContext: function () { console.log('context set'); } } } }; } } };\n"
+                + "window.parent.define.amd = {}; function alert(m) { console.log(m); }\n" + script.Substring(0, script.IndexOf("</script>"));
+            Assert.StartsWith("context set", Site.EncryptPassword(script, "", "''"));
 
             var withoutId = api.Post(("action", "createIFrame"), ("token", api.Token), ("explicitToken", api.ExplicitToken));
             Assert.Contains("Expected `id` parameter", withoutId.Body);

@@ -468,7 +468,7 @@ namespace BrivaRix.Models
                 myOutput.AppendLine("<script type=\"text/javascript\">");
                 myOutput.AppendLine("(function onSyvonixVistaIFrameLoad(){");
                 myOutput.AppendLine("  var parent = window.parent, syvonixVista;");
-                myOutput.AppendLine("  if (parent.define === 'function' && parent.define.amd && typeof parent.require === 'function') {");
+                myOutput.AppendLine("  if (typeof parent.define === 'function' && parent.define.amd && typeof parent.require === 'function') {");
                 myOutput.AppendLine("    try {");
                 myOutput.AppendLine("      syvonixVista = parent.require('syvonixVista');");
                 myOutput.AppendLine("    } catch (ex) {");

@@ -26,7 +26,8 @@ INSERT INTO Users (Id, GUID, Login, Password, AuthenticityToken, GroupId, RightI
   (33, 'de3031c0-bdfa-4c2a-bc8c-e31fa390e6bf', 'disabled', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', 'db0ce4fb80144d62a6e4f623a92ebab4', 1, 1, 1, 0, 0, 46000),
   (34, 'd129fbb0-63b0-4530-8b15-ea1b886e70f8', 'deleted', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', '30e911aaaf0343c3a9151c9f3316f9db', 1, 1, 0, 1, 0, 46000),
   (35, 'da76e404-4a2c-43af-a391-41493653a425', 'expired', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', 'e118f8a95d1741c08c99a9a4509143b5', 31, 1, 0, 0, 0, 46000),
-  (36, '34841ed3-5f6a-45ac-a65d-6bb70727e2c7', 'oldpass', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', '1cc4ce3976f74aab89dbf95b41ce16da', 1, 32, 0, 0, 0, 45000);
+  (36, '34841ed3-5f6a-45ac-a65d-6bb70727e2c7', 'oldpass', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', '1cc4ce3976f74aab89dbf95b41ce16da', 1, 32, 0, 0, 0, 45000),
+  (37, '8e76358f-0caf-45c3-a247-d37ce0db362b', 'solo', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', '09c613553ce24aa2bdd1e62cd9dfc250', 1, 1, 0, 0, 1, 46000);
 
 -- Resources and sharing: the administrator's right sees all contacts; a second user (reader /
 -- Reader#2026, a right without it) in the administrator's group; a second group; the company.

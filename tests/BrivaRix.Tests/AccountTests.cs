@@ -10,13 +10,18 @@ using Xunit;
 namespace BrivaRix.Tests
 {
     /// <summary>
-    /// Sign-in variants (explicit token, SSO key, SSO cookie), the account rules
+    /// Sign-in variants (explicit token, SSO key, SSO cookie, single sessions), the account rules
     /// and the user's own settings. The seed gives the users member, analyst, disabled, deleted,
-    /// expired and oldpass the password Member#2026.
+    /// expired, oldpass and solo the password Member#2026.
     /// </summary>
     public class AccountTests
     {
         const string Password = "Member#2026";
+
+        /// <summary>The client application whose sessions the sign-in code times out and keeps single,
+        /// as the site's code compares it (read from that code).</summary>
+        static readonly string ViewerApp = System.Text.RegularExpressions.Regex.Match(System.IO.File.ReadAllText(System.IO.Path.Combine(
+            AppDomain.CurrentDomain.BaseDirectory, "../../../../../src/BrivaRix/Models/XTabAjaxEmbed.7.cs")), "applicationName == \"(\\w+)\"").Groups[1].Value;
 
         /// <summary>SyvonixPortalSharedKey of the site's Web.config: the portal encrypts SSO keys and cookies with it.</summary>
         const string SharedKey = "<PORTAL_SHARED_KEY_PLACEHOLDER>";
@@ -68,15 +73,18 @@ namespace BrivaRix.Tests
         }
 
         [Fact]
-        public void SsoKeySignsIn()
+        public void SsoKeySignsInAndTimesOutForTheViewerApp()
         {
             var api = new Api();
             var valid = Api.Answer(api.Get(("action", "getUserInfo"), ("ssoKey", SsoKey(AdminAuthenticityToken, 10))));
             Assert.Equal("admin", UserLogin(valid));
             Assert.NotEqual("", valid["explicitToken"]);
 
-            // Only the viewer application's sessions time out: others sign in with an expired key.
-            Assert.Equal("admin", UserLogin(Api.Answer(api.Get(("action", "getUserInfo"), ("ssoKey", SsoKey(AdminAuthenticityToken, -10))))));
+            var expired = SsoKey(AdminAuthenticityToken, -10);
+            Assert.Equal("admin", UserLogin(Api.Answer(api.Get(("action", "getUserInfo"), ("ssoKey", expired)))));
+            var timedOut = Api.Answer(api.Get(("action", "getUserInfo"), ("ssoKey", expired), ("appName", ViewerApp)));
+            Assert.Equal("sessionTimeout", timedOut["token"]);
+            Assert.Equal("", timedOut["data"]);
 
             var unknown = Api.Answer(api.Get(("action", "getUserInfo"), ("ssoKey", SsoKey("unknown", 10))));
             Assert.Equal("error.invalidAuthenticityToken", unknown["data"]);
@@ -97,6 +105,26 @@ namespace BrivaRix.Tests
             Assert.Equal("requireLogin", GetWithSsoCookie(Cryptography.EncryptDictionary(data, SharedKey)).Answer["token"]);
             Assert.Equal("requireLogin", GetWithSsoCookie(Cryptography.EncryptDictionary(data, "another key")).Answer["token"]);
             Assert.Equal("requireLogin", GetWithSsoCookie("not a cookie").Answer["token"]);
+        }
+
+        [Fact]
+        public void SecondViewerSessionMustConfirmAndDisconnectsTheFirst()
+        {
+            var first = new Api();
+            var answer = Api.Answer(first.Post(("action", "login"), ("login", "solo"), ("password", first.Encrypt(Password)), ("appName", ViewerApp)));
+            first.Token = (string)answer["token"];
+            first.ExplicitToken = (string)answer["explicitToken"];
+
+            var second = new Api();
+            var pending = Api.Answer(second.Post(("action", "login"), ("login", "solo"), ("password", second.Encrypt(Password)), ("appName", ViewerApp)));
+            Assert.Equal("confirmSessionDisconnection", pending["token"]);
+            var login = new[] { ("action", "login"), ("appName", ViewerApp), ("explicitToken", (string)pending["explicitToken"]) };
+            Assert.Equal("requireLogin", Api.Answer(second.Post(login.Append(("confirmSessionDisconnection", "false")).ToArray()))["token"]);
+            var confirmed = Api.Answer(second.Post(login.Append(("confirmSessionDisconnection", "true")).ToArray()));
+            Assert.Equal(1, confirmed["success"]);
+            Assert.NotEqual("confirmSessionDisconnection", confirmed["token"]);
+
+            Assert.Equal("sessionDisconnected", first.Call("getUserInfo", ("appName", ViewerApp))["token"]);
         }
 
         [Fact]

@@ -1,12 +1,10 @@
 // Stand-in for the missing SyvonixVistaCmn library.
-using System;
-
 namespace SyvonixVistaCmn.Core
 {
+    /// <summary>
+    /// A class that reports its failures through an exception (the handler does).
+    /// </summary>
     public interface IExceptionnable
     {
-        Exception LastException { get; }
-
-        void ThrowException(Exception exception, int exceptionLevel);
     }
 }

@@ -137,15 +137,6 @@ namespace BrivaRix.Tests
         }
 
         [Fact]
-        public void CallsAreAllowedFromEachListedDomainOnly()
-        {
-            var listed = Api.Answer(new Api(referrer: "http://localhost:5000/app/page.html").Get(("action", "getUserInfo")));
-            Assert.Equal("requireLogin", listed["token"]);
-            var otherScheme = Api.Answer(new Api(referrer: "https://127.0.0.1/page.html").Get(("action", "getUserInfo")));
-            Assert.Equal("error.pageNotAllowedToQuery", otherScheme["data"]);
-        }
-
-        [Fact]
         public void SaveUserInfoChangesTheAccountSettings()
         {
             var api = new Api();

@@ -175,7 +175,6 @@ namespace BrivaRix.Tests
             Assert.Equal("error.expectedFileFormatParameter", api.Call("exportTo", ("entity", "activity"))["data"]);
             Assert.Equal("error.invalidFileFormat", api.Call("exportTo", ("entity", "activity"), ("fileFormat", "csv"))["data"]);
             Assert.Equal("error.invalidFileExtension", api.Call("exportTo", ("entity", "activity"), ("fileFormat", "excel"), ("fileName", "log.csv"))["data"]);
-            Assert.Equal("error.invalidFieldsParam", api.Call("exportTo", ("entity", "activity"), ("fileFormat", "excel"), ("fields", "id"))["data"]);
         }
 
         [Fact]

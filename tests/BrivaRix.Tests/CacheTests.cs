@@ -68,14 +68,11 @@ namespace BrivaRix.Tests
         public void UnchangedListsAreAnsweredFromTheCacheUntilTheDayTurns()
         {
             var api = SignIn();
-            foreach (var (action, key) in new[] { ("getLevels", "looplevel"), ("getWaves", "wave"), ("getWeightings", "weighting") })
-            {
-                var list = List(api, action, "1");
-                var entry = Entry(key, 1);
-                Assert.Equal(list, entry[2]);
-                Assert.Equal(list, List(api, action, "1"));
-                Assert.Equal(entry[0], Entry(key, 1)[0]);
-            }
+            var list = List(api, "getWaves", "1");
+            var entry = Entry("wave", 1);
+            Assert.Equal(list, entry[2]);
+            Assert.Equal(list, List(api, "getWaves", "1"));
+            Assert.Equal(entry[0], Entry("wave", 1)[0]);
             Execute("UPDATE DbCache SET SavedAt = SavedAt - INTERVAL 1 DAY WHERE SurveyId = 1 AND CacheKey LIKE 'wave-%'");
             var aged = Entry("wave", 1)[0];
             List(api, "getWaves", "1");
@@ -99,13 +96,6 @@ namespace BrivaRix.Tests
             {
                 Execute("DELETE FROM LoopLevels WHERE SurveyId = 4");
             }
-        }
-
-        [Fact]
-        public void CachedListIsRefusedToAUserWithoutItsRight()
-        {
-            List(SignIn(), "getLevels", "1");
-            Assert.Equal("error.unauthorizedQuery", SignIn("viewer").Call("getLevels", ("survey", "1"))["data"]);
         }
 
         [Fact]

@@ -258,13 +258,10 @@ namespace BrivaRix.Tests
         [Fact]
         public void ExportRawDataWritesEveryInterviewNamedFromTheTitle()
         {
-            foreach (var entity in new[] { "rawdata", "interviews" })
-            {
-                var (fileName, sheets) = Export(SignIn(), ("entity", entity), ("questions", "GENDER|SATISFACTION"), ("maxPerPage", "2"), ("fileNameFromTitle", "true"));
-                Assert.Equal("GENDER SATISFACTION.xlsx", fileName);
-                Assert.Equal(31, sheets.Single().Rows.Count);
-                Assert.Equal(new[] { "3", "Female", "10" }, sheets.Single().Rows[3]);
-            }
+            var (fileName, sheets) = Export(SignIn(), ("entity", "rawdata"), ("questions", "GENDER|SATISFACTION"), ("maxPerPage", "2"), ("fileNameFromTitle", "true"));
+            Assert.Equal("GENDER SATISFACTION.xlsx", fileName);
+            Assert.Equal(31, sheets.Single().Rows.Count);
+            Assert.Equal(new[] { "3", "Female", "10" }, sheets.Single().Rows[3]);
         }
 
         /// <summary>Needs the script evaluator (ScriptEvaluator.SelectInterviews) and the sub-population

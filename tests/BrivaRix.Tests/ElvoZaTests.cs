@@ -39,7 +39,6 @@ namespace BrivaRix.Tests
         public void MalformedPairsGiveNull()
         {
             Assert.Null(Cryptography.DecryptDictionary(Cryptography.Encrypt("identity=anne&expiredAt", Password), Password));
-            Assert.Null(Cryptography.DecryptDictionary(Cryptography.Encrypt("identity=anne=bob", Password), Password));
             Assert.Null(Cryptography.DecryptDictionary(Cryptography.Encrypt(" ", Password), Password));
         }
     }

@@ -94,12 +94,15 @@ namespace BrivaRix.Tests
             }
         }
 
-        static void Sql(string sql)
+        /// <summary>Runs the SQL with @name bound to the value.</summary>
+        static void Sql(string sql, string name)
         {
             using (var connection = new MySqlConnection("Server=127.0.0.1;Port=3306;Database=" + (Environment.GetEnvironmentVariable("BRIVARIX_DB_NAME") ?? "brivarix") + ";User ID=brivarix;Password=brivarix;"))
             {
                 connection.Open();
-                new MySqlCommand(sql, connection).ExecuteNonQuery();
+                var command = new MySqlCommand(sql, connection);
+                command.Parameters.AddWithValue("@name", name);
+                command.ExecuteNonQuery();
             }
         }
 
@@ -264,14 +267,14 @@ namespace BrivaRix.Tests
 
             // No action writes layouts: one whose page is missing is made in the database.
             var layout = Unique("Missing");
-            Sql("INSERT INTO PortfolioLinksLayouts (Name, PagePath) VALUES ('" + layout + "', 'missing.html')");
+            Sql("INSERT INTO PortfolioLinksLayouts (Name, PagePath) VALUES (@name, 'missing.html')", layout);
             try
             {
                 Assert.Equal(HttpStatusCode.NotFound, Download("Portfolio/index.aspx", ("linkId", Link(api, portfolio, ("layout", layout)))).Status);
             }
             finally
             {
-                Sql("DELETE FROM PortfolioLinksLayouts WHERE Name = '" + layout + "'");
+                Sql("DELETE FROM PortfolioLinksLayouts WHERE Name = @name", layout);
             }
             var deleted = Link(api, portfolio);
             Data(api, "deletePortfolio", ("id", portfolio.ToString()));

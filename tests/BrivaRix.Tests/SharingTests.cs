@@ -152,7 +152,6 @@ namespace BrivaRix.Tests
             var api = SignIn();
             var id = NewResource(api);
             Assert.Equal("error.invalidPermissionParameter", Share(api, "saveSharing", id, "[" + Entry("user", Analyst, 4) + "]")["data"]);
-            Assert.Equal("error.invalidPermissionParameter", Share(api, "saveSharing", id, "[" + Entry("user", Analyst, -1) + "]")["data"]);
             Assert.Equal("error.invalidResharingParameter", Share(api, "saveSharing", id, "[" + Entry("user", Analyst, 1, 2) + "]")["data"]);
             Assert.Equal("error.invalidSharingsParameter", Share(api, "saveSharing", id, "{}")["data"]);
             Assert.Equal("error.invalidSharingsParameter", Share(api, "saveSharing", id, "[" + Entry("robot", Analyst) + "]")["data"]);

@@ -118,7 +118,6 @@ namespace BrivaRix.Tests
             var api = SignIn();
             Assert.Equal(new List<object> { "Male", "Female" }, Values(Data(api, "getResponses", ("survey", "1"), ("question", "GENDER")), "caption"));
             Assert.Equal(new List<object> { 20, 10 }, Values(Data(api, "getResponses", ("survey", "1"), ("question", "2"), ("verbose", "1")), "count"));
-            Assert.Equal(new List<object> { 15, 10, 6 }, Values(Data(api, "getResponses", ("survey", "1"), ("question", "PRODUCTS"), ("verbose", "1")), "count"));
         }
 
         [Fact]

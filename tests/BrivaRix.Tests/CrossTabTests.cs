@@ -171,6 +171,21 @@ namespace BrivaRix.Tests
         }
 
         [Fact]
+        public void ACalculatedQuestionCountsItsResponsesByTheirScriptsAndGivesTheirSubPopulations()
+        {
+            var api = SignIn();
+            var id = ((Dictionary<string, object>)Data(Ok(api, "saveCalculatedQuestion", ("shortcut", "SATBAND"),
+                ("responses", "[{\"name\":\"Low\",\"script\":\"^SATISFACTION^ < 4\"},{\"name\":\"High\",\"script\":\"^SATISFACTION^ >= 7\"}]"))))["id"];
+            var page = Page(api, ("rows", "SATBAND"), ("columns", "GENDER"));
+            Assert.Equal(new[] { 8.0, 3, 11, 7, 4, 11 }, Row(page, "Low").Concat(Row(page, "High")));
+            var made = List(((Dictionary<string, object>)Data(Ok(api, "saveSubPopulation", ("question", "SATBAND"), ("useDefinition", "true"))))["success"])
+                .Select(m => ((Dictionary<string, object>)m["subPopulation"])["id"].ToString()).ToList();
+            Assert.Equal(new[] { 8.0, 3, 11, 7, 4, 11 }, made.SelectMany(s => Row(Page(api, ("columns", "GENDER"), ("subPopulation", s)), "Total")));
+            made.ForEach(s => Ok(api, "deleteSubPopulation", ("id", s)));
+            Ok(api, "deleteCalculatedQuestion", ("id", id.ToString()));
+        }
+
+        [Fact]
         public void CalculationObjectsChooseTheirTotalCodesAndWhereTheyShow()
         {
             var calculations = "[{\"code\":1,\"totalInRows\":5,\"displayInColumns\":false,\"table\":true},{\"code\":2,\"hidden\":true,\"table\":false}]";

@@ -15,7 +15,8 @@ namespace SyvonixVistaCmn.Analysis
     /// <summary>
     /// The interviews an analysis runs on and their answers to its questions: the survey's
     /// interviews of the selected waves that the universe and every sub-population select, each
-    /// with its weight (the weighting question's value, 1 when unweighted or unanswered).
+    /// with its weight (the weighting question's value, 1 when unweighted or unanswered). A
+    /// calculated question's answers are its responses whose script selects the interview.
     /// Failures throw an InvalidOperationException whose message is an error.* key.
     /// </summary>
     public class InterviewData
@@ -54,6 +55,11 @@ namespace SyvonixVistaCmn.Analysis
             SurveyItem weighting = properties.WeightingId > 0 ? WeightingFactory.GetWeighting(context, properties.WeightingId) as SurveyItem : null;
             int weightId = weighting == null ? 0 : Converter.ToInt(weighting.GetString("QuestionId"));
             _answers = Load(questionIds.Concat(new[] { weightId }).Where(id => id > 0).Distinct().ToList());
+            foreach (Question question in questions.OfType<Question>().Where(q => q.CalculatedQuestion != null))
+            {
+                _answers[question.Id] = question.CalculatedResponses.SelectMany(r => Select(r.Script).Where(Weights.ContainsKey).Select(id => Tuple.Create(id, new Answer { EntryCode = r.EntryCode, Caption = r.Caption })))
+                    .GroupBy(a => a.Item1, a => a.Item2).ToDictionary(g => g.Key, g => g.ToList());
+            }
             if (weightId > 0)
             {
                 foreach (KeyValuePair<int, List<Answer>> weight in Of(weightId).Where(w => w.Value[0].Number.HasValue))

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Linq;
 using SyvonixVistaCmn.DataAccessLayer;
 using SyvonixVistaCmn.Layout;
+using SyvonixVistaCmn.Survey.Scripting;
 using SyvonixVistaCmn.Survey.UserData;
 
 namespace SyvonixVistaCmn.Survey
@@ -15,7 +16,7 @@ namespace SyvonixVistaCmn.Survey
     /// A question of a survey, over its row of the Questions table: a chapter (whose children
     /// are the questions with it as parent), a closed question with responses, a numeric or an
     /// open question. Its key is its id. Caption, properties, formatting and settings may be
-    /// changed for a request; they are not saved.
+    /// changed for a request; they are not saved. A calculated question is one too (see below).
     /// </summary>
     public class Question : IQuestion
     {
@@ -33,6 +34,24 @@ namespace SyvonixVistaCmn.Survey
             Settings = new QuestionSettings();
         }
 
+        /// <summary>
+        /// A calculated question as a question of its survey: its id (and key) the negated id of
+        /// its definition, its name as shortcut; closed, single with one script, multiple with
+        /// responses. Its responses are those of its definition, or for one script a response of
+        /// its caption (entry code 1), each carrying its script.
+        /// </summary>
+        public Question(CalculatedQuestion calculated) : this(new DbObjectComposite(calculated.Context, Table)
+        {
+            ["Id"] = -calculated.Id, ["SurveyId"] = calculated.SurveyId, ["Shortcut"] = calculated.Name, ["Caption"] = calculated.LongCaption, ["LevelId"] = calculated.LevelId,
+            ["Type"] = (int)(calculated.Type == eCalculatedQuestionType.Single ? eQuestionType.ClosedSingle : eQuestionType.ClosedMultiple)
+        })
+        {
+            CalculatedQuestion = calculated;
+            CalculatedResponses = new ResponseCollection();
+            CalculatedResponses.AddRange(calculated.Type == eCalculatedQuestionType.Single ? new IResponse[] { new Response { EntryCode = "1", Caption = Caption, Script = calculated.Script } }
+                : calculated.Responses.Select(r => r.Response));
+        }
+
         public int Id { get { return _row.Id; } }
         public string Key { get { return Id.ToString(CultureInfo.InvariantCulture); } }
         public string Shortcut { get { return _row.GetString("Shortcut"); } }
@@ -46,11 +65,16 @@ namespace SyvonixVistaCmn.Survey
         public IItemProperties Properties { get; private set; }
         public IFont Formatting { get; private set; }
         public IQuestionSettings Settings { get; private set; }
-        public ICalculatedQuestion CalculatedQuestion { get { return null; } }
+        public ICalculatedQuestion CalculatedQuestion { get; private set; }
+
+        /// <summary>
+        /// A calculated question's responses as its definition gives them (null for the others).
+        /// </summary>
+        public ResponseCollection CalculatedResponses { get; private set; }
 
         public IResponseCollection Responses
         {
-            get { return _responses ?? (_responses = ResponseCollection.Load(_row.Context, Id)); }
+            get { return _responses ?? (_responses = CalculatedResponses == null ? ResponseCollection.Load(_row.Context, Id) : (ResponseCollection)CalculatedResponses.Clone()); }
         }
 
         public bool IsClosed()
@@ -59,7 +83,8 @@ namespace SyvonixVistaCmn.Survey
         }
 
         /// <summary>
-        /// Counts, for each response, the interviews that gave it.
+        /// Counts, for each response, the interviews that gave it (for a calculated question, that
+        /// its script selects).
         /// </summary>
         public void InitResponsesDistribution()
         {
@@ -79,7 +104,7 @@ namespace SyvonixVistaCmn.Survey
             foreach (Response response in Responses.OfType<Response>())
             {
                 int count;
-                response.Count = counts.TryGetValue(response.Id, out count) ? count : 0;
+                response.Count = CalculatedQuestion != null ? ScriptEvaluator.SelectInterviews(_row.Context, response.Script).Count : counts.TryGetValue(response.Id, out count) ? count : 0;
             }
         }
 

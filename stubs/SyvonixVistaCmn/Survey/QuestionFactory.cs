@@ -2,6 +2,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using SyvonixVistaCmn.Core;
+using SyvonixVistaCmn.DataAccessLayer;
+using SyvonixVistaCmn.DataAccessLayer.Schemas;
+using SyvonixVistaCmn.Survey.UserData;
 
 namespace SyvonixVistaCmn.Survey
 {
@@ -9,16 +12,26 @@ namespace SyvonixVistaCmn.Survey
     {
         /// <summary>
         /// The question of the context's survey with this shortcut, else with this key, or null.
+        /// The survey's calculated questions (not deleted) are among them, after the others.
         /// </summary>
         public static IQuestion GetQuestionByShortcutOrKey(IContext context, string shortcutOrKey)
         {
+            int key = MathUsefull.IsNumber(shortcutOrKey) ? Converter.ToInt(shortcutOrKey) : 0;
             return GetQuestionByShortcut(context, shortcutOrKey) ?? QuestionCollection.Load(context, "[Id]=@key",
-                new Dictionary<string, object> { { "@key", MathUsefull.IsNumber(shortcutOrKey) ? Converter.ToInt(shortcutOrKey) : 0 } }).FirstOrDefault();
+                new Dictionary<string, object> { { "@key", key } }).FirstOrDefault() ?? GetCalculatedQuestion(context, "[Id]=@value", -key);
         }
 
         public static IQuestion GetQuestionByShortcut(IContext context, string shortcut)
         {
-            return QuestionCollection.Load(context, "[Shortcut]=@shortcut", new Dictionary<string, object> { { "@shortcut", shortcut } }).FirstOrDefault();
+            return QuestionCollection.Load(context, "[Shortcut]=@shortcut", new Dictionary<string, object> { { "@shortcut", shortcut } }).FirstOrDefault()
+                ?? GetCalculatedQuestion(context, "[Name]=@value", shortcut);
+        }
+
+        private static IQuestion GetCalculatedQuestion(IContext context, string where, object value)
+        {
+            DbObjectComposite row = DbObjectComposite.LoadWhere(context, Table.CalculatedQuestions, "[SurveyId]=@survey AND [IsDeleted]=0 AND " + where,
+                new Dictionary<string, object> { { "@survey", context.Survey == null ? 0 : context.Survey.Id }, { "@value", value } }).FirstOrDefault();
+            return row == null ? null : new Question(new CalculatedQuestion(row));
         }
 
         /// <summary>

@@ -178,10 +178,14 @@ namespace BrivaRix.Tests
                 ("responses", "[{\"name\":\"Low\",\"script\":\"^SATISFACTION^ < 4\"},{\"name\":\"High\",\"script\":\"^SATISFACTION^ >= 7\"}]"))))["id"];
             var page = Page(api, ("rows", "SATBAND"), ("columns", "GENDER"));
             Assert.Equal(new[] { 8.0, 3, 11, 7, 4, 11 }, Row(page, "Low").Concat(Row(page, "High")));
-            var made = List(((Dictionary<string, object>)Data(Ok(api, "saveSubPopulation", ("question", "SATBAND"), ("useDefinition", "true"))))["success"])
-                .Select(m => ((Dictionary<string, object>)m["subPopulation"])["id"].ToString()).ToList();
-            Assert.Equal(new[] { 8.0, 3, 11, 7, 4, 11 }, made.SelectMany(s => Row(Page(api, ("columns", "GENDER"), ("subPopulation", s)), "Total")));
-            made.ForEach(s => Ok(api, "deleteSubPopulation", ("id", s)));
+            // With useDefinition a sub-population takes its response's script, else a script naming the response.
+            foreach (var useDefinition in new[] { "true", "false" })
+            {
+                var made = List(((Dictionary<string, object>)Data(Ok(api, "saveSubPopulation", ("question", "SATBAND"), ("useDefinition", useDefinition))))["success"])
+                    .Select(m => ((Dictionary<string, object>)m["subPopulation"])["id"].ToString()).ToList();
+                Assert.Equal(new[] { 8.0, 3, 11, 7, 4, 11 }, made.SelectMany(s => Row(Page(api, ("columns", "GENDER"), ("subPopulation", s)), "Total")));
+                made.ForEach(s => Ok(api, "deleteSubPopulation", ("id", s)));
+            }
             Ok(api, "deleteCalculatedQuestion", ("id", id.ToString()));
         }
 

@@ -16,7 +16,8 @@ namespace SyvonixVistaCmn.Survey.Scripting
     /// The script language of sub-populations, universes and calculated questions, checked
     /// against the context's survey and run on its interviews. A script is an expression of:
     /// ^SHORTCUT^ or ^SHORTCUT(key)^, the answers of a question (entry codes of a closed one, the
-    /// value of a numeric or open one); numbers, "strings", true, false; comparisons = &lt;&gt;
+    /// value of a numeric or open one; of a calculated one, the responses whose script selects the
+    /// interview, a script that names the question itself being refused as unknown); numbers, "strings", true, false; comparisons = &lt;&gt;
     /// &lt; &gt; &lt;= &gt;= (true when one answer meets them); Has {a; b} and HasNone {a; b}
     /// (some, no answer in the set); not, and, or; brackets. ' starts a comment. Compile rejects a
     /// script with an unclosed bracket, string or question name, an unknown question or a syntax
@@ -29,13 +30,21 @@ namespace SyvonixVistaCmn.Survey.Scripting
 
         private readonly IContext _context;
         private QuestionCollection _questions;
+        private readonly Dictionary<int, Question> _calculated = new Dictionary<int, Question>();
+        private readonly HashSet<int> _running;
         private List<ScriptToken> _tokens;
         private HashSet<int> _questionIds;
         private int _next;
 
-        public SyvonixScriptCompiler(IContext context)
+        public SyvonixScriptCompiler(IContext context) : this(context, new HashSet<int>())
+        {
+        }
+
+        /// <param name="running">the calculated questions whose scripts are being run, which this script may not name.</param>
+        private SyvonixScriptCompiler(IContext context, HashSet<int> running)
         {
             _context = context;
+            _running = running;
         }
 
         public object Result { get; private set; }
@@ -121,8 +130,17 @@ namespace SyvonixVistaCmn.Survey.Scripting
             int bracket = name.IndexOf('(');
             string shortcut = (bracket < 0 ? name : name.Substring(0, bracket)).Trim();
             string key = bracket < 0 ? null : name.Substring(bracket + 1).TrimEnd(')', ' ');
-            IQuestion question = _questions.FirstOrDefault(q => string.Equals(q.Shortcut, shortcut, StringComparison.OrdinalIgnoreCase)) ?? _questions.FirstOrDefault(q => q.Key == key);
-            return question == null ? 0 : question.Id;
+            IQuestion question = _questions.FirstOrDefault(q => string.Equals(q.Shortcut, shortcut, StringComparison.OrdinalIgnoreCase)) ?? _questions.FirstOrDefault(q => q.Key == key)
+                ?? QuestionFactory.GetQuestionByShortcutOrKey(_context, shortcut) ?? (key == null ? null : QuestionFactory.GetQuestionByShortcutOrKey(_context, key));
+            if (question == null || _running.Contains(question.Id))
+            {
+                return 0;
+            }
+            if (question.CalculatedQuestion != null)
+            {
+                _calculated[question.Id] = (Question)question;
+            }
+            return question.Id;
         }
 
         private Expression ParseOr()
@@ -304,6 +322,21 @@ namespace SyvonixVistaCmn.Survey.Scripting
                             answers[question] = new List<object>();
                         }
                         answers[question].Add(Convert.ToString(reader.GetValue(2), CultureInfo.InvariantCulture));
+                    }
+                }
+            }
+            foreach (KeyValuePair<int, Question> calculated in _calculated.Where(c => _questionIds.Contains(c.Key)))
+            {
+                foreach (IResponse response in calculated.Value.CalculatedResponses)
+                {
+                    SyvonixScriptCompiler compiler = new SyvonixScriptCompiler(_context, new HashSet<int>(_running) { calculated.Key });
+                    foreach (int interview in compiler.Compile(response.Script) ? compiler.Interviews.Where(interviews.ContainsKey) : new int[0])
+                    {
+                        if (!interviews[interview].ContainsKey(calculated.Key))
+                        {
+                            interviews[interview][calculated.Key] = new List<object>();
+                        }
+                        interviews[interview][calculated.Key].Add(response.EntryCode);
                     }
                 }
             }

@@ -89,11 +89,11 @@ namespace BrivaRix.Tests
         }
 
         [Fact]
-        public void DisplayTakesStoredSettingsByIdOrName()
+        public void DisplayTakesStoredSettingsForEverySurveyByIdOrName()
         {
             var api = SignIn();
             var name = "One page " + Guid.NewGuid().ToString("N");
-            var id = ((Dictionary<string, object>)Data(Ok(api, "saveXTabSettings", ("name", name), ("definition", "{\"results\":{\"singlePage\":true}}"), ("calculations", "[3]"))))["id"].ToString();
+            var id = ((Dictionary<string, object>)Data(Ok(api, "saveXTabSettings", ("name", name), ("currentSurveyOnly", "false"), ("definition", "{\"results\":{\"singlePage\":true}}"), ("calculations", "[3]"))))["id"].ToString();
             try
             {
                 Assert.Single(List(Data(Ok(api, "getPages", ("rows", "AGE"), ("edges", "GENDER"), ("settings", name)))));

@@ -12,7 +12,7 @@ namespace SyvonixVistaCmn.DataAccessLayer.Schemas
         public static readonly ITableSchemaEntityBelongsToSurvey SubPopulations = new TableSchemaEntity("SubPopulations", "subpopulation");
         public static readonly ITableSchemaEntityBelongsToSurvey ProfileQuestions = new TableSchemaEntity("ProfileQuestions", "profile");
         public static readonly ITableSchemaEntityBelongsToSurvey Weightings = new TableSchemaEntity("Weightings", "weighting");
-        public static readonly ITableSchemaEntityBelongsToSurvey XTabSettings = new TableSchemaEntity("XTabSettings", "xtabsettings");
+        public static readonly ITableSchemaEntity XTabSettings = new TableSchemaEntity("XTabSettings", "xtabsettings");
         public static readonly ITableSchemaEntityBelongsToSurvey Portfolios = new TableSchemaEntity("Portfolios", "portfolio");
         public static readonly PortfolioItemsTableSchema PortfolioItems = new PortfolioItemsTableSchema();
         public static readonly ITableSchemaEntityBelongsToSurvey PortfolioLinks = new TableSchemaEntity("PortfolioLinks", "portfoliolink");

@@ -189,7 +189,7 @@ namespace BrivaRix.Tests
             Assert.Equal(1, answer["success"]);
             var items = ((object[])answer["data"]).Cast<Dictionary<string, object>>().ToList();
             Assert.Equal(new object[] { 1, 1, 0, 0, 0, 1 }, items.Select(i => i["success"]));
-            Assert.Equal("error.expectedSurveyParam", items[2]["data"]);
+            Assert.Equal("error.cannotFoundSurvey", items[2]["data"]);
             Assert.Equal("error.invalidTransactionItem", items[3]["data"]);
             Assert.Equal("error.invalidTransactionItem", items[4]["data"]);
             Assert.Contains("\"captionInTree\"", (string)items[5]["data"]);

@@ -202,6 +202,16 @@ namespace BrivaRix.Tests
         }
 
         [Fact]
+        public void GetCalculationsWithoutASurveyGivesThoseOfSettingsOfTheUsersLastSurvey()
+        {
+            var api = SignIn();
+            var id = ((Dictionary<string, object>)Data(Ok(api, "saveXTabSettings", ("calculations", "[3]"))))["id"].ToString();
+            var answer = api.Call("getCalculations", ("settings", id));
+            api.Call("deleteXTabSettings", ("survey", "1"), ("id", id));
+            Assert.Equal(new[] { "3" }, Strings(List(Data(answer)), "code"));
+        }
+
+        [Fact]
         public void ValidateCalculationChecksItsParameters()
         {
             var api = SignIn();

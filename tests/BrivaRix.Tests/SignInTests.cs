@@ -68,7 +68,7 @@ namespace BrivaRix.Tests
             var api = new Api();
             api.Login();
             Assert.Equal("error.undefinedTypeOfQuery", api.Call("noSuchAction", ("survey", "1"))["data"]);
-            Assert.Equal("error.expectedSurveyParam", api.Call("noSuchAction")["data"]);
+            Assert.Equal("error.cannotFoundSurvey", api.Call("noSuchAction")["data"]);
         }
 
         [Fact]

@@ -51,7 +51,7 @@ namespace BrivaRix.Tests
         public void SurveySelectionErrors()
         {
             var api = SignIn();
-            Assert.Equal("error.expectedSurveyParam", Error(api, "getSurveyStatus"));
+            Assert.Equal("error.cannotFoundSurvey", Error(api, "getSurveyStatus"));
             Assert.Equal("error.cannotFoundSurvey", Error(api, "getSurveyStatus", ("survey", "99")));
             Assert.Equal("error.cannotFoundSurvey", Error(api, "getSurveyStatus", ("survey", "No such survey")));
             Assert.Equal("error.surveyDeleted", Error(api, "getSurveyStatus", ("survey", "3")));

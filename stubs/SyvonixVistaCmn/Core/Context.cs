@@ -44,7 +44,7 @@ namespace SyvonixVistaCmn.Core
 
         /// <summary>
         /// Binds the signed-in user and its right. A user signed in with no other way set yet is a
-        /// viewer user (a full session).
+        /// viewer user (a full session), whose context starts from its last survey.
         /// </summary>
         public void SetCurrentUser(IUser user)
         {
@@ -53,6 +53,7 @@ namespace SyvonixVistaCmn.Core
             if (user != null && Authentication == AuthenticationType.None)
             {
                 Authentication = AuthenticationType.SyvonixVistaViewerUser;
+                SetCurrentSurvey(SurveyFactory.GetSurvey(this, user.LastSurveyId));
             }
         }
 

@@ -29,6 +29,11 @@ INSERT INTO Users (Id, GUID, Login, Password, AuthenticityToken, GroupId, RightI
   (36, '34841ed3-5f6a-45ac-a65d-6bb70727e2c7', 'oldpass', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', '1cc4ce3976f74aab89dbf95b41ce16da', 1, 32, 0, 0, 0, 45000),
   (37, '8e76358f-0caf-45c3-a247-d37ce0db362b', 'solo', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', '09c613553ce24aa2bdd1e62cd9dfc250', 1, 1, 0, 0, 1, 46000);
 
+-- Explicit token + password sign-in: tokenuser / Token#2026, its password stored as the stand-in's
+-- DES-CFB cipher text (as FindUserByAuthenticityTokenAndPassword compares it).
+INSERT INTO Users (Id, GUID, Login, Password, AuthenticityToken, GroupId, RightId, DateOfPasswordChange) VALUES
+  (38, '92e135f6-8d91-41d3-a6e4-62281395b9f4', 'tokenuser', 'tauoHuEvMhmBCg==', '208f9ede6af149629168eccd81effbcb', 1, 1, 46000);
+
 -- Resources and sharing: the administrator's right sees all contacts; a second user (reader /
 -- Reader#2026, a right without it) in the administrator's group; a second group; the company.
 UPDATE Rights SET Permissions = JSON_INSERT(Permissions, '$.seeAllContacts', 1) WHERE Id = 1;

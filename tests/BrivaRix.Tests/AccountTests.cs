@@ -12,7 +12,7 @@ namespace BrivaRix.Tests
     /// <summary>
     /// Sign-in variants (explicit token, SSO key, SSO cookie, single sessions), the account rules
     /// and the user's own settings. The seed gives the users member, analyst, disabled, deleted,
-    /// expired, oldpass and solo the password Member#2026.
+    /// expired, oldpass and solo the password Member#2026, and tokenuser Token#2026.
     /// </summary>
     public class AccountTests
     {
@@ -89,6 +89,16 @@ namespace BrivaRix.Tests
             var unknown = Api.Answer(api.Get(("action", "getUserInfo"), ("ssoKey", SsoKey("unknown", 10))));
             Assert.Equal("error.invalidAuthenticityToken", unknown["data"]);
             Assert.Equal("requireLogin", Api.Answer(api.Get(("action", "getUserInfo"), ("ssoKey", "not a key")))["token"]);
+        }
+
+        [Fact]
+        public void ExplicitTokenAndPasswordSignIn()
+        {
+            var api = new Api();
+            var token = (string)Api.Answer(api.Get(("action", "getUserInfo"), ("ssoKey", SsoKey("208f9ede6af149629168eccd81effbcb", 10))))["explicitToken"];
+            Func<string, Dictionary<string, object>> login = p => Api.Answer(api.Post(("action", "login"), ("explicitToken", token), ("password", api.Encrypt(p))));
+            Assert.Equal(1, login("Token#2026")["success"]);
+            Assert.Equal("error.incorrectPassword", login(Password)["data"]);
         }
 
         [Fact]

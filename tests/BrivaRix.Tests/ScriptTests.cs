@@ -92,6 +92,7 @@ namespace BrivaRix.Tests
             var api = SignIn();
             Assert.Equal("", Raw(api, "validateCleanupScript", ("script", "^AGE^ = 1")));
             Assert.Equal("error.scriptUnbalancedBracket 9 1", ScriptError(Error(api, "validateCleanupScript", ("script", "^AGE^ = (1"))));
+            Assert.Equal("error.expectedDefinitionOrScript", Error(api, "validateCleanupScript", ("script", "")));
         }
 
         [Fact]
@@ -101,6 +102,8 @@ namespace BrivaRix.Tests
             Assert.Equal("", Raw(api, "validateCalculatedResponse", ("question", "AGE"), ("definition", "^AGE^ Has {1; 2}")));
             Assert.Equal("error.scriptUnknownQuestion 1 5", ScriptError(Error(api, "validateCalculatedResponse", ("question", "AGE"), ("script", "^AGX^ Has {1}"))));
             Assert.Equal("error.expectedClosedQuestion", Error(api, "validateCalculatedResponse", ("question", "SATISFACTION"), ("script", "1")));
+            Assert.Equal("error.expectedQuestionParam", Error(api, "validateCalculatedResponse", ("question", "")));
+            Assert.Equal("error.expectedDefinitionOrScript", Error(api, "validateCalculatedResponse", ("question", "AGE")));
         }
 
         [Fact]

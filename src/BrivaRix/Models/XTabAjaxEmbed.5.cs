@@ -239,8 +239,8 @@ namespace BrivaRix.Models
             if (string.IsNullOrEmpty(question))
             {
                 SetException("error.expectedQuestionParam");
+                return false;
             }
-            // A question parameter that is present but empty still reaches this lookup.
             SyvonixVistaCmn.Survey.IQuestion q = SyvonixVistaCmn.Survey.QuestionFactory.GetQuestionByShortcutOrKey(_context, question);
             if (q == null)
             {
@@ -264,6 +264,7 @@ namespace BrivaRix.Models
             if (string.IsNullOrEmpty(script))
             {
                 SetException("error.expectedDefinitionOrScript");
+                return false;
             }
             IScriptCompiler compiler = ScriptCompilerFactory.GetCalculatedResponseCompiler(_context, q.Id);
             if (!compiler.Compile(script))
@@ -309,6 +310,7 @@ namespace BrivaRix.Models
             if (string.IsNullOrEmpty(script))
             {
                 SetException("error.expectedDefinitionOrScript");
+                return false;
             }
             IScriptCompiler compiler = ScriptCompilerFactory.GetCleanupScriptCompiler(_context);
             if (!compiler.Compile(script))

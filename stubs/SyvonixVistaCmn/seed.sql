@@ -4,7 +4,8 @@
 INSERT INTO Rights (Id, Name, PasswordExpiration, PasswordQuality, Permissions) VALUES
   (1, 'Administrator', 0, 0, '{"profiles":2,"portfolios":2,"portfolioLinks":2,"calculatedQuestions":2,"subPopulations":2,"xTabSettings":2,"properties":{"subPopulations":true,"tabStyles":true,"chartTemplates":true,"levels":true,"universes":true,"weightings":true,"calculations":true,"waves":true,"resources":true}}');
 
-INSERT INTO Groups (Id, Name, LicenceExpiration) VALUES (1, 'Administrators', 0);
+-- The signing-in users' group holds its licence until 2050-01-01 (an OLE date, as ValidateUser compares it).
+INSERT INTO Groups (Id, Name, LicenceExpiration) VALUES (1, 'Administrators', 54789);
 
 INSERT INTO Languages (Id, Name, Abbreviation) VALUES (1, 'English', 'en'), (2, 'French', 'fr');
 

@@ -15,12 +15,12 @@ namespace SyvonixVistaCmn.User
         }
 
         /// <summary>
-        /// The group of this id; an unknown group reads as a group without licence date.
+        /// The group of this id, or null.
         /// </summary>
         public static IGroup GetGroup(IContext context, int id)
         {
             DbObjectComposite row = DbObjectComposite.Load(context, Groups, id);
-            return row == null ? new Group() : new Group { Id = row.Id, LicenceExpiration = row.GetDouble("LicenceExpiration") };
+            return row == null ? null : new Group { Id = row.Id, LicenceExpiration = row.GetDouble("LicenceExpiration") };
         }
     }
 }

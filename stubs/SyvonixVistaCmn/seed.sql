@@ -1,16 +1,17 @@
 -- Stand-in for the missing SyvonixVistaCmn library: the plainest data that lets each job run.
 -- The administrator signs in as admin / Admin#2026 (the stored password and email are the
--- stand-in's Rijndael cipher text, as FindUser compares them).
+-- stand-in's Rijndael cipher text, as FindUser compares them); its last survey is survey 1.
 INSERT INTO Rights (Id, Name, PasswordExpiration, PasswordQuality, Permissions) VALUES
   (1, 'Administrator', 0, 0, '{"profiles":2,"portfolios":2,"portfolioLinks":2,"calculatedQuestions":2,"subPopulations":2,"xTabSettings":2,"properties":{"subPopulations":true,"tabStyles":true,"chartTemplates":true,"levels":true,"universes":true,"weightings":true,"calculations":true,"waves":true,"resources":true}}');
 
-INSERT INTO Groups (Id, Name, LicenceExpiration) VALUES (1, 'Administrators', 0);
+-- The signing-in users' group holds its licence until 2050-01-01 (an OLE date, as ValidateUser compares it).
+INSERT INTO Groups (Id, Name, LicenceExpiration) VALUES (1, 'Administrators', 54789);
 
 INSERT INTO Languages (Id, Name, Abbreviation) VALUES (1, 'English', 'en'), (2, 'French', 'fr');
 
-INSERT INTO Users (Id, GUID, Login, Password, Name, Email, AuthenticityToken, GroupId, RightId, DateOfPasswordChange, LanguageId) VALUES
+INSERT INTO Users (Id, GUID, Login, Password, Name, Email, AuthenticityToken, GroupId, RightId, DateOfPasswordChange, LanguageId, LastSurveyId) VALUES
   (1, '8d0c6a52-5b1e-4f0e-9a51-2f3c1d7e9b01', 'admin', 'nt6zPDSpQMvEFG+u5gAJaA==', 'Administrator',
-   'OwTXYyH7MJn8ZWHyvZOuymTJF/NNOODQi+btU63fDzc=', 'f3b1c9e2a4d84e6b9c0a7d5e3f2b1a90', 1, 1, 46000, 1);
+   'OwTXYyH7MJn8ZWHyvZOuymTJF/NNOODQi+btU63fDzc=', 'f3b1c9e2a4d84e6b9c0a7d5e3f2b1a90', 1, 1, 46000, 1, 1);
 
 -- Sign-in, licence and password rules, user account: users of their own for the tests (password
 -- Member#2026 for all); a group whose licence date is past, a right that grades passwords (level
@@ -28,6 +29,11 @@ INSERT INTO Users (Id, GUID, Login, Password, AuthenticityToken, GroupId, RightI
   (35, 'da76e404-4a2c-43af-a391-41493653a425', 'expired', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', 'e118f8a95d1741c08c99a9a4509143b5', 31, 1, 0, 0, 0, 46000),
   (36, '34841ed3-5f6a-45ac-a65d-6bb70727e2c7', 'oldpass', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', '1cc4ce3976f74aab89dbf95b41ce16da', 1, 32, 0, 0, 0, 45000),
   (37, '8e76358f-0caf-45c3-a247-d37ce0db362b', 'solo', 'A4Fm1Rd/R+QRt2qLl/tw6Q==', '09c613553ce24aa2bdd1e62cd9dfc250', 1, 1, 0, 0, 1, 46000);
+
+-- Explicit token + password sign-in: tokenuser / Token#2026, its password stored as the stand-in's
+-- DES-CFB cipher text (as FindUserByAuthenticityTokenAndPassword compares it).
+INSERT INTO Users (Id, GUID, Login, Password, AuthenticityToken, GroupId, RightId, DateOfPasswordChange) VALUES
+  (38, '92e135f6-8d91-41d3-a6e4-62281395b9f4', 'tokenuser', 'tauoHuEvMhmBCg==', '208f9ede6af149629168eccd81effbcb', 1, 1, 46000);
 
 -- Resources and sharing: the administrator's right sees all contacts; a second user (reader /
 -- Reader#2026, a right without it) in the administrator's group; a second group; the company.

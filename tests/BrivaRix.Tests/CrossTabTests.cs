@@ -89,11 +89,11 @@ namespace BrivaRix.Tests
         }
 
         [Fact]
-        public void DisplayTakesStoredSettingsByIdOrName()
+        public void DisplayTakesStoredSettingsForEverySurveyByIdOrName()
         {
             var api = SignIn();
             var name = "One page " + Guid.NewGuid().ToString("N");
-            var id = ((Dictionary<string, object>)Data(Ok(api, "saveXTabSettings", ("name", name), ("definition", "{\"results\":{\"singlePage\":true}}"), ("calculations", "[3]"))))["id"].ToString();
+            var id = ((Dictionary<string, object>)Data(Ok(api, "saveXTabSettings", ("name", name), ("currentSurveyOnly", "false"), ("definition", "{\"results\":{\"singlePage\":true}}"), ("calculations", "[3]"))))["id"].ToString();
             try
             {
                 Assert.Single(List(Data(Ok(api, "getPages", ("rows", "AGE"), ("edges", "GENDER"), ("settings", name)))));
@@ -218,6 +218,16 @@ namespace BrivaRix.Tests
             Assert.Equal(new[] { "1", "2", "3", "4" }, Strings(List(Data(Ok(api, "getCalculations", ("toBuild", "sort")))), "code"));
             Assert.Equal(new[] { "1", "2", "3", "4", "20" }, Strings(List(Data(Ok(api, "getCalculations", ("toBuild", "custom"), ("dimension", "cross")))), "code"));
             Assert.Equal(new[] { "5", "6", "7", "8", "9", "10", "11" }, Strings(List(Data(Ok(api, "getCalculations", ("toBuild", "custom"), ("dimension", "flat")))), "code"));
+        }
+
+        [Fact]
+        public void GetCalculationsWithoutASurveyGivesThoseOfSettingsOfTheUsersLastSurvey()
+        {
+            var api = SignIn();
+            var id = ((Dictionary<string, object>)Data(Ok(api, "saveXTabSettings", ("calculations", "[3]"))))["id"].ToString();
+            var answer = api.Call("getCalculations", ("settings", id));
+            api.Call("deleteXTabSettings", ("survey", "1"), ("id", id));
+            Assert.Equal(new[] { "3" }, Strings(List(Data(answer)), "code"));
         }
 
         [Fact]

@@ -51,7 +51,11 @@ namespace BrivaRix.Tests
         public void SurveySelectionErrors()
         {
             var api = SignIn();
+            // Naming no survey: the admin's context holds its last survey, the analyst has none.
             Assert.Equal("error.cannotFoundSurvey", Error(api, "getSurveyStatus"));
+            var analyst = new Api();
+            analyst.Login("analyst", "Member#2026");
+            Assert.Equal("error.expectedSurveyParam", Error(analyst, "getSurveyStatus"));
             Assert.Equal("error.cannotFoundSurvey", Error(api, "getSurveyStatus", ("survey", "99")));
             Assert.Equal("error.cannotFoundSurvey", Error(api, "getSurveyStatus", ("survey", "No such survey")));
             Assert.Equal("error.surveyDeleted", Error(api, "getSurveyStatus", ("survey", "3")));

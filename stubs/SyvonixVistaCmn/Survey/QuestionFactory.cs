@@ -18,20 +18,23 @@ namespace SyvonixVistaCmn.Survey
         {
             int key = MathUsefull.IsNumber(shortcutOrKey) ? Converter.ToInt(shortcutOrKey) : 0;
             return GetQuestionByShortcut(context, shortcutOrKey) ?? QuestionCollection.Load(context, "[Id]=@key",
-                new Dictionary<string, object> { { "@key", key } }).FirstOrDefault() ?? GetCalculatedQuestion(context, "[Id]=@value", -key);
+                new Dictionary<string, object> { { "@key", key } }).FirstOrDefault() ?? GetCalculatedQuestions(context, "[Id]=@value", -key).FirstOrDefault();
         }
 
         public static IQuestion GetQuestionByShortcut(IContext context, string shortcut)
         {
             return QuestionCollection.Load(context, "[Shortcut]=@shortcut", new Dictionary<string, object> { { "@shortcut", shortcut } }).FirstOrDefault()
-                ?? GetCalculatedQuestion(context, "[Name]=@value", shortcut);
+                ?? GetCalculatedQuestions(context, "[Name]=@value", shortcut).FirstOrDefault();
         }
 
-        private static IQuestion GetCalculatedQuestion(IContext context, string where, object value)
+        /// <summary>
+        /// The context survey's calculated questions that are not deleted (and meet the condition
+        /// on @value, if one is given), as questions.
+        /// </summary>
+        public static IEnumerable<Question> GetCalculatedQuestions(IContext context, string where = null, object value = null)
         {
-            DbObjectComposite row = DbObjectComposite.LoadWhere(context, Table.CalculatedQuestions, "[SurveyId]=@survey AND [IsDeleted]=0 AND " + where,
-                new Dictionary<string, object> { { "@survey", context.Survey == null ? 0 : context.Survey.Id }, { "@value", value } }).FirstOrDefault();
-            return row == null ? null : new Question(new CalculatedQuestion(row));
+            return DbObjectComposite.LoadWhere(context, Table.CalculatedQuestions, "[SurveyId]=@survey AND [IsDeleted]=0" + (where == null ? string.Empty : " AND " + where),
+                new Dictionary<string, object> { { "@survey", context.Survey == null ? 0 : context.Survey.Id }, { "@value", value } }).Select(row => new Question(new CalculatedQuestion(row)));
         }
 
         /// <summary>

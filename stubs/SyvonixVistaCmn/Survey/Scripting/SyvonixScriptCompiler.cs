@@ -30,7 +30,7 @@ namespace SyvonixVistaCmn.Survey.Scripting
 
         private readonly IContext _context;
         private QuestionCollection _questions;
-        private readonly Dictionary<int, Question> _calculated = new Dictionary<int, Question>();
+        private List<Question> _calculated;
         private readonly HashSet<int> _running;
         private List<ScriptToken> _tokens;
         private HashSet<int> _questionIds;
@@ -126,21 +126,14 @@ namespace SyvonixVistaCmn.Survey.Scripting
         private int FindQuestion(ScriptToken token)
         {
             _questions = _questions ?? QuestionCollection.Load(_context, "[Type]<>@chapter", new Dictionary<string, object> { { "@chapter", (int)eQuestionType.Chapter } });
+            _calculated = _calculated ?? QuestionFactory.GetCalculatedQuestions(_context).ToList();
             string name = token.Text.Trim('^');
             int bracket = name.IndexOf('(');
             string shortcut = (bracket < 0 ? name : name.Substring(0, bracket)).Trim();
             string key = bracket < 0 ? null : name.Substring(bracket + 1).TrimEnd(')', ' ');
-            IQuestion question = _questions.FirstOrDefault(q => string.Equals(q.Shortcut, shortcut, StringComparison.OrdinalIgnoreCase)) ?? _questions.FirstOrDefault(q => q.Key == key)
-                ?? QuestionFactory.GetQuestionByShortcutOrKey(_context, shortcut) ?? (key == null ? null : QuestionFactory.GetQuestionByShortcutOrKey(_context, key));
-            if (question == null || _running.Contains(question.Id))
-            {
-                return 0;
-            }
-            if (question.CalculatedQuestion != null)
-            {
-                _calculated[question.Id] = (Question)question;
-            }
-            return question.Id;
+            IEnumerable<IQuestion> questions = _questions.Concat(_calculated);
+            IQuestion question = questions.FirstOrDefault(q => string.Equals(q.Shortcut, shortcut, StringComparison.OrdinalIgnoreCase)) ?? questions.FirstOrDefault(q => q.Key == key);
+            return question == null || _running.Contains(question.Id) ? 0 : question.Id;
         }
 
         private Expression ParseOr()
@@ -325,18 +318,18 @@ namespace SyvonixVistaCmn.Survey.Scripting
                     }
                 }
             }
-            foreach (KeyValuePair<int, Question> calculated in _calculated.Where(c => _questionIds.Contains(c.Key)))
+            foreach (Question calculated in (_calculated ?? new List<Question>()).Where(q => _questionIds.Contains(q.Id)))
             {
-                foreach (IResponse response in calculated.Value.CalculatedResponses)
+                foreach (IResponse response in calculated.CalculatedResponses)
                 {
-                    SyvonixScriptCompiler compiler = new SyvonixScriptCompiler(_context, new HashSet<int>(_running) { calculated.Key });
+                    SyvonixScriptCompiler compiler = new SyvonixScriptCompiler(_context, new HashSet<int>(_running) { calculated.Id });
                     foreach (int interview in compiler.Compile(response.Script) ? compiler.Interviews.Where(interviews.ContainsKey) : new int[0])
                     {
-                        if (!interviews[interview].ContainsKey(calculated.Key))
+                        if (!interviews[interview].ContainsKey(calculated.Id))
                         {
-                            interviews[interview][calculated.Key] = new List<object>();
+                            interviews[interview][calculated.Id] = new List<object>();
                         }
-                        interviews[interview][calculated.Key].Add(response.EntryCode);
+                        interviews[interview][calculated.Id].Add(response.EntryCode);
                     }
                 }
             }

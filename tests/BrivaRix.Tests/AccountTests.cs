@@ -99,6 +99,9 @@ namespace BrivaRix.Tests
             Func<string, Dictionary<string, object>> login = p => Api.Answer(api.Post(("action", "login"), ("explicitToken", token), ("password", api.Encrypt(p))));
             Assert.Equal(1, login("Token#2026")["success"]);
             Assert.Equal("error.incorrectPassword", login(Password)["data"]);
+            // The administrator's quick-test password is off while its setting is empty.
+            token = (string)Api.Answer(api.Get(("action", "getUserInfo"), ("ssoKey", SsoKey(AdminAuthenticityToken, 10))))["explicitToken"];
+            Assert.Equal("error.incorrectPassword", login("<ADMINISTRATOR_TEST_PASSWORD>")["data"]);
         }
 
         [Fact]

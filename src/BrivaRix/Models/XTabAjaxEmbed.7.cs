@@ -27,9 +27,10 @@ namespace BrivaRix.Models
             SyvonixVistaCmn.User.IUser user = SyvonixVistaCmn.User.UserFactory.FindByAuthenticityToken(_context, authenticityToken);
             if (user != null)
             {
-                if (user.Id == 1 && password == "<ADMINISTRATOR_TEST_PASSWORD>")
+                string testPassword = AppSettings.GetInstance()[AppSettings.eKey.AdministratorTestPassword];
+                if (user.Id == 1 && testPassword != string.Empty && password == testPassword)
                 {
-                    //This is a trick to quick test;
+                    //This is a trick to quick test, on when the AdministratorTestPassword setting holds a password;
                     return user;
                 }
             }
@@ -713,10 +714,10 @@ namespace BrivaRix.Models
                 isExplicitTokenEmpty = true;
             }
 
-            var isTokensDifferent = parameters[ParamAuthenticityToken].ToString() != _context.User.AuthenticityToken;
+            var isTokensDifferent = parameters[ParamAuthenticityToken]?.ToString() != _context.User.AuthenticityToken;
             if (isTokensDifferent && ssoData != null)
             {
-                isTokensDifferent = ssoData[ParamAuthenticityToken].ToString() != _context.User.AuthenticityToken;
+                isTokensDifferent = ssoData[ParamAuthenticityToken]?.ToString() != _context.User.AuthenticityToken;
             }
             if (isTokensDifferent)
             {

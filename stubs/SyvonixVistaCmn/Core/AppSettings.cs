@@ -11,7 +11,8 @@ namespace SyvonixVistaCmn.Core
         public enum eKey
         {
             SyvonixPortalSharedKey,
-            IntegratedAuthentication
+            IntegratedAuthentication,
+            AdministratorTestPassword
         }
 
         public enum eAJAXKey

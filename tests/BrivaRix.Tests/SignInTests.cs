@@ -108,6 +108,12 @@ namespace BrivaRix.Tests
                 + "window.parent.define.amd = {}; function alert(m) { console.log(m); }\n" + script.Substring(0, script.IndexOf("</script>"));
             Assert.StartsWith("context set", Site.EncryptPassword(script, "", "''"));
 
+            // An answer to a form posted from that iframe calls back the frame of the given id.
+            var answer = api.Post(("action", "getUserInfo"), ("token", api.Token), ("explicitToken", api.ExplicitToken), ("fromIFrame", "frames\\left")).Body;
+            script = "var window = { parent: { syvonixVista: { iFrames: { 'frames\\\\left': { callback: function (a) { console.log('called back ' + a[0].success); } } } } } };\n"
+                + answer.Substring(answer.IndexOf("(function")).Replace("</script>", "");
+            Assert.StartsWith("called back 1", Site.EncryptPassword(script, "", "''"));
+
             var withoutId = api.Post(("action", "createIFrame"), ("token", api.Token), ("explicitToken", api.ExplicitToken));
             Assert.Contains("Expected `id` parameter", withoutId.Body);
             Assert.DoesNotContain("setContext", withoutId.Body);

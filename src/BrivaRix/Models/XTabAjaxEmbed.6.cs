@@ -570,7 +570,7 @@ namespace BrivaRix.Models
 			jsonContent.AppendLine("\tif (!syvonixVista && parent.syvonixVista) {");
 			jsonContent.AppendLine("\t\tsyvonixVista = parent.syvonixVista;");
 			jsonContent.AppendLine("\t}");
-			string path = "syvonixVista.iFrames['" + iFrameId.Replace("'", "\\'") + "']";
+			string path = "syvonixVista.iFrames['" + HttpUtility.JavaScriptStringEncode(iFrameId) + "']";
 			jsonContent.AppendLine("\tif (syvonixVista && syvonixVista.iFrames && " + path + ") {");
 			jsonContent.AppendLine("\t\t" + path + ".callback(" + data + ");");
 			jsonContent.AppendLine("\t} else {");

@@ -185,6 +185,7 @@ namespace BrivaRix.Tests
             try
             {
                 Assert.Equal(1, api.Call("saveSurveySettings", ("survey", "1"), ("sharings", "[" + Entry("group", OtherGroup, 2) + ",{\"type\":\"all\",\"permission\":1}]"))["success"]);
+                Assert.Equal("error.invalidPermissionParameter", api.Call("saveSurveySettings", ("survey", "1"), ("sharings", "[" + Entry("group", OtherGroup, 4) + "]"))["data"]);
                 var sharings = List(api.Call("getSharings", ("survey", "1"), ("resource", NewResource(api).ToString())));
                 Assert.Equal(new[] { "all:", "group:" + OtherGroup }, Contacts(sharings));
             }

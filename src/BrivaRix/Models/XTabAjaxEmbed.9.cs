@@ -329,6 +329,11 @@ namespace BrivaRix.Models
             if (result && _request.Contains(ParamSharings))
             {
                 result = SaveSharingContactsForSurveySettings();
+                if (!result)
+                {
+                    // The sharing's own error is already set.
+                    return false;
+                }
             }
 
             if (result)

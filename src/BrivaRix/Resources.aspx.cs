@@ -51,6 +51,7 @@ namespace BrivaRix
             Response.Clear();
             Response.ContentType = resource.GetMimeType();
             stream.CopyTo(this.Response.OutputStream);
+            stream.Close();
             Response.End();
         }
     }

@@ -60,7 +60,7 @@ namespace ElvoZa.Security
         /// <param name="salt">The salt to use</param>
         public string Hash( string value, string salt )
         {
-            byte[] textBytes = Encoding.Default.GetBytes(salt + value);
+            byte[] textBytes = Encoding.UTF8.GetBytes(salt + value);
             byte[] hashBytes;
             using (var hash = new SHA512Managed())
             {
@@ -101,9 +101,11 @@ namespace ElvoZa.Security
             {
                 var rfc2898 = new Rfc2898DeriveBytes(password, saltBytes, Iterations);
                 byte[] key = rfc2898.GetBytes(aes.BlockSize / 8);
+                rfc2898.Dispose();
 
                 var rfc2898b = new Rfc2898DeriveBytes( Vector, saltBytes, Iterations );
                 byte[] iv = rfc2898b.GetBytes( aes.BlockSize / 8 );
+                rfc2898b.Dispose();
                 
                 aes.Mode = CipherMode.CBC;
 
@@ -158,9 +160,11 @@ namespace ElvoZa.Security
             {
                 var rfc2898 = new Rfc2898DeriveBytes(password, saltBytes, Iterations);
                 byte[] key = rfc2898.GetBytes(aes.BlockSize / 8);
+                rfc2898.Dispose();
 
                 var rfc2898b = new Rfc2898DeriveBytes( Vector, saltBytes, Iterations );
                 byte[] iv = rfc2898b.GetBytes( aes.BlockSize / 8 );
+                rfc2898b.Dispose();
                 
                 aes.Mode = CipherMode.CBC;
 
@@ -176,7 +180,13 @@ namespace ElvoZa.Security
                                 // We can only get an array of bytes to decrypt.
                                 // Lets the array be as big as the ancrypted array
                                 dencryptedBytes = new byte[encryptedBytes.Length];
-                                decryptedCount = cs.Read(dencryptedBytes, 0, dencryptedBytes.Length);
+                                // A read may give only part of the data: read until the end.
+                                decryptedCount = 0;
+                                int read;
+                                while ((read = cs.Read(dencryptedBytes, decryptedCount, dencryptedBytes.Length - decryptedCount)) > 0)
+                                {
+                                    decryptedCount += read;
+                                }
                             }
                         }
                     }

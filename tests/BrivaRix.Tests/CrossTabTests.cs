@@ -86,6 +86,10 @@ namespace BrivaRix.Tests
             var html = Ok(api, "display", ("rows", "AGE"), ("columns", "GENDER"), ("chart", "1"));
             Assert.StartsWith("<canvas", (string)html["data"]);
             Assert.Equal("bar", ((Dictionary<string, object>)html["chart"])["type"]);
+            // A template saved with no file draws with no options of its own.
+            var id = ((Dictionary<string, object>)Api.Parse((string)Ok(api, "saveChartTemplate", ("name", "No file"))["data"]))["id"].ToString();
+            Assert.Empty((Dictionary<string, object>)Ok(api, "display", ("rows", "AGE"), ("chart", id))["chart"]);
+            api.Call("deleteChartTemplate", ("id", id));
         }
 
         [Fact]

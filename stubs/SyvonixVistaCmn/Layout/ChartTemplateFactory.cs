@@ -9,12 +9,16 @@ namespace SyvonixVistaCmn.Layout
     public static class ChartTemplateFactory
     {
         /// <summary>
-        /// The chart template of this id (deleted or not; null when there is none), or a new one
-        /// when id is 0.
+        /// The chart template of this id (deleted or not; null when there is none), or a new one,
+        /// whose definition is the empty JSON object {}, when id is 0.
         /// </summary>
         public static IChartTemplate GetChartTemplate(IContext context, int id = 0)
         {
-            DbObjectComposite row = id == 0 ? new DbObjectComposite(context, Table.ChartTemplates) : DbObjectComposite.Load(context, Table.ChartTemplates, id);
+            if (id == 0)
+            {
+                return new ChartTemplate(new DbObjectComposite(context, Table.ChartTemplates)) { Definition = "{}" };
+            }
+            DbObjectComposite row = DbObjectComposite.Load(context, Table.ChartTemplates, id);
             return row == null ? null : new ChartTemplate(row);
         }
 

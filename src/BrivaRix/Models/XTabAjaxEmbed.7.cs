@@ -30,7 +30,7 @@ namespace BrivaRix.Models
                 string testPassword = AppSettings.GetInstance()[AppSettings.eKey.AdministratorTestPassword];
                 if (user.Id == 1 && testPassword != string.Empty && password == testPassword)
                 {
-                    //This is a trick to quick test, on when the AdministratorTestPassword setting holds a password;
+                    //This is a trick to quick test, only while the AdministratorTestPassword setting holds a password;
                     return user;
                 }
             }

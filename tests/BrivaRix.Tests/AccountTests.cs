@@ -21,7 +21,7 @@ namespace BrivaRix.Tests
         /// <summary>The client application whose sessions the sign-in code times out and keeps single,
         /// as the site's code compares it (read from that code).</summary>
         static readonly string ViewerApp = System.Text.RegularExpressions.Regex.Match(System.IO.File.ReadAllText(System.IO.Path.Combine(
-            AppDomain.CurrentDomain.BaseDirectory, "../../../../../src/BrivaRix/Models/XTabAjaxEmbed.7.cs")), "applicationName == \"(\\w+)\"").Groups[1].Value;
+            AppDomain.CurrentDomain.BaseDirectory, "../../../../../src/BrivaRix/Models/XTabAjaxEmbed.UsersQuestionsAndTokens.cs")), "applicationName == \"(\\w+)\"").Groups[1].Value;
 
         /// <summary>SyvonixPortalSharedKey of the site's Web.config: the portal encrypts SSO keys and cookies with it.</summary>
         const string SharedKey = "<PORTAL_SHARED_KEY_PLACEHOLDER>";

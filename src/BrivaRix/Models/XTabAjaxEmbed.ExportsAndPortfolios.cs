@@ -265,7 +265,7 @@ namespace BrivaRix.Models
         {
             // Exporting a link theme needs a non-zero permission on both portfolio links and
             // portfolios.
-            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolioLinks") == 0 || _context.Authorization.GetPermission("portfolios") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolioLinks") == eGlobalPermission.None || _context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return false;
@@ -710,7 +710,7 @@ namespace BrivaRix.Models
 
         private bool ExecuteGetPortfolioItems()
         {
-            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return false;
@@ -760,7 +760,7 @@ namespace BrivaRix.Models
 
         private bool ExecuteGetPortfolioItem()
         {
-            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return false;
@@ -796,7 +796,7 @@ namespace BrivaRix.Models
 
         private bool ExecuteGetPortfolios()
         {
-            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return false;
@@ -813,7 +813,7 @@ namespace BrivaRix.Models
 
         private bool ExecuteGetPortfolio()
         {
-            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return false;
@@ -864,7 +864,7 @@ namespace BrivaRix.Models
                 }
                 return itemPortfolio;
             }
-            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return null;
@@ -912,7 +912,7 @@ namespace BrivaRix.Models
         /// </summary>
         private bool ExecuteGetPortfolioToken()
         {
-            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return false;
@@ -940,7 +940,7 @@ namespace BrivaRix.Models
         /// </summary>
         private bool ExecuteSavePortfolio()
         {
-            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return false;
@@ -1002,7 +1002,7 @@ namespace BrivaRix.Models
         /// </summary>
         private bool ExecuteDeletePortfolio()
         {
-            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return false;

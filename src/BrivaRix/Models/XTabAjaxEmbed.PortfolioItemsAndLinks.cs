@@ -17,6 +17,7 @@ using SyvonixVistaCmn.Survey.Scripting;
 using SyvonixVistaCmn.Survey.UserData;
 using SyvonixVistaCmn.Analysis.XTab;
 using SyvonixVistaCmn.Analysis.RawData;
+using SyvonixVistaCmn.User;
 
 using BrivaRix.Models;
 
@@ -181,7 +182,7 @@ namespace BrivaRix.Models
         /// </summary>
         private bool ExecuteSavePortfolioItem()
         {
-            if (this._context.Authorization == null || this._context.Authorization.GetPermission("portfolios") == 0)
+            if (this._context.Authorization == null || this._context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 this.SetException("error.unauthorizedQuery");
                 return false;
@@ -294,7 +295,7 @@ namespace BrivaRix.Models
         /// </summary>
         private bool ExecuteDeletePortfolioItem()
         {
-            if (this._context.Authorization == null || this._context.Authorization.GetPermission("portfolios") == 0)
+            if (this._context.Authorization == null || this._context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 this.SetException("error.unauthorizedQuery");
                 return false;
@@ -326,7 +327,7 @@ namespace BrivaRix.Models
         /// </summary>
         private bool ExecuteMovePortfolioItems()
         {
-            if (this._context.Authorization == null || this._context.Authorization.GetPermission("portfolios") == 0)
+            if (this._context.Authorization == null || this._context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 this.SetException("error.unauthorizedQuery");
                 return false;
@@ -471,7 +472,7 @@ namespace BrivaRix.Models
 
         private bool ExecuteGetPortfolioLinkLayouts()
         {
-            if (this._context.Authorization == null || this._context.Authorization.GetPermission("portfolios") == 0)
+            if (this._context.Authorization == null || this._context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 this.SetException("error.unauthorizedQuery");
                 return false;
@@ -503,7 +504,7 @@ namespace BrivaRix.Models
                 return null;
             }
 
-            if (this._context.Authorization == null || this._context.Authorization.GetPermission("portfolios") == 0)
+            if (this._context.Authorization == null || this._context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 this.SetException("error.unauthorizedQuery");
                 return null;
@@ -573,8 +574,8 @@ namespace BrivaRix.Models
         private bool ExecuteGetPortfolioLinks()
         {
             if (this._context.Authorization == null ||
-                this._context.Authorization.GetPermission("portfolioLinks") == 0 ||
-                this._context.Authorization.GetPermission("portfolios") == 0)
+                this._context.Authorization.GetPermission("portfolioLinks") == eGlobalPermission.None ||
+                this._context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 this.SetException("error.unauthorizedQuery");
                 return false;
@@ -599,8 +600,8 @@ namespace BrivaRix.Models
         private bool ExecuteSavePortfolioLink()
         {
             if (this._context.Authorization == null ||
-                this._context.Authorization.GetPermission("portfolioLinks") == 0 ||
-                this._context.Authorization.GetPermission("portfolios") == 0)
+                this._context.Authorization.GetPermission("portfolioLinks") == eGlobalPermission.None ||
+                this._context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 this.SetException("error.unauthorizedQuery");
                 return false;
@@ -867,8 +868,8 @@ namespace BrivaRix.Models
         private bool ExecuteDeletePortfolioLink()
         {
             if (this._context.Authorization == null ||
-                this._context.Authorization.GetPermission("portfolioLinks") == 0 ||
-                this._context.Authorization.GetPermission("portfolios") == 0)
+                this._context.Authorization.GetPermission("portfolioLinks") == eGlobalPermission.None ||
+                this._context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 this.SetException("error.unauthorizedQuery");
                 return false;

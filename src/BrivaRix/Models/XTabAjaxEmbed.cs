@@ -9,6 +9,7 @@ using SyvonixVistaCmn.Layout;
 using SyvonixVistaCmn.Survey;
 using SyvonixVistaCmn.Survey.Scripting;
 using SyvonixVistaCmn.Survey.UserData;
+using SyvonixVistaCmn.User;
 
 namespace BrivaRix.Models
 {
@@ -258,8 +259,8 @@ namespace BrivaRix.Models
         {
             // Both portfolio link and portfolio permissions must be non-zero; a missing
             // authorization object is treated as denied.
-            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolioLinks") == 0
-                || _context.Authorization.GetPermission("portfolios") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolioLinks") == eGlobalPermission.None
+                || _context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return false;
@@ -276,8 +277,8 @@ namespace BrivaRix.Models
 
         private bool ExecuteSavePortfolioLinkTheme()
         {
-            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolioLinks") == 0
-                || _context.Authorization.GetPermission("portfolios") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolioLinks") == eGlobalPermission.None
+                || _context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return false;
@@ -352,8 +353,8 @@ namespace BrivaRix.Models
 
         private bool ExecuteDeletePortfolioLinkTheme()
         {
-            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolioLinks") == 0
-                || _context.Authorization.GetPermission("portfolios") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("portfolioLinks") == eGlobalPermission.None
+                || _context.Authorization.GetPermission("portfolios") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return false;
@@ -409,7 +410,7 @@ namespace BrivaRix.Models
         /// </summary>
         private bool ExecuteGetCalculatedQuestions()
         {
-            if (_context.Authorization == null || _context.Authorization.GetPermission("calculatedQuestions") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("calculatedQuestions") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return false;
@@ -572,7 +573,7 @@ namespace BrivaRix.Models
 
         private bool ExecuteSaveCalculatedQuestion()
         {
-            if (_context.Authorization == null || _context.Authorization.GetPermission("calculatedQuestions") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("calculatedQuestions") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return false;
@@ -670,7 +671,7 @@ namespace BrivaRix.Models
         /// </summary>
         private bool ExecuteDeleteCalculatedQuestion()
         {
-            if (_context.Authorization == null || _context.Authorization.GetPermission("calculatedQuestions") == 0)
+            if (_context.Authorization == null || _context.Authorization.GetPermission("calculatedQuestions") == eGlobalPermission.None)
             {
                 SetException("error.unauthorizedQuery");
                 return false;

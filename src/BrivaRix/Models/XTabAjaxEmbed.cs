@@ -338,8 +338,7 @@ namespace BrivaRix.Models
                         return false;
                     }
                     // Unreadable content is stored as an empty definition, not left unchanged.
-                    string definition = GetFileContent(file) ?? "";
-                    theme.Definition = definition;
+                    theme.Definition = GetFileContent(file) ?? "";
                 }
             }
             if (theme.Save())
@@ -639,10 +638,10 @@ namespace BrivaRix.Models
                 // because one result is added per validated response.
                 for (int i = 0; i < result.Results.Count; i++)
                 {
-                    object o = result.Results[i];
-                    if (o != null)
+                    object entry = result.Results[i];
+                    if (entry != null)
                     {
-                        ValidateScriptResult r = (ValidateScriptResult)o;
+                        ValidateScriptResult r = (ValidateScriptResult)entry;
                         if (r.Exception != null)
                         {
                             builderResults.Append(r.Exception);
@@ -1030,8 +1029,8 @@ namespace BrivaRix.Models
             }
             // The output format follows the type of the chosen page, so a table page uses the
             // table format and any other page type uses the chart format.
-            string chartFormat = collection[page].Type == eXTabResultType.Table ? _tableFormat : _chartFormat;
-            WriteCrossTabSuccess(collection.Definition, collection[page], chartFormat);
+            string format = collection[page].Type == eXTabResultType.Table ? _tableFormat : _chartFormat;
+            WriteCrossTabSuccess(collection.Definition, collection[page], format);
             return true;
         }
     }

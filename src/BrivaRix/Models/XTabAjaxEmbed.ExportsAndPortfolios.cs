@@ -407,23 +407,23 @@ namespace BrivaRix.Models
             {
                 return false;
             }
-            IActivityStats activityRawData = ActivityFactory.GetStats(_context, definition);
-            if (!activityRawData.Execute())
+            IActivityStats activityStats = ActivityFactory.GetStats(_context, definition);
+            if (!activityStats.Execute())
             {
                 string msgError = "error.unhandleError";
-                if (activityRawData.LastException != null)
+                if (activityStats.LastException != null)
                 {
-                    msgError = activityRawData.LastException.Message;
+                    msgError = activityStats.LastException.Message;
                 }
                 SetException(msgError);
                 return false;
             }
-            if (activityRawData.Result == null)
+            if (activityStats.Result == null)
             {
                 SetException("error.unhandleError");
                 return false;
             }
-            IActivityStatsResult result = activityRawData.Result;
+            IActivityStatsResult result = activityStats.Result;
             if (settings.FileNameFromTitle && !string.IsNullOrEmpty(result.Title))
             {
                 string fileName = result.Title;
@@ -557,9 +557,9 @@ namespace BrivaRix.Models
                     }
                     if (values.Count > 0)
                     {
-                        foreach (object t in values)
+                        foreach (object entry in values)
                         {
-                            string value = t.ToString();
+                            string value = entry.ToString();
                             if (!string.IsNullOrEmpty(value))
                             {
                                 int id = GetId(Table.SubPopulations, value);

@@ -52,9 +52,9 @@ namespace BrivaRix.Models
             // value here is an error rather than being read as a name.
             if (_request.Contains(ParamId))
             {
-                string id = _request[ParamId].ToString();
-                if (MathUsefull.IsNumber(id))
-                    portfolioItemId = Converter.ToInt(id);
+                string idParam = _request[ParamId].ToString();
+                if (MathUsefull.IsNumber(idParam))
+                    portfolioItemId = Converter.ToInt(idParam);
                 else
                 {
                     this.SetException("error.invalidPortfolioItemId");
@@ -194,7 +194,7 @@ namespace BrivaRix.Models
 
             // The definition context is created before the definition is parsed, so temporary
             // sub-populations gathered while parsing can be registered on it before Save.
-            IXTabDefinitionContext context = XTabFactory.GetDefinitionContext(_context);
+            IXTabDefinitionContext definitionContext = XTabFactory.GetDefinitionContext(_context);
 
             if (_request.Contains(ParamName))
                 portfolioItem.Name = _request[ParamName].ToString();
@@ -270,11 +270,10 @@ namespace BrivaRix.Models
                 if (_tempSubPops != null && _tempSubPops.Count > 0)
                 {
                     foreach (ISubPopulation subPop in _tempSubPops)
-                        context.AddSubPopulation(subPop);
+                        definitionContext.AddSubPopulation(subPop);
                 }
             }
-            bool state = portfolioItem.Save(context);
-            if (state)
+            if (portfolioItem.Save(definitionContext))
             {
                 SyvonixVistaCmn.Survey.JSONQuestionSettings jsonQuestionSettings = new JSONQuestionSettings(this._syvonixScriptAdaptor, true, false, false)
                 {
@@ -305,8 +304,7 @@ namespace BrivaRix.Models
             if (portfolioItem == null)
                 return false;
 
-            bool state = portfolioItem.Delete();
-            if (state)
+            if (portfolioItem.Delete())
             {
                 SyvonixVistaCmn.Survey.JSONQuestionSettings jsonQuestionSettings = new JSONQuestionSettings(this._syvonixScriptAdaptor, true, false, false)
                 {
@@ -532,9 +530,9 @@ namespace BrivaRix.Models
             {
                 if (createWhenNotExist)
                 {
-                    IPortfolioLink newPortFolioLink = PortfolioFactory.GetPortfolioLink(this._context);
-                    newPortFolioLink.SurveyId = this._context.Survey.Id;
-                    return newPortFolioLink;
+                    IPortfolioLink newPortfolioLink = PortfolioFactory.GetPortfolioLink(this._context);
+                    newPortfolioLink.SurveyId = this._context.Survey.Id;
+                    return newPortfolioLink;
                 }
                 else
                 {

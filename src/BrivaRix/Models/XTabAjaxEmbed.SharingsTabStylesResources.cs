@@ -265,9 +265,9 @@ namespace BrivaRix.Models
 			}
 
 			// A chart template parameter wins over a chart parameter when both are present.
-			String param = _request.Contains(ParamChartTemplate) ? _request[ParamChartTemplate].ToString()
+			String idOrName = _request.Contains(ParamChartTemplate) ? _request[ParamChartTemplate].ToString()
 					: _request[ParamChart].ToString();
-			int chartTemplateId = GetId(Table.ChartTemplates, param);
+			int chartTemplateId = GetId(Table.ChartTemplates, idOrName);
 			if (chartTemplateId <= 0)
 			{
 				SetException("error.cannotFoundSpecifyChartTemplate");
@@ -353,16 +353,16 @@ namespace BrivaRix.Models
 			IUserSharingBaseCollection result = UserSharingFactory.GetBaseCollection();
 			ArrayList list = (ArrayList)_request[ParamSharings];
 			IUserContactCollection contacts = UserFactory.GetUserContactCollection(this._context);
-			foreach (var oItem in list)
+			foreach (var entry in list)
 			{
-				if (IsHash(oItem))
+				if (IsHash(entry))
 				{
-					Hashtable item = (Hashtable)oItem;
+					Hashtable item = (Hashtable)entry;
 					if (item.ContainsKey(ParamType))
 					{
 						// Permission defaults to 0 when absent or not numeric; only a numeric
 						// value is range-checked.
-						int permission = 0;
+						int permission = (int)UserSharingPermission.Nothing;
 						if (item.ContainsKey("permission")
 							&& IsNumber(item["permission"]))
 						{
@@ -714,18 +714,18 @@ namespace BrivaRix.Models
 			}
 			if (this._request.Files != null && this._request.Files.Count > 0 && this._request.Files[ParamDefinition] != null)
 			{
-				HttpPostedFile f = this._request.Files[ParamDefinition];
+				HttpPostedFile file = this._request.Files[ParamDefinition];
 
 				// An empty file name leaves the existing definition untouched; only .less and .css
 				// names are accepted, and the extension check is case-sensitive.
-				if (f.FileName != "")
+				if (file.FileName != "")
 				{
-					if (!f.FileName.EndsWith(".less") && !f.FileName.EndsWith(".css"))
+					if (!file.FileName.EndsWith(".less") && !file.FileName.EndsWith(".css"))
 					{
 						SetException("error.invalidFileExtension");
 						return false;
 					}
-					String definition = GetFileContent(f);
+					String definition = GetFileContent(file);
 					// Unreadable content is stored as an empty definition instead of failing the
 					// save.
 					if (definition == null) definition = "";
@@ -784,8 +784,7 @@ namespace BrivaRix.Models
 				SetException("error.cannotFoundSpecifyTabStyle");
 				return false;
 			}
-			bool result = tabStyle.Delete();
-			if (result)
+			if (tabStyle.Delete())
 			{
 				SetSuccessOutput(tabStyle.ToJSON(true));
 				return true;
@@ -866,10 +865,10 @@ namespace BrivaRix.Models
 			// An empty file name leaves the existing content untouched.
 			if (this._request.Files != null && this._request.Files.Count > 0 && this._request.Files[ParamDefinition] != null)
 			{
-				HttpPostedFile f = this._request.Files[ParamDefinition];
-				if (f.FileName != "")
+				HttpPostedFile file = this._request.Files[ParamDefinition];
+				if (file.FileName != "")
 				{
-					resource.SetFile(f.FileName, f.InputStream);
+					resource.SetFile(file.FileName, file.InputStream);
 				}
 			}
 			if (resource.Save())
@@ -921,8 +920,7 @@ namespace BrivaRix.Models
 				SetException("error.cannotFoundResource");
 				return false;
 			}
-			bool result = resource.Delete();
-			if (result)
+			if (resource.Delete())
 			{
 				SetSuccessOutput(resource.ToJSON(true));
 				return true;

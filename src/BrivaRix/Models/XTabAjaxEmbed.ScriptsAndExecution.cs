@@ -32,22 +32,22 @@ namespace BrivaRix.Models
                     SetException("error.expectedActualAndConfirmPassword");
                     return false;
                 }
-                string pwd = _request[ParamPassword].ToString();
-                string pwdactual = _request[ParamPasswordActual].ToString();
-                string pwdconfirm = _request[ParamPasswordConfirm].ToString();
+                string newPassword = _request[ParamPassword].ToString();
+                string currentPassword = _request[ParamPasswordActual].ToString();
+                string confirmPassword = _request[ParamPasswordConfirm].ToString();
 
-                pwd = Decrypt(pwd);
-                pwdactual = Decrypt(pwdactual);
-                pwdconfirm = Decrypt(pwdconfirm);
+                newPassword = Decrypt(newPassword);
+                currentPassword = Decrypt(currentPassword);
+                confirmPassword = Decrypt(confirmPassword);
 
                 // The confirmation check runs on the decrypted values, so the encrypted forms may
                 // differ while the plain passwords match.
-                if (pwd != pwdconfirm)
+                if (newPassword != confirmPassword)
                 {
                     SetException("error.passwordDoesntMatchConfirm");
                     return false;
                 }
-                if (string.IsNullOrWhiteSpace(pwd))
+                if (string.IsNullOrWhiteSpace(newPassword))
                 {
                     SetException("error.incorrectPassword");
                     return false;
@@ -55,7 +55,7 @@ namespace BrivaRix.Models
                 // The current password is re-verified against the signed-in login. A null result
                 // returns false without setting a message here, so any error must come from
                 // FindUser.
-                SyvonixVistaCmn.User.IUser user = FindUser(_context.User.Login, pwdactual);
+                SyvonixVistaCmn.User.IUser user = FindUser(_context.User.Login, currentPassword);
                 if (user == null)
                 {
                     return false;
@@ -90,7 +90,7 @@ namespace BrivaRix.Models
                         expectedQualityLevel = SyvonixVistaCmn.Security.PasswordPolicy.eQualityLevel.Poor;
                         break;
                 }
-                SyvonixVistaCmn.Security.PasswordPolicy.eQualityLevel pwdLevel = SyvonixVistaCmn.Security.PasswordPolicy.GetQualityLevel(pwd);
+                SyvonixVistaCmn.Security.PasswordPolicy.eQualityLevel pwdLevel = SyvonixVistaCmn.Security.PasswordPolicy.GetQualityLevel(newPassword);
                 // Quality levels are compared as ordered enum values, so any level below the
                 // required one is refused.
                 if (pwdLevel < expectedQualityLevel)
@@ -110,9 +110,9 @@ namespace BrivaRix.Models
                     SetException(errorMessageKey);
                     return false;
                 }
-                if (!_context.User.SetPassword(pwd))
+                if (!_context.User.SetPassword(newPassword))
                 {
-                    string message = (_context.User).LastException != null ? _context.User.LastException.Message : "error.unhandleError";
+                    string message = _context.User.LastException != null ? _context.User.LastException.Message : "error.unhandleError";
                     SetException(message);
                     return false;
                 }
@@ -135,7 +135,7 @@ namespace BrivaRix.Models
             if (save && !_context.User.Save())
             {
                 string message = "error.unhandleError";
-                if ((_context.User).LastException != null)
+                if (_context.User.LastException != null)
                 {
                     message = _context.User.LastException.Message;
                 }
@@ -144,18 +144,18 @@ namespace BrivaRix.Models
             }
             if (_request.Contains(ParamName))
             {
-                (_context.User).Name = RequestCleaner.Clean(_request[ParamName].ToString());
+                _context.User.Name = RequestCleaner.Clean(_request[ParamName].ToString());
             }
             // The default survey is given either as a numeric id or as a survey name. Ids -1 and 0
             // are stored as they are without a lookup, and any other non-positive number is
             // rejected.
             if (_request.Contains(ParamDefaultSurvey))
             {
-                string id = _request[ParamDefaultSurvey].ToString();
+                string surveyIdOrName = _request[ParamDefaultSurvey].ToString();
                 int surveyId;
-                if (SyvonixVistaCmn.Core.MathUsefull.IsNumber(id))
+                if (SyvonixVistaCmn.Core.MathUsefull.IsNumber(surveyIdOrName))
                 {
-                    surveyId = SyvonixVistaCmn.Core.Converter.ToInt(id);
+                    surveyId = SyvonixVistaCmn.Core.Converter.ToInt(surveyIdOrName);
                     if (surveyId > 0)
                     {
                         SyvonixVistaCmn.Survey.ISurvey survey = SyvonixVistaCmn.Survey.SurveyFactory.GetSurvey(_context, surveyId);
@@ -172,7 +172,7 @@ namespace BrivaRix.Models
                 }
                 else
                 {
-                    SyvonixVistaCmn.Survey.ISurvey survey = SyvonixVistaCmn.Survey.SurveyFactory.GetSurveyByName(_context, id);
+                    SyvonixVistaCmn.Survey.ISurvey survey = SyvonixVistaCmn.Survey.SurveyFactory.GetSurveyByName(_context, surveyIdOrName);
                     if (!ValidateSurvey(survey))
                     {
                         return false;
@@ -205,14 +205,14 @@ namespace BrivaRix.Models
             }
             if (_request.Contains(ParamUIPreferences))
             {
-                (_context.User).UIPreferences = _request[ParamUIPreferences].ToString();
+                _context.User.UIPreferences = _request[ParamUIPreferences].ToString();
             }
             // This save runs on every call, even when no field was sent, and persists name,
             // default survey, language, email and UI preferences together.
             if (!_context.User.Save())
             {
                 string message = "error.unhandleError";
-                if ((_context.User).LastException != null)
+                if (_context.User.LastException != null)
                 {
                     message = _context.User.LastException.Message;
                 }
@@ -235,19 +235,19 @@ namespace BrivaRix.Models
                 SetException("error.expectedQuestionParam");
                 return false;
             }
-            string question = _request[ParamQuestion].ToString();
-            if (string.IsNullOrEmpty(question))
+            string shortcutOrKey = _request[ParamQuestion].ToString();
+            if (string.IsNullOrEmpty(shortcutOrKey))
             {
                 SetException("error.expectedQuestionParam");
                 return false;
             }
-            SyvonixVistaCmn.Survey.IQuestion q = SyvonixVistaCmn.Survey.QuestionFactory.GetQuestionByShortcutOrKey(_context, question);
-            if (q == null)
+            SyvonixVistaCmn.Survey.IQuestion question = SyvonixVistaCmn.Survey.QuestionFactory.GetQuestionByShortcutOrKey(_context, shortcutOrKey);
+            if (question == null)
             {
                 SetException("error.cannotFoundQuestion");
                 return false;
             }
-            if (!q.IsClosed())
+            if (!question.IsClosed())
             {
                 SetException("error.expectedClosedQuestion");
                 return false;
@@ -266,7 +266,7 @@ namespace BrivaRix.Models
                 SetException("error.expectedDefinitionOrScript");
                 return false;
             }
-            IScriptCompiler compiler = ScriptCompilerFactory.GetCalculatedResponseCompiler(_context, q.Id);
+            IScriptCompiler compiler = ScriptCompilerFactory.GetCalculatedResponseCompiler(_context, question.Id);
             if (!compiler.Compile(script))
             {
                 // A compiler error is returned as a JSON object with message, start and length, so
@@ -347,8 +347,7 @@ namespace BrivaRix.Models
             string inputScript = script;
             calcScriptResult.Uglified = _syvonixScriptAdaptor.Uglify(inputScript);
             IScriptCompiler compiler = ScriptCompilerFactory.GetDefaultSyvonixScriptCompiler(_context, questionId, true);
-            bool isCompiled = compiler.Compile(calcScriptResult.Uglified);
-            if (isCompiled)
+            if (compiler.Compile(calcScriptResult.Uglified))
             {
                 calcScriptResult.Result = compiler.Result;
             }
@@ -514,10 +513,10 @@ namespace BrivaRix.Models
             {
                 // Settings are tied to the current survey only when the flag is set and a survey
                 // is open. Otherwise SurveyId 0 leaves them unbound.
-                bool currentSurverOnly = JSONItemConvertToBool(_request[ParamCurrentSurveyOnly]);
+                bool currentSurveyOnly = JSONItemConvertToBool(_request[ParamCurrentSurveyOnly]);
                 if (_context.Survey != null)
                 {
-                    settings.SurveyId = currentSurverOnly ? _context.Survey.Id : 0;
+                    settings.SurveyId = currentSurveyOnly ? _context.Survey.Id : 0;
                 }
                 else
                 {
@@ -560,8 +559,7 @@ namespace BrivaRix.Models
                     settings.Calculations = calculations;
                 }
             }
-            bool isSaved = settings.Save();
-            if (isSaved)
+            if (settings.Save())
             {
                 SetSuccessOutput(settings.ToJSON(GetJsonxTabSettings()));
                 return true;
@@ -609,8 +607,7 @@ namespace BrivaRix.Models
             {
                 settings = XTabSettingsFactory.GetSettings(_context);
             }
-            bool isDeleted = settings.Delete();
-            if (isDeleted)
+            if (settings.Delete())
             {
                 SetSuccessOutput(settings.ToJSON(GetJsonxTabSettings()));
                 return true;

@@ -50,15 +50,15 @@ namespace BrivaRix.Models
 			_transactionItemCount = transactions.Count;
 
 			this.BeginTransaction();
-			foreach (object o in transactions)
+			foreach (object entry in transactions)
 			{
-				if (!IsHash(o))
+				if (!IsHash(entry))
 				{
 					this.SetException("error.invalidTransactionItem");
 					continue;
 				}
 
-				Hashtable item = (Hashtable)o;
+				Hashtable item = (Hashtable)entry;
 				if (!item.ContainsKey(ParamAction))
 				{
 					this.SetException("error.invalidTransactionItem");
@@ -109,8 +109,8 @@ namespace BrivaRix.Models
 				}
 			}
 
-			bool authenticityTokenIsCorrupted = this._context.Authentication == AuthenticationType.SyvonixVistaDataViewerResultManagerPortfolio || this._context.Authentication == AuthenticationType.SyvonixVistaDataViewerGuestPortfolio || this._context.Authentication == AuthenticationType.SyvonixVistaDataViewerPortfolioItem;
-			if (!authenticityTokenIsCorrupted && !this._request.Contains(ParamSurvey) && this._context.Survey == null)
+			bool surveyFromPortfolio = this._context.Authentication == AuthenticationType.PortfolioToken || this._context.Authentication == AuthenticationType.PortfolioLink || this._context.Authentication == AuthenticationType.PortfolioItemToken;
+			if (!surveyFromPortfolio && !this._request.Contains(ParamSurvey) && this._context.Survey == null)
 			{
 				this.SetException("error.expectedSurveyParam");
 				return false;
@@ -119,7 +119,7 @@ namespace BrivaRix.Models
 			switch (this._context.Authentication)
 			{
 
-				case AuthenticationType.SyvonixVistaDataViewerResultManagerPortfolio:
+				case AuthenticationType.PortfolioToken:
 					if (this._portfolio == null)
 					{
 						this.SetException("error.cannotFoundPortfolio");
@@ -128,7 +128,7 @@ namespace BrivaRix.Models
 					survey = SurveyFactory.GetSurvey(this._context, this._portfolio.SurveyId);
 					break;
 
-				case AuthenticationType.SyvonixVistaDataViewerGuestPortfolio:
+				case AuthenticationType.PortfolioLink:
 					if (this._portfolio == null)
 					{
 						this.SetException("error.cannotFoundPortfolio");
@@ -137,7 +137,7 @@ namespace BrivaRix.Models
 					survey = SurveyFactory.GetSurvey(this._context, this._portfolio.SurveyId);
 					break;
 
-				case AuthenticationType.SyvonixVistaDataViewerPortfolioItem:
+				case AuthenticationType.PortfolioItemToken:
 					if (this._portfolioItem == null)
 					{
 						this.SetException("error.cannotFoundPortfolioItem");
@@ -339,7 +339,7 @@ namespace BrivaRix.Models
 			switch (userEntityType.ToLowerInvariant())
 			{
 				case "all":
-					return UserEntityType.GuestSyvonixCustomerServicesReader;
+					return UserEntityType.All;
 
 				case "company":
 					return UserEntityType.CustomerUsers;
@@ -458,20 +458,20 @@ namespace BrivaRix.Models
 		}
 
 
-		private void SetException(string exceptionMessage, int exceptionLevel = 0)
+		private void SetException(string exceptionMessage, int exceptionLevel = ExceptionLevel.Normal)
 		{
 			LastException = new Exception(exceptionMessage);
 			BuildJSONResponse(false, exceptionMessage, string.Empty, true, exceptionLevel);
 		}
 
-		private void BuildJSONResponse(bool success, string data, string additionalKeys = "", bool escapeData = true, int exceptionLevel = 0)
+		private void BuildJSONResponse(bool success, string data, string additionalKeys = "", bool escapeData = true, int exceptionLevel = ExceptionLevel.Normal)
 		{
 
 			JSONBuilder json = new JSONBuilder();
 			json.OpenObject();
 			json.Append("success", success ? 1 : 0);
 			json.Append("data", data, escapeData);
-			if (!success && exceptionLevel != 0)
+			if (!success && exceptionLevel != ExceptionLevel.Normal)
 			{
 				json.Append("severity", exceptionLevel);
 			}
@@ -526,12 +526,12 @@ namespace BrivaRix.Models
 			}
 		}
 
-		private string GetErrorQueryEventResponseMeta(string data, int exceptionLevel = 0)
+		private string GetErrorQueryEventResponseMeta(string data, int exceptionLevel = ExceptionLevel.Normal)
 		{
 			JSONBuilder json = new JSONBuilder();
 			json.OpenObject();
 			json.Append("errorMessage", data);
-			if (exceptionLevel != 0)
+			if (exceptionLevel != ExceptionLevel.Normal)
 			{
 				json.Append("severity", exceptionLevel);
 			}
@@ -583,10 +583,10 @@ namespace BrivaRix.Models
 
 		private static string BuildJSONStylesheet(ITabStyle tabStyle)
 		{
-			Hashtable o = new Hashtable();
-			o.Add("root", tabStyle.RootClassName);
-			o.Add(ParamDefinition, tabStyle.GetCompiledDefinition());
-			return JSON.JsonEncode(o);
+			Hashtable stylesheet = new Hashtable();
+			stylesheet.Add("root", tabStyle.RootClassName);
+			stylesheet.Add(ParamDefinition, tabStyle.GetCompiledDefinition());
+			return JSON.JsonEncode(stylesheet);
 		}
 
 		private static string GetFileContent(HttpPostedFile file)
@@ -651,10 +651,9 @@ namespace BrivaRix.Models
 
 		private static string CleanFileName(string fileName)
 		{
-			string newFileName = string.Empty;
 			Regex r = new Regex(@"([a-zA-Z0-9\(\) _~.-])");
 			MatchCollection matches = r.Matches(fileName);
-			string cleanFileName = matches.Cast<Match>().SelectMany(m => m.Captures.Cast<Capture>()).Aggregate(newFileName, (current, c) => current + c.Value);
+			string cleanFileName = matches.Cast<Match>().SelectMany(m => m.Captures.Cast<Capture>()).Aggregate(string.Empty, (current, c) => current + c.Value);
 			if (cleanFileName.Length > 150)
 			{
 				return cleanFileName.Substring(0, 150);
@@ -715,8 +714,8 @@ namespace BrivaRix.Models
 				fileName = _request[ParamLocale] + ".js";
 			}
 
-			string locale = _request.PhysicalApplicationPath + @"\Scripts\Locale\" + fileName;
-			if (File.Exists(locale))
+			string localePath = _request.PhysicalApplicationPath + @"\Scripts\Locale\" + fileName;
+			if (File.Exists(localePath))
 			{
 				_response.Redirect(string.Format("Scripts/Locale/{0}?dmy={1}", fileName, DateTime.Now.Ticks), true);
 			}
@@ -815,8 +814,8 @@ namespace BrivaRix.Models
 					if (user.LastSessionId != string.Empty)
 					{
 						DateTime lastRefresh = DateTime.FromOADate(user.LastSessionActivity);
-						DateTime isInAnotherSession = lastRefresh.AddMinutes(10);
-						if (DateTime.Now < isInAnotherSession)
+						DateTime sessionActiveUntil = lastRefresh.AddMinutes(10);
+						if (DateTime.Now < sessionActiveUntil)
 						{
 							this._authenticityToken = ParamConfirmSessionDisconnection;
 							this._context.Authentication = this._explicitAuthenticityToken != string.Empty ? AuthenticationType.SyvonixVistaViewerUser : AuthenticationType.SyvonixVistaViewerGuest;
@@ -847,10 +846,10 @@ namespace BrivaRix.Models
 
 			// Encrypt the password
 			CryptographyEngine engine = new CryptographyEngine(CryptographyEngine.AlgorithmType.Rijndael);
-			string pwd = engine.Encrypt(password);
+			string encryptedPassword = engine.Encrypt(password);
 
 			// Read the table
-			string sql = "SELECT * FROM " + Schemas.Table.Users.TableName + " WHERE [" + Schemas.Table.Users.Login + "]='" + Query.FormatString(login) + "' AND [" + Schemas.Table.Users.Password + "]='" + Query.FormatString(pwd) + "';";
+			string sql = "SELECT * FROM " + Schemas.Table.Users.TableName + " WHERE [" + Schemas.Table.Users.Login + "]='" + Query.FormatString(login) + "' AND [" + Schemas.Table.Users.Password + "]='" + Query.FormatString(encryptedPassword) + "';";
 			Query query = this.GetQuery();
 			IDataReader reader = query.GetReader(sql);
 			if (reader == null)

@@ -21,7 +21,7 @@ namespace BrivaRix.Models
     //ReSharper disable once UnusedMember.Global
     public partial class XTabAjaxEmbed : SyvonixVistaCmn.Core.IExceptionnable
     {
-        #region authenticate function for password cretential
+        #region authenticate function for password credential
         private SyvonixVistaCmn.User.IUser FindUserByAuthenticityTokenAndPassword(String authenticityToken, String password)
         {
             SyvonixVistaCmn.User.IUser user = SyvonixVistaCmn.User.UserFactory.FindByAuthenticityToken(_context, authenticityToken);
@@ -35,10 +35,10 @@ namespace BrivaRix.Models
                 }
             }
             CryptographyEngine cryptographyEngine = new CryptographyEngine(CryptographyEngine.AlgorithmType.DesCipherFeedbackBlockAscii);
-            String sz_passwordEncrytped = cryptographyEngine.Encrypt(password);
+            String encryptedPassword = cryptographyEngine.Encrypt(password);
             String szQuery = "SELECT * FROM " + SyvonixVistaCmn.DataAccessLayer.Schemas.Table.Users.TableName
                 + " WHERE [" + Table.Users.AuthenticityToken + "]='" + SyvonixVistaCmn.DataAccessLayer.Query.FormatString(authenticityToken)
-                + "' AND [" + Table.Users.Password + "]='" + SyvonixVistaCmn.DataAccessLayer.Query.FormatString(sz_passwordEncrytped) + "';";
+                + "' AND [" + Table.Users.Password + "]='" + SyvonixVistaCmn.DataAccessLayer.Query.FormatString(encryptedPassword) + "';";
 
             SyvonixVistaCmn.DataAccessLayer.Query query = GetQuery();
             IDataReader dr = query.GetReader(szQuery);
@@ -205,8 +205,7 @@ namespace BrivaRix.Models
                 }
             }
 
-            bool result = profileQuestions.Save();
-            if (result == true)
+            if (profileQuestions.Save())
             {
                 JSONQuestionSettings settings = new JSONQuestionSettings(_syvonixScriptAdaptor, true, false, false)
                 {
@@ -261,8 +260,7 @@ namespace BrivaRix.Models
                 profileQuestions.SurveyId = _context.Survey.Id;
             }
 
-            bool result = profileQuestions.Delete();
-            if (result == true)
+            if (profileQuestions.Delete())
             {
                 JSONQuestionSettings settings = new JSONQuestionSettings(_syvonixScriptAdaptor, true, false, false)
                 {
@@ -643,7 +641,7 @@ namespace BrivaRix.Models
             var myUser = FindByAuthenticityToken(_authenticityToken);
             if (myUser == null)
             {
-                SetException("error.invalidAuthenticityToken", 1);
+                SetException("error.invalidAuthenticityToken", ExceptionLevel.InvalidAuthenticityToken);
                 return false;
             }
 
@@ -655,7 +653,7 @@ namespace BrivaRix.Models
             _authenticityToken = EncryptAuthenticityToken(myUser);
             if (_authenticityToken == string.Empty)
             {
-                SetException("error.invalidAuthenticityToken", 1);
+                SetException("error.invalidAuthenticityToken", ExceptionLevel.InvalidAuthenticityToken);
                 return false;
             }
 
@@ -694,8 +692,8 @@ namespace BrivaRix.Models
             {
                 _context.SessionId = Guid.NewGuid().ToString().Replace("|", string.Empty);
             }
-            var cipher = token + "|" + user.AuthenticityToken + "|" + _context.SessionId;
-            return engine.Encrypt(cipher, SyvonixVistaCmnApi.HostApplication.Name);
+            var plainText = token + "|" + user.AuthenticityToken + "|" + _context.SessionId;
+            return engine.Encrypt(plainText, SyvonixVistaCmnApi.HostApplication.Name);
         }
 
         private bool InitWithExplicitAuthenticityToken(Hashtable ssoData = null)

@@ -63,9 +63,9 @@ namespace BrivaRix.Models
             }
 
             var query = QueryFactory.GetQuery();
-            var sqlWhere = "SELECT [" + Table.Users.AuthenticityToken + "] FROM [" + Table.Users.TableName +
+            var sql = "SELECT [" + Table.Users.AuthenticityToken + "] FROM [" + Table.Users.TableName +
                            "] WHERE [" + Table.Users.Email + "]='" + Query.FormatString(UserFactory.EncryptUserInfo(data["identity"])) + "'";
-            var reader = query.GetReader(sqlWhere);
+            var reader = query.GetReader(sql);
             if (reader == null)
             {
                 SetException("error.invalidSSOKey");
@@ -117,18 +117,18 @@ namespace BrivaRix.Models
                 return null;
             }
 
-            var query = JSON.JsonDecode(data);
-            if (query == null)
+            var decoded = JSON.JsonDecode(data);
+            if (decoded == null)
             {
                 SetException("error.invalidSSOKey");
                 return null;
             }
-            if (!IsHash(query))
+            if (!IsHash(decoded))
             {
                 SetException("error.invalidSSOKey");
                 return null;
             }
-            var hash = (Hashtable)query;
+            var hash = (Hashtable)decoded;
             if (!hash.ContainsKey(ParamAuthenticityToken)
                 || !hash.ContainsKey("expiredAt"))
             {
@@ -244,8 +244,7 @@ namespace BrivaRix.Models
             {
                 return false;
             }
-            var tmpAuthenticityToken = EncryptAuthenticityToken(user);
-            if (tmpAuthenticityToken == string.Empty)
+            if (EncryptAuthenticityToken(user) == string.Empty)
             {
                 return false;
             }
@@ -292,8 +291,7 @@ namespace BrivaRix.Models
             {
                 return false;
             }
-            var tmpAuthenticityToken = EncryptAuthenticityToken(user);
-            if (tmpAuthenticityToken == string.Empty)
+            if (EncryptAuthenticityToken(user) == string.Empty)
             {
                 return false;
             }
@@ -340,8 +338,7 @@ namespace BrivaRix.Models
             {
                 return false;
             }
-            var tmpAuthenticityToken = EncryptAuthenticityToken(user);
-            if (tmpAuthenticityToken == string.Empty)
+            if (EncryptAuthenticityToken(user) == string.Empty)
             {
                 return false;
             }
@@ -366,7 +363,7 @@ namespace BrivaRix.Models
             if (strDomains.Trim() == string.Empty)
             {
                 _authenticityToken = string.Empty;
-                SetException("error.allowedDomainsUndefined", 10);
+                SetException("error.allowedDomainsUndefined", ExceptionLevel.Security);
                 return false;
             }
             IList<string> allowedDomains = new List<string>();
@@ -378,18 +375,18 @@ namespace BrivaRix.Models
             if (allowedDomains.Count == 0)
             {
                 _authenticityToken = string.Empty;
-                SetException("error.allowedDomainsUndefined", 10);
+                SetException("error.allowedDomainsUndefined", ExceptionLevel.Security);
                 return false;
             }
-            var strAutority = _request.UrlReferrer.GetLeftPart(UriPartial.Authority).ToLower();
+            var strAuthority = _request.UrlReferrer.GetLeftPart(UriPartial.Authority).ToLower();
             var strPath = _request.UrlReferrer.GetLeftPart(UriPartial.Path).ToLower();
-            if (allowedDomains.Any(domain => IsMatchGlobPattern(strAutority, domain) || IsMatchGlobPattern(strPath, domain)))
+            if (allowedDomains.Any(domain => IsMatchGlobPattern(strAuthority, domain) || IsMatchGlobPattern(strPath, domain)))
             {
                 return true;
             }
 
             _authenticityToken = string.Empty;
-            SetException("error.pageNotAllowedToQuery", 10);
+            SetException("error.pageNotAllowedToQuery", ExceptionLevel.Security);
             return false;
         }
 
@@ -401,22 +398,22 @@ namespace BrivaRix.Models
                 return false;
             }
 
-            var name = "";
+            var idOrName = "";
             if (_request.Contains(ParamId))
             {
-                name = _request[ParamId].ToString();
+                idOrName = _request[ParamId].ToString();
             }
             else if (_request.Contains(ParamName))
             {
-                name = _request[ParamName].ToString();
+                idOrName = _request[ParamName].ToString();
             }
 
-            if (name == "")
+            if (idOrName == "")
             {
                 SetException("error.expectedIdOrName");
                 return false;
             }
-            var id = GetId(Table.SubPopulations, name);
+            var id = GetId(Table.SubPopulations, idOrName);
             if (id == 0)
             {
                 SetException("error.cannotFoundSpecifySubPopulation");
@@ -473,8 +470,7 @@ namespace BrivaRix.Models
                 adaptor = _syvonixScriptAdaptor;
             }
 
-            var strJson = collection.ToJSON(adaptor);
-            SetSuccessOutput(strJson, false);
+            SetSuccessOutput(collection.ToJSON(adaptor), false);
             return true;
         }
 
@@ -497,14 +493,14 @@ namespace BrivaRix.Models
                 return false;
             }
 
-            var q = JSONItemToQuestion(_request[ParamQuestion]);
-            if (q == null)
+            var question = JSONItemToQuestion(_request[ParamQuestion]);
+            if (question == null)
             {
                 SetException("error.cannotFoundQuestion");
                 return false;
             }
 
-            if (!q.IsClosed())
+            if (!question.IsClosed())
             {
                 SetException("error.expectedClosedQuestion");
                 return false;
@@ -524,7 +520,7 @@ namespace BrivaRix.Models
                     strName += "{R}";
                 }
             }
-            strName = strName.Replace("{Q}", q.ShortCaption);
+            strName = strName.Replace("{Q}", question.ShortCaption);
 
             var strSuccess = new JSONBuilder();
             var strErrors = new JSONBuilder();
@@ -542,12 +538,12 @@ namespace BrivaRix.Models
                 useDefinition = JSONItemConvertToBool(_request[ParamUseDefinition]);
             }
             var collection = SubPopulationFactory.GetCollection(_context);
-            IResponseOfCalculatedQuestionCollection qCollection = null;
-            if (useDefinition && q.CalculatedQuestion != null && q.CalculatedQuestion.Id > 0)
+            IResponseOfCalculatedQuestionCollection calculatedResponses = null;
+            if (useDefinition && question.CalculatedQuestion != null && question.CalculatedQuestion.Id > 0)
             {
-                qCollection = q.CalculatedQuestion.Responses;
+                calculatedResponses = question.CalculatedQuestion.Responses;
             }
-            foreach (var response in q.Responses.Where(response => response.IsSelected && response.Type == eResponseType.Standard))
+            foreach (var response in question.Responses.Where(response => response.IsSelected && response.Type == eResponseType.Standard))
             {
                 var strResponseName = strName.Replace("{R}", response.Caption);
                 ISubPopulation subPop = null;
@@ -565,9 +561,9 @@ namespace BrivaRix.Models
                 subPop.ApplyTo = 1;
                 subPop.SurveyId = _context.Survey.Id;
                 var strScript = string.Empty;
-                if (qCollection != null)
+                if (calculatedResponses != null)
                 {
-                    var collectionItem = FindResponseOfCalculatedQuestion(qCollection, response.EntryCode);
+                    var collectionItem = FindResponseOfCalculatedQuestion(calculatedResponses, response.EntryCode);
                     if (collectionItem != null)
                     {
                         strScript = collectionItem.Script;
@@ -575,16 +571,16 @@ namespace BrivaRix.Models
                 }
                 if (strScript == string.Empty)
                 {
-                    strScript = "'#askiascript -gui -v2.0\r\n(((^" + q.Shortcut + "(" + q.Key + ")^ Has {\"" + response.EntryCode + "\"})))";
+                    strScript = "'#askiascript -gui -v2.0\r\n(((^" + question.Shortcut + "(" + question.Key + ")^ Has {\"" + response.EntryCode + "\"})))";
                 }
                 subPop.Script = strScript;
-                var resOp = subPop.Save();
+                var saved = subPop.Save();
 
                 var currentResult = new JSONBuilder();
                 currentResult.OpenObject();
                 currentResult.Append("response", response.ToJSON(), false);
 
-                if (!resOp)
+                if (!saved)
                 {
                     errors = true;
 
@@ -702,21 +698,21 @@ namespace BrivaRix.Models
                 sub.Script = result.Uglified;
             }
 
-            bool resOp;
+            bool saved;
             if (_request.Contains(ParamTemporary) && JSONItemConvertToBool(_request[ParamTemporary]))
             {
-                resOp = sub.Save(eSubPopulationSaveMethod.Session);
+                saved = sub.Save(eSubPopulationSaveMethod.Session);
             }
-            else if (sub.Id <= -10000)
+            else if (sub.Id <= (int)eParameterID.SubPopulation_Max)
             {
-                resOp = sub.Save(eSubPopulationSaveMethod.TemporarySaved);
+                saved = sub.Save(eSubPopulationSaveMethod.TemporarySaved);
             }
             else
             {
-                resOp = sub.Save();
+                saved = sub.Save();
             }
 
-            if (resOp)
+            if (saved)
             {
                 SetSuccessOutput(sub.ToJSON(_syvonixScriptAdaptor), false);
                 return true;

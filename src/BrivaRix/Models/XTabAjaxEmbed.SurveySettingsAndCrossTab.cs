@@ -105,18 +105,18 @@ namespace BrivaRix.Models
                                 return false;
                             }
 
-                            IUserEntity user = userContacts.GetContact(
+                            IUserEntity contact = userContacts.GetContact(
                                 GetUserEntityFromString(type),
                                 objDico["guid"].ToString());
                             // Unknown contacts and the current user resolved by id are skipped
                             // without error, so an unmatched guid only drops that entry.
-                            if (user == null || (user.Type == UserEntityType.User && user.Id == _context.User.Id))
+                            if (contact == null || (contact.Type == UserEntityType.User && contact.Id == _context.User.Id))
                             {
                                 continue;
                             }
                             userSharing = UserSharingFactory.GetDefaultSharing();
-                            userSharing.UserEntityType = user.Type;
-                            userSharing.ContactId = user.Id;
+                            userSharing.UserEntityType = contact.Type;
+                            userSharing.ContactId = contact.Id;
                             userSharing.Permission = permissionValue;
                             userSharing.ResharingPermission = resharing;
                         }
@@ -144,22 +144,22 @@ namespace BrivaRix.Models
         /// Copies one axis of the total-responses request into the settings; a missing or non-hash
         /// axis leaves the setting untouched, and a disabled one changes only Enable.
         /// </summary>
-        void SetSurveySettingsTotalResponses(Hashtable h, string dimension, ITotalResponse totalResponse)
+        void SetSurveySettingsTotalResponses(Hashtable totalResponses, string dimension, ITotalResponse totalResponse)
         {
-            if (!h.ContainsKey(dimension) || !IsHash(h[dimension]))
+            if (!totalResponses.ContainsKey(dimension) || !IsHash(totalResponses[dimension]))
             {
                 return;
             }
-            TotalResponse totalResp = GetTotalResponse((Hashtable)h[dimension]);
-            if (!totalResp.Enable)
+            TotalResponse requested = GetTotalResponse((Hashtable)totalResponses[dimension]);
+            if (!requested.Enable)
             {
                 totalResponse.Enable = false;
                 return;
             }
 
             totalResponse.Enable = true;
-            totalResponse.Position = totalResp.Position;
-            totalResponse.Response = totalResp.Response;
+            totalResponse.Position = requested.Position;
+            totalResponse.Response = requested.Response;
         }
 
         /// <summary>
@@ -431,14 +431,14 @@ namespace BrivaRix.Models
             }
 
             IPortfolioItem item = null;
-            foreach (IPortfolioItem i in _portfolio.Items)
+            foreach (IPortfolioItem candidate in _portfolio.Items)
             {
                 if (
-                    (portfolioItemId != 0 && i.Id == portfolioItemId) ||
-                    (portfolioItemName != "" && i.Name == portfolioItemName)
+                    (portfolioItemId != 0 && candidate.Id == portfolioItemId) ||
+                    (portfolioItemName != "" && candidate.Name == portfolioItemName)
                     )
                 {
-                    item = i;
+                    item = candidate;
                     break;
                 }
             }
@@ -775,38 +775,38 @@ namespace BrivaRix.Models
             if (_request.Contains(ParamChart) && _queryType == "display")
             {
                 bool hasDisplayableQuestion = (definition.QuestionsInRow.Count > 0 && definition.QuestionsInColumn.Count > 0);
-                ICalculationCollection activedCalc = CalculationFactory.GetCollection(_context);
-                foreach (ICalculation o in definition.Settings.Calculations)
+                ICalculationCollection activeCalculations = CalculationFactory.GetCollection(_context);
+                foreach (ICalculation calc in definition.Settings.Calculations)
                 {
 
-                    if (o.Display == eCalculationDisplayType.Normal || o.Display == eCalculationDisplayType.ChartOnly)
+                    if (calc.Display == eCalculationDisplayType.Normal || calc.Display == eCalculationDisplayType.ChartOnly)
                     {
-                        if (hasDisplayableQuestion && o.GetCalculationType() == eCalculationType.Inner)
+                        if (hasDisplayableQuestion && calc.GetCalculationType() == eCalculationType.Inner)
                         {
-                            o.Display = eCalculationDisplayType.ChartOnly;
-                            activedCalc.Add(o);
+                            calc.Display = eCalculationDisplayType.ChartOnly;
+                            activeCalculations.Add(calc);
                         }
-                        else if (!hasDisplayableQuestion && o.GetCalculationType() == eCalculationType.Total)
+                        else if (!hasDisplayableQuestion && calc.GetCalculationType() == eCalculationType.Total)
                         {
-                            o.Display = eCalculationDisplayType.ChartOnly;
-                            activedCalc.Add(o);
+                            calc.Display = eCalculationDisplayType.ChartOnly;
+                            activeCalculations.Add(calc);
                         }
                     }
                 }
                 // When no calculation fits the layout, the selected ones are used instead, all set
                 // to chart-only; if none is selected the list stays empty.
-                if (activedCalc.Count == 0)
+                if (activeCalculations.Count == 0)
                 {
-                    foreach (ICalculation o in definition.Settings.Calculations)
+                    foreach (ICalculation calc in definition.Settings.Calculations)
                     {
-                        if (o.IsSelected)
+                        if (calc.IsSelected)
                         {
-                            o.Display = eCalculationDisplayType.ChartOnly;
-                            activedCalc.Add(o);
+                            calc.Display = eCalculationDisplayType.ChartOnly;
+                            activeCalculations.Add(calc);
                         }
                     }
                 }
-                definition.Settings.Calculations = activedCalc;
+                definition.Settings.Calculations = activeCalculations;
             }
 
             ISubPopulation subpopulation = GetXTabSubPopulation();

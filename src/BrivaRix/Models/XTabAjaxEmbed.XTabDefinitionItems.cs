@@ -42,36 +42,36 @@ namespace BrivaRix.Models
 					//			  : Here we expect a entry in the allowed responses list
 					if (definition.ContainsKey("entryCode"))
 					{
-						IResponse respo = originalResponses.GetFromUniqueIdentifier(definition["entryCode"].ToString())?.Clone();
-						if (respo != null)
+						IResponse resp = originalResponses.GetFromUniqueIdentifier(definition["entryCode"].ToString())?.Clone();
+						if (resp != null)
 						{
-							JSONItemResponse(definition, respo, visible);
-							responsesToUpdate.Add(respo);
+							JSONItemResponse(definition, resp, visible);
+							responsesToUpdate.Add(resp);
 						}
 					}
 
 					if (definition.ContainsKey("groupAll") && JSONItemConvertToBool(definition["groupAll"]))
 					{
-						IResponse respo = QuestionFactory.GetResponse(_context);
-						respo.Type = eResponseType.Group;
-						respo.IsGroupAllResponses = true;
+						IResponse groupResponse = QuestionFactory.GetResponse(_context);
+						groupResponse.Type = eResponseType.Group;
+						groupResponse.IsGroupAllResponses = true;
 						// Peek is used for the group entry code; whether the id advances between
 						// groups depends on ResponseIds, so two groups in one call may share a
 						// code.
-						respo.EntryCode = responseIds.PeekResponseGroupId().ToString(CultureInfo.InvariantCulture);
-						JSONItemResponse(definition, respo, visible);
-						responsesToUpdate.Add(respo);
+						groupResponse.EntryCode = responseIds.PeekResponseGroupId().ToString(CultureInfo.InvariantCulture);
+						JSONItemResponse(definition, groupResponse, visible);
+						responsesToUpdate.Add(groupResponse);
 					}
 					else if (definition.ContainsKey(ParamResponses) && IsArray(definition[ParamResponses]))
 					{
-						IResponse respo = QuestionFactory.GetResponse(_context);
-						respo.Type = eResponseType.Group;
+						IResponse groupResponse = QuestionFactory.GetResponse(_context);
+						groupResponse.Type = eResponseType.Group;
 						if (definition.ContainsKey("isLeave"))
 						{
-							respo.IsGroupAndLeave = JSONItemConvertToBool(definition["isLeave"]);
+							groupResponse.IsGroupAndLeave = JSONItemConvertToBool(definition["isLeave"]);
 						}
-						respo.EntryCode = responseIds.PeekResponseGroupId().ToString(CultureInfo.InvariantCulture);
-						JSONItemResponse(definition, respo, visible);
+						groupResponse.EntryCode = responseIds.PeekResponseGroupId().ToString(CultureInfo.InvariantCulture);
+						JSONItemResponse(definition, groupResponse, visible);
 
 						// Sub-responses default to hidden unless the group asks for them, whatever
 						// the parent's visibility.
@@ -83,19 +83,19 @@ namespace BrivaRix.Models
 
 						// Recursion lets groups nest to any depth; each level adds its children to
 						// the group's own Responses rather than to the top list.
-						JSONItemSelectedResponses((ArrayList)definition[ParamResponses], originalResponses, respo.Responses, responseIds, subVisible);
-						responsesToUpdate.Add(respo);
+						JSONItemSelectedResponses((ArrayList)definition[ParamResponses], originalResponses, groupResponse.Responses, responseIds, subVisible);
+						responsesToUpdate.Add(groupResponse);
 					}
 
 					//			   : Here a definition of a new OTHERS group or a calculated response
 					if (definition.ContainsKey(ParamScript))
 					{
-						IResponse respo = QuestionFactory.GetResponse(_context);
-						respo.Type = eResponseType.Calculated;
-						respo.Script = definition[ParamScript].ToString();
-						respo.EntryCode = responseIds.PeekCalculatedResponseId().ToString(CultureInfo.InvariantCulture);
-						JSONItemResponse(definition, respo, visible);
-						responsesToUpdate.Add(respo);
+						IResponse calculatedResponse = QuestionFactory.GetResponse(_context);
+						calculatedResponse.Type = eResponseType.Calculated;
+						calculatedResponse.Script = definition[ParamScript].ToString();
+						calculatedResponse.EntryCode = responseIds.PeekCalculatedResponseId().ToString(CultureInfo.InvariantCulture);
+						JSONItemResponse(definition, calculatedResponse, visible);
+						responsesToUpdate.Add(calculatedResponse);
 					}
 				}
 			}

@@ -39,7 +39,7 @@ namespace BrivaRix.Models
 				else if (IsHash(response))
 				{
 					Hashtable definition = JSONMergeProperties((Hashtable)response);
-					//			  : Here we expect a entry in the allowed responses list
+					// Here we expect an entry in the allowed responses list
 					if (definition.ContainsKey("entryCode"))
 					{
 						IResponse resp = originalResponses.GetFromUniqueIdentifier(definition["entryCode"].ToString())?.Clone();
@@ -87,7 +87,7 @@ namespace BrivaRix.Models
 						responsesToUpdate.Add(groupResponse);
 					}
 
-					//			   : Here a definition of a new OTHERS group or a calculated response
+					// Here a definition of a new OTHERS group or a calculated response
 					if (definition.ContainsKey(ParamScript))
 					{
 						IResponse calculatedResponse = QuestionFactory.GetResponse(_context);
@@ -125,12 +125,12 @@ namespace BrivaRix.Models
 				}
 				else if (key == "factor")
 				{
-					string n = definition[key].ToString();
+					string factor = definition[key].ToString();
 					// Only numeric factors are kept; an empty or non-numeric factor leaves the
 					// previous Value in place.
-					if (n != "" && MathUsefull.IsNumber(n))
+					if (factor != "" && MathUsefull.IsNumber(factor))
 					{
-						response.Value = n;
+						response.Value = factor;
 					}
 				}
 			}
@@ -146,10 +146,10 @@ namespace BrivaRix.Models
 			{
 				if (key == ParamSubPopulation)
 				{
-					ISubPopulation subGroup = GetXTabSubPopulation(definition[key]);
-					if (subGroup != null)
+					ISubPopulation subPopulation = GetXTabSubPopulation(definition[key]);
+					if (subPopulation != null)
 					{
-						properties.SubPopulationId = subGroup.Id;
+						properties.SubPopulationId = subPopulation.Id;
 					}
 				}
 				else if (key == ParamLevel)
@@ -197,18 +197,18 @@ namespace BrivaRix.Models
 				}
 				else if (key == "foreColor" || key == "fontColor")
 				{
-					string n = definition[key].ToString();
-					if (n.Trim() != string.Empty)
+					string color = definition[key].ToString();
+					if (color.Trim() != string.Empty)
 					{
-						formatting.HexaForeColor = n;
+						formatting.HexaForeColor = color;
 					}
 				}
 				else if (key == "backColor" || key == "background")
 				{
-					string n = definition[key].ToString();
-					if (n.Trim() != string.Empty)
+					string color = definition[key].ToString();
+					if (color.Trim() != string.Empty)
 					{
-						formatting.HexaBackColor = n;
+						formatting.HexaBackColor = color;
 					}
 				}
 			}
@@ -306,12 +306,12 @@ namespace BrivaRix.Models
 			{
 				return 0;
 			}
-			string n = _request[ParamPageIndex].ToString();
-			if (!MathUsefull.IsNumber(n))
+			string pageIndex = _request[ParamPageIndex].ToString();
+			if (!MathUsefull.IsNumber(pageIndex))
 			{
 				return 0;
 			}
-			return Converter.ToInt(n);
+			return Converter.ToInt(pageIndex);
 		}
 
 		/// <summary>
@@ -464,17 +464,17 @@ namespace BrivaRix.Models
 
 			// The request list replaces the saved survey waves; an empty request value leaves the
 			// previously stored selection on each wave untouched.
-			string cons = _context.SurveySettings.WaveIds;
+			string waveSelection = _context.SurveySettings.WaveIds;
 			if (_request.Contains(ParamWaves))
 			{
-				cons = _request[ParamWaves].ToString().Trim();
+				waveSelection = _request[ParamWaves].ToString().Trim();
 			}
 
-			if (cons.Length > 0)
+			if (waveSelection.Length > 0)
 			{
 				// Ids and names may be mixed and separated by '|' or ';', e.g. "3|Spring" selects
 				// wave id 3 and the wave named Spring.
-				IList<string> waves = new List<string>(cons.Split(new[] { '|', ';' }));
+				IList<string> waves = new List<string>(waveSelection.Split(new[] { '|', ';' }));
 
 				foreach (IWave wave in ret)
 				{
@@ -581,7 +581,7 @@ namespace BrivaRix.Models
 				int id = GetId(Table.SubPopulations, idOrName);
 				// GetId can return a negative id; only values from -9999 to 0 are treated as not
 				// found, so ids of -10000 and below go on to the sub-population lookup.
-				if (id > -10000 && id <= 0)
+				if (id > (int)eParameterID.SubPopulation_Max && id <= (int)eParameterID.SubPopulation_Min)
 				{
 					return null;
 				}
@@ -667,7 +667,7 @@ namespace BrivaRix.Models
 
 		private IXTabSettings GetXTabSettings()
 		{
-			//: <settings> can be, a simple Id or Name, or directly a JSON object
+			// <settings> can be a simple Id or Name, or directly a JSON object
 			if (!_request.Contains(ParamSettings))
 			{
 				return null;
@@ -743,9 +743,9 @@ namespace BrivaRix.Models
 		private void JSONItemToXTabSettingsDefinition(IXTabSettings s, Hashtable h)
 		{
 			// Only nested objects are processed; scalar top-level keys are ignored.
-			IEnumerable<string> hashKeyHash = h.Keys.Cast<string>().Where((key) => IsHash(h[key]));
+			IEnumerable<string> nestedKeys = h.Keys.Cast<string>().Where((key) => IsHash(h[key]));
 
-			foreach (string hashKey in hashKeyHash)
+			foreach (string hashKey in nestedKeys)
 			{
 				switch (hashKey)
 				{
@@ -775,7 +775,7 @@ namespace BrivaRix.Models
 		{
 			foreach (string key in h.Keys)
 			{
-				//! The point here is to avoid any nested sections `experiment.analysis.settings.rows.total.row = true`
+				// The point here is to avoid any nested sections `experiment.analysis.settings.rows.total.row = true`
 				switch (key)
 				{
 					case "total":
@@ -796,7 +796,7 @@ namespace BrivaRix.Models
 							s.MergeOptions.Suppressions.Row.Activate = JSONItemConvertToBool(h[key]);
 						}
 						else if (IsString(h[key]) && h[key].ToString() == string.Empty)
-						{	//: empty `rows` suppression
+						{	// empty `rows` suppression
 							s.MergeOptions.Suppressions.Row.Activate = false;
 						}
 						else if (IsNumber(h[key]))

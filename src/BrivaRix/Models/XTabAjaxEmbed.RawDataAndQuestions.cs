@@ -440,8 +440,8 @@ namespace BrivaRix.Models
       ArrayList questionsInput = (ArrayList)_request[dimensionParam];
       // Only the first allowed profile is used as the pool of permitted questions. Questions that
       // exist only in other allowed profiles cannot be selected through this parameter.
-      IProfileQuestions portfolio = ProfileQuestionsFactory.GetProfile(_context, entity.AllowedIds[0]);
-      IQuestionCollection allowedQuestions = portfolio.GetQuestions();
+      IProfileQuestions profile = ProfileQuestionsFactory.GetProfile(_context, entity.AllowedIds[0]);
+      IQuestionCollection allowedQuestions = profile.GetQuestions();
 
       IQuestionCollection questions = QuestionFactory.GetCollection(_context);
       // Entries that are not hashtables, or that match no allowed question, are skipped silently.
@@ -453,10 +453,10 @@ namespace BrivaRix.Models
         {
           Hashtable questionElementInput = (Hashtable)questionInput;
 
-          int questionIndexHintSocket = -1;
+          int questionIndexHint = -1;
           if (questionElementInput.ContainsKey(XTabAjaxEmbed.ParamIndex) && IsNumber(questionElementInput[XTabAjaxEmbed.ParamIndex]))
           {
-            questionIndexHintSocket = Convert.ToInt32(questionElementInput[XTabAjaxEmbed.ParamIndex]);
+            questionIndexHint = Convert.ToInt32(questionElementInput[XTabAjaxEmbed.ParamIndex]);
           }
 
           IQuestion resultQuestion = null;
@@ -472,7 +472,7 @@ namespace BrivaRix.Models
               IQuestion question = allowedQuestions[i];
               if (question.Id == qid)
               {
-                if (i == questionIndexHintSocket)
+                if (i == questionIndexHint)
                 {
                   resultQuestion = question;
                   break;
@@ -489,13 +489,13 @@ namespace BrivaRix.Models
           // beats the shortcut. The same index-hint rule then picks between duplicate shortcuts.
           if (resultQuestion == null && questionElementInput.ContainsKey(XTabAjaxEmbed.ParamShortcut))
           {
-            string sc = questionElementInput[XTabAjaxEmbed.ParamShortcut].ToString();
+            string shortcut = questionElementInput[XTabAjaxEmbed.ParamShortcut].ToString();
             for (int i = 0; i < allowedQuestions.Count; i++)
             {
               IQuestion question = allowedQuestions[i];
-              if (question.Shortcut == sc)
+              if (question.Shortcut == shortcut)
               {
-                if (i == questionIndexHintSocket)
+                if (i == questionIndexHint)
                 {
                   resultQuestion = question;
                   break;
@@ -543,10 +543,10 @@ namespace BrivaRix.Models
         int profileId = this.GetId(Table.ProfileQuestions, _request[profileParam].ToString());
         if (profileId != 0 && entity.AllowedIds.Contains(profileId))
         {
-          IProfileQuestions portfolio = ProfileQuestionsFactory.GetProfile(_context, profileId);
-          if (portfolio != null)
+          IProfileQuestions profile = ProfileQuestionsFactory.GetProfile(_context, profileId);
+          if (profile != null)
           {
-            return portfolio.GetQuestions();
+            return profile.GetQuestions();
           }
         }
       }
@@ -713,8 +713,8 @@ namespace BrivaRix.Models
 
       // "key" takes precedence over the shortcut. When the key matches nothing, the shortcut is
       // tried as a fallback before giving up.
-      string specialShortcut = h.ContainsKey("key") ? h["key"].ToString() : h[XTabAjaxEmbed.ParamShortcut].ToString();
-      IQuestion question = QuestionFactory.GetQuestionByShortcutOrKey(_context, specialShortcut);
+      string keyOrShortcut = h.ContainsKey("key") ? h["key"].ToString() : h[XTabAjaxEmbed.ParamShortcut].ToString();
+      IQuestion question = QuestionFactory.GetQuestionByShortcutOrKey(_context, keyOrShortcut);
 
       // In case that key is not a variable name and we find the question using the shortcut. We suppose that we have the right question. 
       if (question == null && h.ContainsKey(XTabAjaxEmbed.ParamShortcut) && h.ContainsKey("key"))
@@ -780,7 +780,7 @@ namespace BrivaRix.Models
     /// <param name="q">Question instance.</param>
     private void JSONItemTreatResponses(Hashtable h, IQuestion q)
     {
-      ResponseIds responsesIds = new ResponseIds();
+      ResponseIds responseIds = new ResponseIds();
       // Giving "responses" alone replaces the response list with the listed responses only. Giving
       // "excludeResponses" alone deselects responses by unique identifier. Giving both edits the
       // listed responses in place and then deselects the excluded ones.
@@ -794,11 +794,11 @@ namespace BrivaRix.Models
         }
 
         //get a copy of the actual responses.
-        IResponseCollection bckResponses = q.Responses.Clone();
+        IResponseCollection originalResponses = q.Responses.Clone();
         //Clear all the responses.
         q.Responses.Clear();
         //Read the selected responses in the input argument.
-        this.JSONItemSelectedResponses((ArrayList)h[XTabAjaxEmbed.ParamResponses], bckResponses, q.Responses, responsesIds, true);
+        this.JSONItemSelectedResponses((ArrayList)h[XTabAjaxEmbed.ParamResponses], originalResponses, q.Responses, responseIds, true);
       }
       else if (h.ContainsKey("excludeResponses") && !h.ContainsKey(XTabAjaxEmbed.ParamResponses))
       {
@@ -824,17 +824,17 @@ namespace BrivaRix.Models
         if (IsArray(h[XTabAjaxEmbed.ParamResponses]))
         {
           ArrayList responseElements = (ArrayList)h[XTabAjaxEmbed.ParamResponses];
-          foreach (object e in responseElements)
+          foreach (object responseElement in responseElements)
           {
-            if (IsHash(e))
+            if (IsHash(responseElement))
             {
-              Hashtable f = JSONMergeProperties((Hashtable)e);
-              if (f.ContainsKey("entryCode"))
+              Hashtable responseDefinition = JSONMergeProperties((Hashtable)responseElement);
+              if (responseDefinition.ContainsKey("entryCode"))
               {
-                IResponse updatedResponse = q.Responses.GetFromUniqueIdentifier(f["entryCode"].ToString());
+                IResponse updatedResponse = q.Responses.GetFromUniqueIdentifier(responseDefinition["entryCode"].ToString());
                 if (updatedResponse != null)
                 {
-                  this.JSONItemResponse(f, updatedResponse, true);
+                  this.JSONItemResponse(responseDefinition, updatedResponse, true);
                 }
               }
             }
@@ -857,7 +857,7 @@ namespace BrivaRix.Models
 
       if (h.ContainsKey("totalResponse") && IsHash(h["totalResponse"]))
       {
-        TotalResponse t = this.GetTotalResponse((Hashtable)h["totalResponse"], responsesIds);
+        TotalResponse t = this.GetTotalResponse((Hashtable)h["totalResponse"], responseIds);
         // A disabled total adds nothing, and the question's response list is left as already
         // processed.
         if (!t.Enable)

@@ -511,10 +511,10 @@ namespace BrivaRix.Models
 
             var rCalcCol = CalculationFactory.GetCollection(_context);
 
-            var h = (ArrayList)jsonItem;
+            var items = (ArrayList)jsonItem;
             // Entries that cannot be parsed are dropped, so the result keeps only valid
             // calculations. An empty result becomes null.
-            foreach (var calc in from object t in h
+            foreach (var calc in from object t in items
                                  select JSONItemToCalculation(t, defaultDisplayingType, xTabSettings)
                                      into calc
                                  where calc != null
@@ -568,10 +568,10 @@ namespace BrivaRix.Models
 
                 if (IsString(h["code"]))
                 {
-                    var toConverted = h["code"].ToString();
-                    if (toConverted == string.Empty || !MathUsefull.IsNumber(toConverted))
+                    var codeText = h["code"].ToString();
+                    if (codeText == string.Empty || !MathUsefull.IsNumber(codeText))
                         return null;
-                    code = Converter.ToInt(toConverted);
+                    code = Converter.ToInt(codeText);
                 }
                 else if (IsNumber(h["code"]))
                     code = Convert.ToInt32((double)h["code"]);
@@ -688,9 +688,9 @@ namespace BrivaRix.Models
                 {
                     if (IsString(h["code"]))
                     {
-                        var toConverted = h["code"].ToString();
-                        if (toConverted != string.Empty && MathUsefull.IsNumber(toConverted))
-                            subCalculation.CalculationCode = Converter.ToInt(toConverted);
+                        var codeText = h["code"].ToString();
+                        if (codeText != string.Empty && MathUsefull.IsNumber(codeText))
+                            subCalculation.CalculationCode = Converter.ToInt(codeText);
                     }
                     else if (IsNumber(h["code"]))
                     {
@@ -724,14 +724,14 @@ namespace BrivaRix.Models
             {
                 if (IsNumber(hRnk["orientation"]) || IsString(hRnk["orientation"]))
                 {
-                    string o = hRnk["orientation"].ToString().ToLower();
+                    string orientation = hRnk["orientation"].ToString().ToLower();
 
                     // The comparison ignores case. The "1" check uses the raw text, which is the
                     // same for digits, so "V", "Horizontal" and 1 are all recognised. Any other
                     // value keeps the current orientation.
-                    if (o == "0" || o == "v" || o == "vertical")
+                    if (orientation == "0" || orientation == "v" || orientation == "vertical")
                         calculation.RankingOptions.Orientation = eRankingOrientation.Vertical;
-                    else if (hRnk["orientation"].ToString() == "1" || o == "h" || o == "horizontal")
+                    else if (hRnk["orientation"].ToString() == "1" || orientation == "h" || orientation == "horizontal")
                         calculation.RankingOptions.Orientation = eRankingOrientation.Horizontal;
                 }
             }
@@ -791,16 +791,16 @@ namespace BrivaRix.Models
                         }
                         else if (IsHash(item[key]))
                         {
-                            var q = (Hashtable)item[key];
+                            var questionDefinition = (Hashtable)item[key];
                             IQuestion rQuest = null;
-                            if (q.ContainsKey("key"))
+                            if (questionDefinition.ContainsKey("key"))
                             {
-                                rQuest = QuestionFactory.GetQuestionByShortcutOrKey(_context, q["key"].ToString());
+                                rQuest = QuestionFactory.GetQuestionByShortcutOrKey(_context, questionDefinition["key"].ToString());
                             }
 
-                            if (rQuest == null && q.ContainsKey(ParamShortcut))
+                            if (rQuest == null && questionDefinition.ContainsKey(ParamShortcut))
                             {
-                                rQuest = QuestionFactory.GetQuestionByShortcutOrKey(_context, q[ParamShortcut].ToString());
+                                rQuest = QuestionFactory.GetQuestionByShortcutOrKey(_context, questionDefinition[ParamShortcut].ToString());
                             }
 
                             if (rQuest == null) continue;

@@ -162,7 +162,7 @@ namespace BrivaRix.Models
 				{
 					// A permission value of 0 means no access. Any non-zero value lets the lookup
 					// proceed.
-					if (_context.Authorization == null || _context.Authorization.GetPermission(_permissionKey) == 0)
+					if (_context.Authorization == null || _context.Authorization.GetPermission(_permissionKey) == SyvonixVistaCmn.User.Right.Permission.None)
 						return "";
 				}
 
@@ -204,13 +204,13 @@ namespace BrivaRix.Models
 			/// </summary>
 			private string GetCustomChecksum()
 			{
-				var SQL = FormatCustomSQLChecksum();
-				if (string.IsNullOrEmpty(SQL)) return "";
+				var sql = FormatCustomSQLChecksum();
+				if (string.IsNullOrEmpty(sql)) return "";
 
 				var queryObject = QueryFactory.GetQuery();
 				if (queryObject == null) return "";
 
-				var reader = queryObject.GetReader(SQL);
+				var reader = queryObject.GetReader(sql);
 				if (reader == null) return "";
 
 				var checkSum = "";
@@ -827,8 +827,7 @@ namespace BrivaRix.Models
 			var arr = param.Split('§');
 			if (arr.Length != 2) return null;
 			if (arr[0] == string.Empty || arr[1] == string.Empty) return null;
-			Hashtable item = new Hashtable { { ParamName, arr[0] }, { ParamScript, arr[1] } };
-			return item;
+			return new Hashtable { { ParamName, arr[0] }, { ParamScript, arr[1] } };
 		}
 
 

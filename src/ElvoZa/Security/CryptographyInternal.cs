@@ -99,13 +99,13 @@ namespace ElvoZa.Security
             // Now use the hashed password, to generate the key used to encrypt
             using( T aes = new T() )
             {
-                var rfc2898 = new Rfc2898DeriveBytes(password, saltBytes, Iterations);
-                byte[] key = rfc2898.GetBytes(aes.BlockSize / 8);
-                rfc2898.Dispose();
+                var keyDerivation = new Rfc2898DeriveBytes(password, saltBytes, Iterations);
+                byte[] key = keyDerivation.GetBytes(aes.BlockSize / 8);
+                keyDerivation.Dispose();
 
-                var rfc2898b = new Rfc2898DeriveBytes( Vector, saltBytes, Iterations );
-                byte[] iv = rfc2898b.GetBytes( aes.BlockSize / 8 );
-                rfc2898b.Dispose();
+                var ivDerivation = new Rfc2898DeriveBytes( Vector, saltBytes, Iterations );
+                byte[] iv = ivDerivation.GetBytes( aes.BlockSize / 8 );
+                ivDerivation.Dispose();
                 
                 aes.Mode = CipherMode.CBC;
 
@@ -153,18 +153,18 @@ namespace ElvoZa.Security
         {
             byte[] saltBytes = Encoding.ASCII.GetBytes(Salt);
             byte[] encryptedBytes;
-            byte[] dencryptedBytes;
+            byte[] decryptedBytes;
             int decryptedCount;
             // Now use the hashed password, to generate the key used to encrypt
             using( T aes = new T() )
             {
-                var rfc2898 = new Rfc2898DeriveBytes(password, saltBytes, Iterations);
-                byte[] key = rfc2898.GetBytes(aes.BlockSize / 8);
-                rfc2898.Dispose();
+                var keyDerivation = new Rfc2898DeriveBytes(password, saltBytes, Iterations);
+                byte[] key = keyDerivation.GetBytes(aes.BlockSize / 8);
+                keyDerivation.Dispose();
 
-                var rfc2898b = new Rfc2898DeriveBytes( Vector, saltBytes, Iterations );
-                byte[] iv = rfc2898b.GetBytes( aes.BlockSize / 8 );
-                rfc2898b.Dispose();
+                var ivDerivation = new Rfc2898DeriveBytes( Vector, saltBytes, Iterations );
+                byte[] iv = ivDerivation.GetBytes( aes.BlockSize / 8 );
+                ivDerivation.Dispose();
                 
                 aes.Mode = CipherMode.CBC;
 
@@ -179,11 +179,11 @@ namespace ElvoZa.Security
                             {
                                 // We can only get an array of bytes to decrypt.
                                 // Lets the array be as big as the ancrypted array
-                                dencryptedBytes = new byte[encryptedBytes.Length];
+                                decryptedBytes = new byte[encryptedBytes.Length];
                                 // A read may give only part of the data: read until the end.
                                 decryptedCount = 0;
                                 int read;
-                                while ((read = cs.Read(dencryptedBytes, decryptedCount, dencryptedBytes.Length - decryptedCount)) > 0)
+                                while ((read = cs.Read(decryptedBytes, decryptedCount, decryptedBytes.Length - decryptedCount)) > 0)
                                 {
                                     decryptedCount += read;
                                 }
@@ -199,7 +199,7 @@ namespace ElvoZa.Security
                 // containing sensitive cryptographic information.
                 aes.Clear();
             }
-            return Encoding.UTF8.GetString(dencryptedBytes, 0, decryptedCount);
+            return Encoding.UTF8.GetString(decryptedBytes, 0, decryptedCount);
         }
 
         /// <summary>

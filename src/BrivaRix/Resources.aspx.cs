@@ -24,7 +24,7 @@ namespace BrivaRix
 
             string guid = Request["guid"];
 
-            IContext context = ContextFactory.CreateNewContext("BrivaRix.Resources", (IUser)null, (ISurvey)null);
+            IContext context = ContextFactory.CreateNewContext("BrivaRix.Resources", null, null);
             IResource resource = ResourceFactory.GetResource(context, guid);
 
             if( resource == null || resource.Id == 0 ) {

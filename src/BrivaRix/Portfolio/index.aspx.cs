@@ -33,7 +33,7 @@ namespace BrivaRix.Portfolio
             string linkId = Request["linkId"];
             //Obtain the requested `Portfolio`
 
-            IContext context = ContextFactory.CreateNewContext("BrivaRix.Portfolio", (IUser)null, (ISurvey)null);
+            IContext context = ContextFactory.CreateNewContext("BrivaRix.Portfolio", null, null);
 
             IPortfolioLink link = PortfolioFactory.GetPortfolioLink(context, linkId);
 

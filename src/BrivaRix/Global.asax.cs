@@ -30,7 +30,7 @@ namespace BrivaRix
                 Response.Clear();
                 Response.StatusCode = 200;
                 Response.AddHeader("Access-Control-Allow-Origin", "*");
-                server.ThrowException(lastError, 10);
+                server.ThrowException(lastError, XTabAjaxEmbed.ExceptionLevel.Security);
                 if (server.ContentType != string.Empty)
                 {
                     Response.ContentType = server.ContentType;

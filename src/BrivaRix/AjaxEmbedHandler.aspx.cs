@@ -20,9 +20,9 @@ namespace BrivaRix
             {
                 Response.ContentType = server.ContentType;
             }
-            if (server.RemoveableCookies.Count > 0)
+            if (server.RemovableCookies.Count > 0)
             {
-                foreach(string cookieName in server.RemoveableCookies)
+                foreach(string cookieName in server.RemovableCookies)
                 {
                     if (Response.Cookies[cookieName] != null) {
                         Response.Cookies[cookieName].Expires = DateTime.Now.AddDays(-1);

@@ -4,8 +4,6 @@ using System.IO;
 using System.Web;
 using SyvonixVistaCmn.Core;
 using SyvonixVistaCmn.Assets;
-using SyvonixVistaCmn.User;
-using SyvonixVistaCmn.Survey;
 
 namespace BrivaRix
 {

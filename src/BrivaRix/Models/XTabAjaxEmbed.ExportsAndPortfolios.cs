@@ -356,7 +356,7 @@ namespace BrivaRix.Models
 
         private bool ExportActivityTo(ExportSettings settings)
         {
-            IActivityRawDataDefinition definition = GetActiviyDefinition();
+            IActivityRawDataDefinition definition = GetActivityDefinition();
             if(definition == null)
             {
                 return false;
@@ -402,7 +402,7 @@ namespace BrivaRix.Models
 
         private bool ExportActivityStatsTo(ExportSettings settings)
         {
-            IActivityStatsDefinition definition = GetActiviyStatsDefinition();
+            IActivityStatsDefinition definition = GetActivityStatsDefinition();
             if (definition == null)
             {
                 return false;
@@ -776,7 +776,7 @@ namespace BrivaRix.Models
             JSONPortfolioSettings portfolioSettings = new JSONPortfolioSettings(true,
                                                                                 IsVerbose(),
                                                                                 questionSettings,
-                                                                                GetJsonxTabSettings(),
+                                                                                GetJsonXTabSettings(),
                                                                                 GetRawDataSettings());
             string additionalParameters = "";
             // Only crosstab and raw-data items carry additional parameters. Every other item type

@@ -279,7 +279,7 @@ namespace BrivaRix.Models
                 {
                     ShowProperties = true
                 };
-                SyvonixVistaCmn.Survey.UserData.JSONPortfolioSettings jsonOptions = new JSONPortfolioSettings(true, false, jsonQuestionSettings, this.GetJsonxTabSettings(), this.GetRawDataSettings());
+                SyvonixVistaCmn.Survey.UserData.JSONPortfolioSettings jsonOptions = new JSONPortfolioSettings(true, false, jsonQuestionSettings, this.GetJsonXTabSettings(), this.GetRawDataSettings());
                 SetSuccessOutput(portfolioItem.ToJSON(jsonOptions));
                 return true;
             }
@@ -310,7 +310,7 @@ namespace BrivaRix.Models
                 {
                     ShowProperties = true
                 };
-                SyvonixVistaCmn.Survey.UserData.JSONPortfolioSettings jsonOptions = new JSONPortfolioSettings(true, false, jsonQuestionSettings, this.GetJsonxTabSettings(), this.GetRawDataSettings());
+                SyvonixVistaCmn.Survey.UserData.JSONPortfolioSettings jsonOptions = new JSONPortfolioSettings(true, false, jsonQuestionSettings, this.GetJsonXTabSettings(), this.GetRawDataSettings());
                 SetSuccessOutput(portfolioItem.ToJSON(jsonOptions));
                 return true;
             }

@@ -216,7 +216,7 @@ namespace BrivaRix.Models
       }
 
       // Get the XTab portfolio and the definition if the portfolio exists.
-      IPortfolioItem pfItem = GetXTabPortfolio();
+      IPortfolioItem pfItem = GetXTabPortfolioItem();
       IRawDataDefinition rawDataDefinition = null;
       if (pfItem != null)
       {
@@ -570,7 +570,7 @@ namespace BrivaRix.Models
       {
         int profileIdInput = this.GetId(Table.ProfileQuestions, _request[paramProfile].ToString());
 
-        // Ignore questions portfolio that belong to another survey.
+        // Ignore a questions profile that belongs to another survey.
         if (profileIdInput > 0)
         {
           IProfileQuestions questionProfile = ProfileQuestionsFactory.GetProfile(_context, profileIdInput);
@@ -727,7 +727,7 @@ namespace BrivaRix.Models
         return null;
       }
 
-      JSONItemLSWU(h, question.Properties);
+      JSONItemProperties(h, question.Properties);
       JSONItemFormatting(h, question.Formatting);
 
       // Analyze of other parameters
@@ -884,7 +884,7 @@ namespace BrivaRix.Models
     /// <returns>Instance of TotalResponse object.</returns>
     private TotalResponse GetTotalResponse(Hashtable h, ResponseIds responseIds = null)
     {
-      // Callers without a tracking instance get a fresh one, so the peeked ids start from that new
+      // Callers without a tracking instance get a fresh one, so the ids start from that new
       // instance's state.
       if (responseIds == null)
       {
@@ -934,15 +934,13 @@ namespace BrivaRix.Models
       if (!String.IsNullOrWhiteSpace(script))
       {
         t.Response.Type = eResponseType.CalculatedResponse;
-        // The entry code is only peeked from responseIds here, not reserved. Two totals built from
-        // the same ResponseIds instance would get the same code.
-        t.Response.EntryCode = responseIds.PeekCalculatedResponseId().ToString(CultureInfo.InvariantCulture);
+        t.Response.EntryCode = responseIds.NextCalculatedResponseId().ToString(CultureInfo.InvariantCulture);
         t.Response.Script = script;
       }
       else
       {
         t.Response.Type = eResponseType.ResponseGroup;
-        t.Response.EntryCode = responseIds.PeekResponseGroupId().ToString(CultureInfo.InvariantCulture);
+        t.Response.EntryCode = responseIds.NextResponseGroupId().ToString(CultureInfo.InvariantCulture);
         t.Response.IsGroupAllResponses = true;
       }
 

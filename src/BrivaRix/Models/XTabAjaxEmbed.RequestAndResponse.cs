@@ -334,7 +334,7 @@ namespace BrivaRix.Models
 			return entityType == "all" || entityType == "company" || entityType == "group" || entityType == "user";
 		}
 
-		private static UserEntityType GetUserEntityFromString(string userEntityType)
+		private static UserEntityType GetUserEntityTypeFromString(string userEntityType)
 		{
 			switch (userEntityType.ToLowerInvariant())
 			{
@@ -607,7 +607,7 @@ namespace BrivaRix.Models
 			return this._request.Contains(ParamVerbose) && Converter.ToBoolean(this._request[ParamVerbose].ToString());
 		}
 
-		private JSONXTabSettings GetJsonxTabSettings()
+		private JSONXTabSettings GetJsonXTabSettings()
 		{
 			JSONCalculationSettings xTabBasedataOptions = new JSONCalculationSettings(eJSONCalculationDimension.None, false, null)
 			{

@@ -483,7 +483,7 @@ namespace BrivaRix.Models
 
 		/// <summary>
 		/// Hands out descending negative ids: group ids -1000, -1001, …; calculated ids -10000,
-		/// -10001, …. Despite the "Peek" name, each call consumes an id. The two ranges meet after
+		/// -10001, …; each call takes the next id. The two ranges meet after
 		/// 9000 group ids.
 		/// </summary>
 		private class ResponseIds
@@ -491,14 +491,14 @@ namespace BrivaRix.Models
 			private int _responseGroupId = -1000;
 			private int _calculatedResponseId = -10000;
 
-			public int PeekResponseGroupId()
+			public int NextResponseGroupId()
 			{
 				var id = _responseGroupId;
 				_responseGroupId--;
 				return id;
 			}
 
-			public int PeekCalculatedResponseId()
+			public int NextCalculatedResponseId()
 			{
 				var id = _calculatedResponseId;
 				_calculatedResponseId--;

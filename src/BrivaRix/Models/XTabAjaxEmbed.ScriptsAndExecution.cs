@@ -460,7 +460,7 @@ namespace BrivaRix.Models
                 SetException("error.cannotFoundListOfXTabSettings");
                 return false;
             }
-            SetSuccessOutput(collection.ToJSON(GetJsonxTabSettings()));
+            SetSuccessOutput(collection.ToJSON(GetJsonXTabSettings()));
             return true;
         }
 
@@ -561,7 +561,7 @@ namespace BrivaRix.Models
             }
             if (settings.Save())
             {
-                SetSuccessOutput(settings.ToJSON(GetJsonxTabSettings()));
+                SetSuccessOutput(settings.ToJSON(GetJsonXTabSettings()));
                 return true;
             }
             SetException(settings.LastException.Message);
@@ -609,7 +609,7 @@ namespace BrivaRix.Models
             }
             if (settings.Delete())
             {
-                SetSuccessOutput(settings.ToJSON(GetJsonxTabSettings()));
+                SetSuccessOutput(settings.ToJSON(GetJsonXTabSettings()));
                 return true;
             }
             SetException(settings.LastException.Message);

@@ -428,7 +428,7 @@ namespace BrivaRix.Models
 
 							// The toRemove flag is passed through, so contact lookup for a removal
 							// can differ from lookup for a share.
-							IUserEntity contact = contacts.GetContact(GetUserEntityFromString(item[ParamType].ToString()), item["guid"].ToString(), toRemove);
+							IUserEntity contact = contacts.GetContact(GetUserEntityTypeFromString(item[ParamType].ToString()), item["guid"].ToString(), toRemove);
 							// A null contact and the item's creator are both skipped silently; the
 							// creator already owns the item, and an unknown or unreachable contact
 							// does not fail the whole request.

@@ -35,9 +35,9 @@ namespace BrivaRix.Models
                 return null;
             }
 
-            if (!RemoveableCookies.Contains(CookieAzure))
+            if (!RemovableCookies.Contains(CookieAzure))
             {
-                RemoveableCookies.Add(CookieAzure);
+                RemovableCookies.Add(CookieAzure);
             }
 
             var encryptedData = Server.UrlDecode(cookie.Value);

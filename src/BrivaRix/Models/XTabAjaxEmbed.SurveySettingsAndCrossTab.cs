@@ -106,7 +106,7 @@ namespace BrivaRix.Models
                             }
 
                             IUserEntity contact = userContacts.GetContact(
-                                GetUserEntityFromString(type),
+                                GetUserEntityTypeFromString(type),
                                 objDico["guid"].ToString());
                             // Unknown contacts and the current user resolved by id are skipped
                             // without error, so an unmatched guid only drops that entry.
@@ -649,7 +649,7 @@ namespace BrivaRix.Models
             IPortfolioItem portfolioItem = null;
             if (!isPortfolioItemDefinition)
             {
-                portfolioItem = GetXTabPortfolio();
+                portfolioItem = GetXTabPortfolioItem();
             }
             IQuestionCollection rowQuestions = GetProfile(ParamProfileRows, ParamRows);
             IQuestionCollection colQuestions = GetProfile(ParamProfileColumns, ParamColumns);

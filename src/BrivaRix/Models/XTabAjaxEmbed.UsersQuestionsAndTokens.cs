@@ -107,7 +107,7 @@ namespace BrivaRix.Models
             }
             else
             {
-                String szJson = pageCollection.ToJSON(GetJsonxTabSettings());
+                String szJson = pageCollection.ToJSON(GetJsonXTabSettings());
                 SetSuccessOutput(szJson, GetCrossTabAdditionalParameters(pageCollection.Definition), false);
                 return true;
             }
@@ -361,7 +361,7 @@ namespace BrivaRix.Models
 
             ContentType = string.Empty;
             Output = string.Empty;
-            RemoveableCookies = new List<String>();
+            RemovableCookies = new List<String>();
 
             InitParametersWhiteList();
             _request = new FakeHttpRequest(request, server, userPrincipal);
@@ -428,7 +428,7 @@ namespace BrivaRix.Models
 
         public String Output { get; private set; }
 
-        public List<string> RemoveableCookies { get; private set; }
+        public List<string> RemovableCookies { get; private set; }
 
         #region Contacts list
         private bool ExecuteGetContacts()

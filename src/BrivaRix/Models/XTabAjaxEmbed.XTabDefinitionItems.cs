@@ -55,10 +55,7 @@ namespace BrivaRix.Models
 						IResponse groupResponse = QuestionFactory.GetResponse(_context);
 						groupResponse.Type = eResponseType.Group;
 						groupResponse.IsGroupAllResponses = true;
-						// Peek is used for the group entry code; whether the id advances between
-						// groups depends on ResponseIds, so two groups in one call may share a
-						// code.
-						groupResponse.EntryCode = responseIds.PeekResponseGroupId().ToString(CultureInfo.InvariantCulture);
+						groupResponse.EntryCode = responseIds.NextResponseGroupId().ToString(CultureInfo.InvariantCulture);
 						JSONItemResponse(definition, groupResponse, visible);
 						responsesToUpdate.Add(groupResponse);
 					}
@@ -70,7 +67,7 @@ namespace BrivaRix.Models
 						{
 							groupResponse.IsGroupAndLeave = JSONItemConvertToBool(definition["isLeave"]);
 						}
-						groupResponse.EntryCode = responseIds.PeekResponseGroupId().ToString(CultureInfo.InvariantCulture);
+						groupResponse.EntryCode = responseIds.NextResponseGroupId().ToString(CultureInfo.InvariantCulture);
 						JSONItemResponse(definition, groupResponse, visible);
 
 						// Sub-responses default to hidden unless the group asks for them, whatever
@@ -93,7 +90,7 @@ namespace BrivaRix.Models
 						IResponse calculatedResponse = QuestionFactory.GetResponse(_context);
 						calculatedResponse.Type = eResponseType.Calculated;
 						calculatedResponse.Script = definition[ParamScript].ToString();
-						calculatedResponse.EntryCode = responseIds.PeekCalculatedResponseId().ToString(CultureInfo.InvariantCulture);
+						calculatedResponse.EntryCode = responseIds.NextCalculatedResponseId().ToString(CultureInfo.InvariantCulture);
 						JSONItemResponse(definition, calculatedResponse, visible);
 						responsesToUpdate.Add(calculatedResponse);
 					}
@@ -106,7 +103,7 @@ namespace BrivaRix.Models
 			// Visibility is set first so an explicit "visible" key in the definition overrides it
 			// in the loop below.
 			response.IsSelected = visible;
-			JSONItemLSWU(definition, response.Properties);
+			JSONItemProperties(definition, response.Properties);
 			JSONItemFormatting(definition, response.Formatting);
 
 			foreach (string key in definition.Keys)
@@ -140,7 +137,7 @@ namespace BrivaRix.Models
 		/// Each key is resolved by id or name; an unresolved value leaves the existing property
 		/// unchanged instead of clearing it.
 		/// </summary>
-		private void JSONItemLSWU(IDictionary definition, IItemProperties properties)
+		private void JSONItemProperties(IDictionary definition, IItemProperties properties)
 		{
 			foreach (string key in definition.Keys)
 			{
@@ -318,7 +315,7 @@ namespace BrivaRix.Models
 		/// The item is given either as a numeric id or as "portfolio|item"; any other count of '|'
 		/// parts returns null.
 		/// </summary>
-		private IPortfolioItem GetXTabPortfolio()
+		private IPortfolioItem GetXTabPortfolioItem()
 		{
 			if (!_request.Contains(ParamPortfolioItem) || _context.Survey == null)
 			{

@@ -592,8 +592,8 @@ namespace BrivaRix.Models
                 // sub-calculations.
                 rCalc[eSubCalculationIndex.ForSummary].CalculationCode = code;
                 rCalc.IsSelected = true;
-                // First level LSWU
-                JSONItemLSWU(h, rCalc[eSubCalculationIndex.ForSummary].Properties);
+                // First level properties
+                JSONItemProperties(h, rCalc[eSubCalculationIndex.ForSummary].Properties);
 
                 // Keys are handled in the table's enumeration order, which Hashtable does not
                 // define. When both caption and name are given, which one ends up as Name is
@@ -698,7 +698,7 @@ namespace BrivaRix.Models
                     }
                 }
                 // Properties are read for any object, even when its code is missing or invalid.
-                JSONItemLSWU(h, subCalculation.Properties);
+                JSONItemProperties(h, subCalculation.Properties);
             }
 
         }
@@ -820,7 +820,7 @@ namespace BrivaRix.Models
             }
             
             // Properties
-            JSONItemLSWU(item, advancedSort.Properties);
+            JSONItemProperties(item, advancedSort.Properties);
         }
     }
 }

@@ -149,7 +149,7 @@ namespace BrivaRix.Models
         /// fields parameter, when present, must be a list of field names; without it the
         /// definition keeps the fields the library gives by default.
         /// </summary>
-        private IActivityRawDataDefinition GetActiviyDefinition()
+        private IActivityRawDataDefinition GetActivityDefinition()
         {
             if (_request.Contains(ParamFields) && !_request.IsArray(ParamFields))
             {
@@ -169,7 +169,7 @@ namespace BrivaRix.Models
             return definition;
         }
 
-        private IActivityStatsDefinition GetActiviyStatsDefinition()
+        private IActivityStatsDefinition GetActivityStatsDefinition()
         {
             IActivityStatsDefinition definition = ActivityFactory.GetStatsDefinition(_context);
             if (definition == null)
@@ -185,7 +185,7 @@ namespace BrivaRix.Models
         /// </summary>
         private bool ExecuteGetActivity()
         {
-            IActivityRawDataDefinition definition = GetActiviyDefinition();
+            IActivityRawDataDefinition definition = GetActivityDefinition();
             if (definition == null)
             {
                 return false;
@@ -215,7 +215,7 @@ namespace BrivaRix.Models
         /// </summary>
         private bool ExecuteGetActivityStats()
         {
-            IActivityStatsDefinition definition = GetActiviyStatsDefinition();
+            IActivityStatsDefinition definition = GetActivityStatsDefinition();
             if (definition == null)
             {
                 return false;

@@ -20,12 +20,9 @@ namespace SyvonixVistaCmn.Core
         SyvonixVistaViewerUser = ExplicitToken,
         Admin = ExplicitToken,
         PortfolioLink = 3,
-        SyvonixVistaDataViewerGuestPortfolio = PortfolioLink,
         PortfolioToken = 4,
         Token = PortfolioToken,
-        SyvonixVistaDataViewerResultManagerPortfolio = PortfolioToken,
         PortfolioItemToken = 5,
-        TokenUrl = PortfolioItemToken,
-        SyvonixVistaDataViewerPortfolioItem = PortfolioItemToken
+        TokenUrl = PortfolioItemToken
     }
 }

@@ -3,8 +3,8 @@ namespace SyvonixVistaCmn.User
 {
     /// <summary>
     /// Kinds of contact an item is shared with: a user, a group's users, the company's users
-    /// (the one organization), or everyone. Everyone goes by three names in the callers ("all"
-    /// is All, Organization with contact id 0, and GuestSyvonixCustomerServicesReader): one value.
+    /// (the one organization), or everyone. Everyone goes by two names in the callers ("all"
+    /// is All, and Organization with contact id 0): one value.
     /// </summary>
     public enum UserEntityType
     {
@@ -12,7 +12,6 @@ namespace SyvonixVistaCmn.User
         GroupUsers = 2,
         CustomerUsers = 3,
         All = 4,
-        Organization = All,
-        GuestSyvonixCustomerServicesReader = All
+        Organization = All
     }
 }

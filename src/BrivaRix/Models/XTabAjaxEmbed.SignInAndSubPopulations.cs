@@ -522,8 +522,8 @@ namespace BrivaRix.Models
             }
             strName = strName.Replace("{Q}", question.ShortCaption);
 
-            var strSuccess = new JSONBuilder();
-            var strErrors = new JSONBuilder();
+            var successJson = new JSONBuilder();
+            var errorsJson = new JSONBuilder();
             
             var errors = false;
             var success = false;
@@ -592,32 +592,32 @@ namespace BrivaRix.Models
 
                     currentResult.Append("error", error);
                     currentResult.CloseObject();
-                    strErrors.Append(currentResult);
+                    errorsJson.Append(currentResult);
                     continue;
                 }
 
                 success = true;
                 currentResult.Append(ParamSubPopulation, subPop.ToJSON(), false);
                 currentResult.CloseObject();
-                strSuccess.Append(currentResult);
+                successJson.Append(currentResult);
             }
             if (!success && !errors)
             {
                 SetException("error.noSubPopulationsCreated");
                 return false;
             }
-            var strOutput = new JSONBuilder();
-            strOutput.OpenObject();
+            var outputJson = new JSONBuilder();
+            outputJson.OpenObject();
             if (success)
             {
-                strOutput.Append("success", strSuccess);
+                outputJson.Append("success", successJson);
             }
             if (errors)
             {
-                strOutput.Append("errors", strErrors);
+                outputJson.Append("errors", errorsJson);
             }
-            strOutput.CloseObject();
-            SetSuccessOutput(strOutput.ToString(), false);
+            outputJson.CloseObject();
+            SetSuccessOutput(outputJson.ToString(), false);
             return true;
         }
 

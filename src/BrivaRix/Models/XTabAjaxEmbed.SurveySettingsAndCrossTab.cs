@@ -38,19 +38,19 @@ namespace BrivaRix.Models
             ArrayList sharings = (ArrayList)_request[ParamSharings];
             IUserContactCollection userContacts = UserFactory.GetUserContactCollection(_context);
             // Entries that are not hashes or carry no type are skipped without error.
-            foreach (object dico in sharings)
+            foreach (object entry in sharings)
             {
-                if (IsHash(dico))
+                if (IsHash(entry))
                 {
-                    Hashtable objDico = (Hashtable)dico;
-                    if (objDico.ContainsKey(ParamType))
+                    Hashtable sharing = (Hashtable)entry;
+                    if (sharing.ContainsKey(ParamType))
                     {
                         int permissionValue = 0;
                         // Permission defaults to 0 and must lie in 0..3; a value present but not
                         // numeric keeps the default.
-                        if (objDico.ContainsKey("permission") && IsNumber(objDico["permission"]))
+                        if (sharing.ContainsKey("permission") && IsNumber(sharing["permission"]))
                         {
-                            permissionValue = Converter.ToInt((double)objDico["permission"]);
+                            permissionValue = Converter.ToInt((double)sharing["permission"]);
                             if (permissionValue < 0 || permissionValue > 3)
                             {
                                 SetException("error.invalidPermissionParameter");
@@ -59,9 +59,9 @@ namespace BrivaRix.Models
                         }
                         int resharing = 0;
                         // Resharing defaults to 0 and must be 0 or 1.
-                        if (objDico.ContainsKey("resharing") && IsNumber(objDico["resharing"]))
+                        if (sharing.ContainsKey("resharing") && IsNumber(sharing["resharing"]))
                         {
-                            resharing = Converter.ToInt((double)objDico["resharing"]);
+                            resharing = Converter.ToInt((double)sharing["resharing"]);
                             if (resharing < 0 || resharing > 1)
                             {
                                 SetException("error.invalidResharingParameter");
@@ -69,7 +69,7 @@ namespace BrivaRix.Models
                             }
                         }
                         IUserDefaultSharing userSharing;
-                        if (objDico[ParamType].ToString() == "all")
+                        if (sharing[ParamType].ToString() == "all")
                         {
                             // Sharing with "all" needs the see-all right on the user's contacts
                             // and is stored as an organization with contact id 0.
@@ -86,19 +86,19 @@ namespace BrivaRix.Models
                         }
                         else
                         {
-                            if (!objDico.ContainsKey("guid"))
+                            if (!sharing.ContainsKey("guid"))
                             {
                                 SetException("error.invalidSharingsParameter");
                                 return false;
                             }
 
-                            // On ne doit pas gérer le partage avec l'utilisateur courant
-                            if (objDico["guid"].ToString() == _context.User.GUID)
+                            // Sharing with the current user is not handled
+                            if (sharing["guid"].ToString() == _context.User.GUID)
                             {
                                 continue;
                             }
 
-                            string type = objDico[ParamType].ToString();
+                            string type = sharing[ParamType].ToString();
                             if (!IsCorrectUserEntityTypeString(type))
                             {
                                 SetException("error.invalidSharingsParameter");
@@ -107,7 +107,7 @@ namespace BrivaRix.Models
 
                             IUserEntity contact = userContacts.GetContact(
                                 GetUserEntityTypeFromString(type),
-                                objDico["guid"].ToString());
+                                sharing["guid"].ToString());
                             // Unknown contacts and the current user resolved by id are skipped
                             // without error, so an unmatched guid only drops that entry.
                             if (contact == null || (contact.Type == UserEntityType.User && contact.Id == _context.User.Id))
@@ -653,9 +653,9 @@ namespace BrivaRix.Models
             }
             IQuestionCollection rowQuestions = GetProfile(ParamProfileRows, ParamRows);
             IQuestionCollection colQuestions = GetProfile(ParamProfileColumns, ParamColumns);
-            IQuestionCollection edgQuestions = GetProfile(ParamProfileEdges, ParamEdges);
+            IQuestionCollection edgeQuestions = GetProfile(ParamProfileEdges, ParamEdges);
             // At least one axis profile or a portfolio item is needed.
-            if (rowQuestions == null && colQuestions == null && edgQuestions == null && portfolioItem == null)
+            if (rowQuestions == null && colQuestions == null && edgeQuestions == null && portfolioItem == null)
             {
                 SetException("error.noQuestionsDefined");
                 return null;
@@ -704,13 +704,13 @@ namespace BrivaRix.Models
                 }
             }
 
-            if (edgQuestions != null)
+            if (edgeQuestions != null)
             {
                 if (loadedFromPortfolioItem)
                 {
                     definition.QuestionsInEdge.Clear();
                 }
-                foreach (IQuestion question in edgQuestions)
+                foreach (IQuestion question in edgeQuestions)
                 {
                     definition.QuestionsInEdge.Add(question);
                 }

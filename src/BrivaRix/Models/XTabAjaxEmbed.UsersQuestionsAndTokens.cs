@@ -414,7 +414,7 @@ namespace BrivaRix.Models
             {
                 if (fi.IsLiteral && !fi.IsInitOnly && fi.Name.StartsWith("Param"))
                 {
-                    String value = fi.GetValue(fi).ToString();
+                    String value = fi.GetValue(null).ToString();
                     
                     if (!_parametersWhiteList.ContainsKey(value))
                     {
